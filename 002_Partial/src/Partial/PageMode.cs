@@ -1,0 +1,8 @@
+namespace Partial
+{
+	public enum PageMode
+	{
+		Ajax = 0,
+		Link = 1
+	}
+}

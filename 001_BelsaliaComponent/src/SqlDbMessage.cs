@@ -29,17 +29,17 @@ namespace Belsalia.Component
             if (MyDR.Read())
             {
                 MyReturn = new DbMessage();
-                MyReturn.MessageId = Belsalia.Extand.Base.ToInt(MyDR.GetValue(0));
-                MyReturn.Name = Belsalia.Extand.Base.ToString(MyDR.GetValue(1));
-                MyReturn.Remark = Belsalia.Extand.Base.ToString(MyDR.GetValue(2));
-                MyReturn.RecvId = Belsalia.Extand.Base.ToInt(MyDR.GetValue(3));
-                MyReturn.RecvUsername = Belsalia.Extand.Base.ToString(MyDR.GetValue(4));
-                MyReturn.SendId = Belsalia.Extand.Base.ToInt(MyDR.GetValue(5));
-                MyReturn.SendUsername = Belsalia.Extand.Base.ToString(MyDR.GetValue(6));
-                MyReturn.State = Belsalia.Extand.Base.ToInt(MyDR.GetValue(7));
-                MyReturn.Files = Belsalia.Extand.Base.ToInt(MyDR.GetValue(8));
-                MyReturn.Frist = Belsalia.Extand.Base.ToDateTime(MyDR.GetValue(9));
-                MyReturn.Last = Belsalia.Extand.Base.ToDateTime(MyDR.GetValue(10));
+                MyReturn.MessageId = Belsalia.Base.ToInt(MyDR.GetValue(0));
+                MyReturn.Name = Belsalia.Base.ToString(MyDR.GetValue(1));
+                MyReturn.Remark = Belsalia.Base.ToString(MyDR.GetValue(2));
+                MyReturn.RecvId = Belsalia.Base.ToInt(MyDR.GetValue(3));
+                MyReturn.RecvUsername = Belsalia.Base.ToString(MyDR.GetValue(4));
+                MyReturn.SendId = Belsalia.Base.ToInt(MyDR.GetValue(5));
+                MyReturn.SendUsername = Belsalia.Base.ToString(MyDR.GetValue(6));
+                MyReturn.State = Belsalia.Base.ToInt(MyDR.GetValue(7));
+                MyReturn.Files = Belsalia.Base.ToInt(MyDR.GetValue(8));
+                MyReturn.Frist = Belsalia.Base.ToDateTime(MyDR.GetValue(9));
+                MyReturn.Last = Belsalia.Base.ToDateTime(MyDR.GetValue(10));
                 MyDR.Close();
             }
             else
@@ -56,7 +56,7 @@ namespace Belsalia.Component
             SqlParameter[] MySP = new SqlParameter[]
             {
                 new SqlParameter("Name", Name),
-                new SqlParameter("Remark", Belsalia.Extand.Base.Length(Remark) > 4000 ? Belsalia.Extand.Base.SubString(Remark, 4000) : Remark),
+                new SqlParameter("Remark", Belsalia.Base.Length(Remark) > 4000 ? Belsalia.Base.SubString(Remark, 4000) : Remark),
                 new SqlParameter("RecvId", RecvId),
                 new SqlParameter("SendId", SendId),
                 new SqlParameter("Files", Files)

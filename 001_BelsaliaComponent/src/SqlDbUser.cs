@@ -33,7 +33,7 @@ namespace Belsalia.Component
             MyDb.RunProc("ET_USER_GETUSED", MySP, out MyDR);
             if (MyDR.Read())
             {
-                MyReturn = Belsalia.Extand.Base.ToLong(MyDR.GetValue(0));
+                MyReturn = Belsalia.Base.ToLong(MyDR.GetValue(0));
                 MyDR.Close();
             }
             else
@@ -52,22 +52,22 @@ namespace Belsalia.Component
             if (MyDR.Read())
             {
                 MyReturn = new DbUser();
-                MyReturn.UserId = Belsalia.Extand.Base.ToInt(MyDR.GetValue(0));
-                MyReturn.GradeId = Belsalia.Extand.Base.ToInt(MyDR.GetValue(1));
-                MyReturn.LevelId = Belsalia.Extand.Base.ToInt(MyDR.GetValue(2));
-                MyReturn.Username = Belsalia.Extand.Base.ToString(MyDR.GetValue(3));
-                MyReturn.Password = Belsalia.Extand.Base.IsNull(MyDR.GetValue(4)) ? "" : Belsalia.Extand.Security.Decrypt(MyDR.GetValue(4).ToString(), null);
-                MyReturn.Email = Belsalia.Extand.Base.ToString(MyDR.GetValue(5));
-                MyReturn.Sex = Belsalia.Extand.Base.ToInt(MyDR.GetValue(6));
-                MyReturn.Birthday = Belsalia.Extand.Base.ToDateTime(MyDR.GetValue(7));
-                MyReturn.Capacity = Belsalia.Extand.Base.ToLong(MyDR.GetValue(8));
-                MyReturn.Used = Belsalia.Extand.Base.ToLong(MyDR.GetValue(9));
-                MyReturn.Header = Belsalia.Extand.Base.ToString(MyDR.GetValue(10));
-                MyReturn.State = Belsalia.Extand.Base.ToInt(MyDR.GetValue(11));
-                MyReturn.IP = Belsalia.Extand.Base.ToString(MyDR.GetValue(12));
-                MyReturn.First = Belsalia.Extand.Base.ToDateTime(MyDR.GetValue(13));
-                MyReturn.Last = Belsalia.Extand.Base.ToDateTime(MyDR.GetValue(14));
-                MyReturn.Messages = Belsalia.Extand.Base.ToInt(MyDR.GetValue(15));
+                MyReturn.UserId = Belsalia.Base.ToInt(MyDR.GetValue(0));
+                MyReturn.GradeId = Belsalia.Base.ToInt(MyDR.GetValue(1));
+                MyReturn.LevelId = Belsalia.Base.ToInt(MyDR.GetValue(2));
+                MyReturn.Username = Belsalia.Base.ToString(MyDR.GetValue(3));
+                MyReturn.Password = Belsalia.Base.IsNull(MyDR.GetValue(4)) ? "" : Belsalia.Security.Decrypt(MyDR.GetValue(4).ToString(), null);
+                MyReturn.Email = Belsalia.Base.ToString(MyDR.GetValue(5));
+                MyReturn.Sex = Belsalia.Base.ToInt(MyDR.GetValue(6));
+                MyReturn.Birthday = Belsalia.Base.ToDateTime(MyDR.GetValue(7));
+                MyReturn.Capacity = Belsalia.Base.ToLong(MyDR.GetValue(8));
+                MyReturn.Used = Belsalia.Base.ToLong(MyDR.GetValue(9));
+                MyReturn.Header = Belsalia.Base.ToString(MyDR.GetValue(10));
+                MyReturn.State = Belsalia.Base.ToInt(MyDR.GetValue(11));
+                MyReturn.IP = Belsalia.Base.ToString(MyDR.GetValue(12));
+                MyReturn.First = Belsalia.Base.ToDateTime(MyDR.GetValue(13));
+                MyReturn.Last = Belsalia.Base.ToDateTime(MyDR.GetValue(14));
+                MyReturn.Messages = Belsalia.Base.ToInt(MyDR.GetValue(15));
                 MyDR.Close();
                 if (HasExtand)
                 {
@@ -98,8 +98,8 @@ namespace Belsalia.Component
             Belsalia.Extand.ResultData MyReturn = new Belsalia.Extand.ResultData();
             Belsalia.Data.SqlDb MyDb = new Belsalia.Data.SqlDb(Setting.ConnectionString);
             SqlParameter[] MySP = new SqlParameter[] { 
-                new SqlParameter("Username", Belsalia.Extand.Base.ToString(NewUser.Username).Trim()),
-                new SqlParameter("Password", Belsalia.Extand.Base.IsNull(NewUser.Password) ? "" : Belsalia.Extand.Security.Encrypt(NewUser.Password, null)),
+                new SqlParameter("Username", Belsalia.Base.ToString(NewUser.Username).Trim()),
+                new SqlParameter("Password", Belsalia.Base.IsNull(NewUser.Password) ? "" : Belsalia.Security.Encrypt(NewUser.Password, null)),
                 new SqlParameter("Email", NewUser.Email),
                 new SqlParameter("Sex", NewUser.Sex),
                 new SqlParameter("Birthday", NewUser.Birthday),
@@ -158,7 +158,7 @@ namespace Belsalia.Component
             SqlParameter[] MySP = new SqlParameter[] {
                 new SqlParameter("UserId", TheUser.UserId),
                 new SqlParameter("Username", TheUser.Username),
-                new SqlParameter("Password", Belsalia.Extand.Base.IsNull(TheUser.Password) ? "" : Belsalia.Extand.Security.Encrypt(TheUser.Password, null)),
+                new SqlParameter("Password", Belsalia.Base.IsNull(TheUser.Password) ? "" : Belsalia.Security.Encrypt(TheUser.Password, null)),
                 new SqlParameter("Email", TheUser.Email),
                 new SqlParameter("Sex", TheUser.Sex),
                 new SqlParameter("Birthday", TheUser.Birthday),

@@ -18,14 +18,14 @@ namespace Partial
             string m_Url = Belsalia.Current.PhysicalPath + "Template\\Broswer\\Meta.htm";
             // Templates are fetched through the web cache with a one-hour expiry, so edits to the
             // .htm files may take up to an hour to appear.
-            string m_Html = Belsalia.Handler.WebCache.GetTemplate(m_Url, System.DateTime.Now.AddHours(1));
-            System.Text.StringBuilder Template = new System.Text.StringBuilder(m_Html);
+            string m_Html = Belsalia.Handler.WebCache.GetTemplate(m_Url, global::System.DateTime.Now.AddHours(1));
+            global::System.Text.StringBuilder Template = new global::System.Text.StringBuilder(m_Html);
 
             // An empty title leaves just the site name; otherwise "Title - SiteName".
             Template.Replace("$Title$", (Belsalia.Base.IsNull(Title) ? "" : Title + " - ") + Belsalia.Component.Setting.Name);
             Template.Replace("$Local$", Belsalia.Current.Path);
 
-            System.Web.HttpContext.Current.Response.Write(Template.ToString());
+            global::System.Web.HttpContext.Current.Response.Write(Template.ToString());
         }
 
         // Taskbar
@@ -41,18 +41,18 @@ namespace Partial
                 if (user == null)
                 {
                     string m_Url = Belsalia.Current.PhysicalPath + "Template\\Common\\Taskbar.htm";
-                    string m_Html = Belsalia.Handler.WebCache.GetTemplate(m_Url, System.DateTime.Now.AddHours(1));
-                    System.Text.StringBuilder Template = new System.Text.StringBuilder(m_Html);
+                    string m_Html = Belsalia.Handler.WebCache.GetTemplate(m_Url, global::System.DateTime.Now.AddHours(1));
+                    global::System.Text.StringBuilder Template = new global::System.Text.StringBuilder(m_Html);
 
                     Template.Replace("$Local$", Belsalia.Current.Path);
 
-                    System.Web.HttpContext.Current.Response.Write(Template.ToString());
+                    global::System.Web.HttpContext.Current.Response.Write(Template.ToString());
                 }
                 else
                 {
                     string m_Url = Belsalia.Current.PhysicalPath + "Template\\Common\\Person.htm";
-                    string m_Html = Belsalia.Handler.WebCache.GetTemplate(m_Url, System.DateTime.Now.AddHours(1));
-                    System.Text.StringBuilder Template = new System.Text.StringBuilder(m_Html);
+                    string m_Html = Belsalia.Handler.WebCache.GetTemplate(m_Url, global::System.DateTime.Now.AddHours(1));
+                    global::System.Text.StringBuilder Template = new global::System.Text.StringBuilder(m_Html);
 
                     Template.Replace("$Local$", Belsalia.Current.Path);
 
@@ -63,20 +63,20 @@ namespace Partial
                     // Percentage of quota used, rounded down: 300 of 1000 units gives 30%. A zero
                     // capacity makes the division yield NaN or Infinity rather than throw, and
                     // that text lands in the page.
-                    Template.Replace("$Present$", System.Math.Floor((double)user.Used / (double)user.Capacity * 100D) + "%");
+                    Template.Replace("$Present$", global::System.Math.Floor((double)user.Used / (double)user.Capacity * 100D) + "%");
                     
-                    System.Web.HttpContext.Current.Response.Write(Template.ToString());
+                    global::System.Web.HttpContext.Current.Response.Write(Template.ToString());
                 }
             }
             else
             {
                 string m_Url = Belsalia.Current.PhysicalPath + "Template\\Common\\Taskbar.htm";
-                string m_Html = Belsalia.Handler.WebCache.GetTemplate(m_Url, System.DateTime.Now.AddHours(1));
-                System.Text.StringBuilder Template = new System.Text.StringBuilder(m_Html);
+                string m_Html = Belsalia.Handler.WebCache.GetTemplate(m_Url, global::System.DateTime.Now.AddHours(1));
+                global::System.Text.StringBuilder Template = new global::System.Text.StringBuilder(m_Html);
 
                 Template.Replace("$Local$", Belsalia.Current.Path);
 
-                System.Web.HttpContext.Current.Response.Write(Template.ToString());
+                global::System.Web.HttpContext.Current.Response.Write(Template.ToString());
             }
         }
 
@@ -91,19 +91,19 @@ namespace Partial
             // Only the exact cookie value "false" selects list mode; a missing or other value
             // gives the other layout, so the stored meaning is inverted.
             bool islist = Belsalia.Current.Cookie("_LISTVIEW_VIEW") == "false" ? true : false;
-            string orderby = System.Web.HttpContext.Current.Server.UrlDecode(Belsalia.Current.Cookie("_LISTVIEW_ORDER"));
+            string orderby = global::System.Web.HttpContext.Current.Server.UrlDecode(Belsalia.Current.Cookie("_LISTVIEW_ORDER"));
 
             //设置
             string m_Url = Belsalia.Current.PhysicalPath + "Template\\Broswer\\Default.htm";
-            string m_Html = Belsalia.Handler.WebCache.GetTemplate(m_Url, System.DateTime.Now.AddHours(1));
-            System.Text.StringBuilder Template = new System.Text.StringBuilder(m_Html);
+            string m_Html = Belsalia.Handler.WebCache.GetTemplate(m_Url, global::System.DateTime.Now.AddHours(1));
+            global::System.Text.StringBuilder Template = new global::System.Text.StringBuilder(m_Html);
 
             Template.Replace("$Local$", Belsalia.Current.Path);
             Template.Replace("$Name$", Belsalia.Component.Setting.Name);
 
             // The keyword comes from the visitor, so it is HTML-encoded before going into the
             // template.
-            Template.Replace("$Keyword$", System.Web.HttpUtility.HtmlEncode(Keyword));
+            Template.Replace("$Keyword$", global::System.Web.HttpUtility.HtmlEncode(Keyword));
             Template.Replace("$Result$", Control.Result());
 
             Template.Replace("$Ticket$", ticket.UserId > 0 ? "true" : "false");
@@ -112,7 +112,7 @@ namespace Partial
             // always starts at page 1.
             Template.Replace("$StorageList$", Process.Resource.GetResourceList(ticket, islist, Keyword, StorageId, FolderId, 1, pagesize > 0 ? pagesize : 12, orderby));
 
-            System.Web.HttpContext.Current.Response.Write(Template.ToString());
+            global::System.Web.HttpContext.Current.Response.Write(Template.ToString());
 
             // Stored after rendering so later pages can send the visitor back to this browsing
             // view.

@@ -5,7 +5,6 @@ using System.Text;
 using Belsalia;
 using Belsalia.IO;
 using Belsalia.Data;
-using Belsalia.Base;
 using Belsalia.Extand;
 using Belsalia.Handler;
 using Belsalia.Component;

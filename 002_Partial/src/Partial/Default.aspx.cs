@@ -4,7 +4,6 @@ using System.Data;
 using System.Text;
 using Belsalia;
 using Belsalia.IO;
-using Belsalia.Base;
 using Belsalia.Data;
 using Belsalia.Handler;
 using Belsalia.Extand;
@@ -162,7 +161,7 @@ namespace Partial
             else
             {
                 string sFilePath = SFile.GetPhysicalPath(File.StoragePath, File.Filename);
-                string sFileText = System.IO.File.ReadAllText(sFilePath, Encoding.Default);
+                string sFileText = global::System.IO.File.ReadAllText(sFilePath, Encoding.Default);
                 Process.Log.Append(File.Name, "浏览文件（" + File.Name + "）", Ticket.UserId, Current.UserAddress, FileId, 9, 6, 1440);
                 sbResult.Replace("$FileId$", FileId.ToString());
                 sbResult.Replace("$Name$", File.Name);

@@ -5,9 +5,9 @@ namespace Partial
     using Belsalia.Component;
     using Belsalia.Data;
     using Belsalia.Handler;
-    using System;
-    using System.Text;
-    using System.Web;
+    using global::System;
+    using global::System.Text;
+    using global::System.Web;
 
     public class Document
     {

@@ -2,7 +2,6 @@ using System;
 using System.Web;
 using System.Text;
 using Belsalia;
-using Belsalia.Base;
 using Belsalia.Data;
 using Belsalia.Handler;
 using Belsalia.Extand;

@@ -31,7 +31,7 @@ namespace Partial
 			Belsalia.Component.DbTicket lTicket = Process.User.GetTicket(false);
 
 			int lPageSize = Base.ToInt(Current.Cookie("_LISTVIEW_ALBUM_PAGESIZE"));
-			string lOrderBy = System.Web.HttpContext.Current.Server.UrlDecode(Current.Cookie("_LISTVIEW_ALBUM_ORDER"));
+			string lOrderBy = global::System.Web.HttpContext.Current.Server.UrlDecode(Current.Cookie("_LISTVIEW_ALBUM_ORDER"));
 
 			string pTemplate = Current.PhysicalPath + "Template\\Music\\Default.htm";
 

@@ -353,7 +353,7 @@ namespace Partial
 				else
 				{
 					string FullName = SFile.GetPhysicalPath(dbFile.StoragePath, dbFile.Filename);
-					string Remark = File.ReadAllText(FullName, System.Text.Encoding.Default);
+					string Remark = File.ReadAllText(FullName, global::System.Text.Encoding.Default);
 					sb.Replace("$Remark$", Remark);
 				}
 				sb.Replace("$Attributes$", Process.Class.GetEditAttributes(FileId, dbFile.ClassId, ClassName, false));

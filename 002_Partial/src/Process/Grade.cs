@@ -58,9 +58,9 @@ namespace Process
 
         #region 添加操作
 
-        public static Extand.ResultData DoAdd(string Name, string Remark, bool IsDefault, string VerityId)
+        public static Belsalia.Extand.ResultData DoAdd(string Name, string Remark, bool IsDefault, string VerityId)
         {
-            Extand.ResultData h = new Extand.ResultData();
+            Belsalia.Extand.ResultData h = new Belsalia.Extand.ResultData();
 
             if (!Common.GetVerityId(VerityId))
             {
@@ -88,9 +88,9 @@ namespace Process
 
         #region 修改操作
 
-        public static Extand.ResultData DoEdit(int GradeId, string Name, string Remark, bool IsDefault, string VerityId)
+        public static Belsalia.Extand.ResultData DoEdit(int GradeId, string Name, string Remark, bool IsDefault, string VerityId)
         {
-            Extand.ResultData h = new Extand.ResultData();
+            Belsalia.Extand.ResultData h = new Belsalia.Extand.ResultData();
 
             if (!Common.GetVerityId(VerityId))
             {
@@ -125,9 +125,9 @@ namespace Process
 
         #region 转移操作
 
-        public static Extand.ResultData DoMove(int GradeId, int TargetId, string VerityId)
+        public static Belsalia.Extand.ResultData DoMove(int GradeId, int TargetId, string VerityId)
         {
-            Extand.ResultData h = new Extand.ResultData();
+            Belsalia.Extand.ResultData h = new Belsalia.Extand.ResultData();
 
             if (!Common.GetVerityId(VerityId))
             {
@@ -167,9 +167,9 @@ namespace Process
 
         #region 删除操作
 
-        public static Extand.ResultData DoDelete(int GradeId, string VerityId)
+        public static Belsalia.Extand.ResultData DoDelete(int GradeId, string VerityId)
         {
-            Extand.ResultData h = new Extand.ResultData();
+            Belsalia.Extand.ResultData h = new Belsalia.Extand.ResultData();
 
             if (!Common.GetVerityId(VerityId))
             {

@@ -13,6 +13,11 @@ namespace Process
 {
     public class Log
     {
+        public enum Type { ClassManage = 1, Attribute = 2 }
+        public enum Act { Add = 1, Delete = 2, Edit = 3 }
+        public enum ObjectTypes { System = 6 }
+        public enum ActionTypes { Create = 1, Delete = 2, Update = 4, SignIn = 10 }
+
         #region 获取登录日志
 
         /// <summary>
@@ -54,7 +59,7 @@ namespace Process
 
         #region 追加日志
 
-        public static Extand.ResultData Append(string Name, string Remark, int OwnerId, string Address, int RelationId, int RelationType, int OperateType, int Minute)
+        public static Belsalia.Extand.ResultData Append(string Name, string Remark, int OwnerId, string Address, int RelationId, int RelationType, int OperateType, int Minute = 0)
         {
             DbLog TheLog = new DbLog();
             TheLog.Name = Name;

@@ -127,7 +127,7 @@ namespace Process
 				if (Belsalia.Base.IsNull(sMessageId[Loop]))
 						continue;
 						
-				DbResult Result = SqlDbMessage.Delete(Belsalia.Base.ToInt(sMessageId[Loop]));
+				ResultData Result = SqlDbMessage.Delete(Belsalia.Base.ToInt(sMessageId[Loop]));
 				if (Result.Result == 0)
 				{
 					++iSucceed;

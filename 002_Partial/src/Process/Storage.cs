@@ -114,9 +114,9 @@ namespace Process
 
         #region 添加存储设备
 
-        public static Extand.ResultData DoAdd(string Name, string Remark, string Path, long Capacity, string VerityId)
+        public static Belsalia.Extand.ResultData DoAdd(string Name, string Remark, string Path, long Capacity, string VerityId)
         {
-            Extand.ResultData h = new Extand.ResultData();
+            Belsalia.Extand.ResultData h = new Belsalia.Extand.ResultData();
 
             if (!Common.GetVerityId(VerityId))
             {
@@ -176,9 +176,9 @@ namespace Process
 
         #region 修改存储设备
 
-        public static Extand.ResultData DoEdit(int StorageId, string Name, string Remark, string Path, long Capacity, string VerityId)
+        public static Belsalia.Extand.ResultData DoEdit(int StorageId, string Name, string Remark, string Path, long Capacity, string VerityId)
         {
-            Extand.ResultData h = new Extand.ResultData();
+            Belsalia.Extand.ResultData h = new Belsalia.Extand.ResultData();
 
             if (!Common.GetVerityId(VerityId))
             {
@@ -233,9 +233,9 @@ namespace Process
 
         #region 删除存储设备
 
-        public static Extand.ResultData DoDelete(int StorageId, string VerityId)
+        public static Belsalia.Extand.ResultData DoDelete(int StorageId, string VerityId)
         {
-            Extand.ResultData h = new Extand.ResultData();
+            Belsalia.Extand.ResultData h = new Belsalia.Extand.ResultData();
 
             if (!Common.GetVerityId(VerityId))
             {
@@ -266,9 +266,9 @@ namespace Process
 
         #region 添加权限
 
-        public static Extand.ResultData DoAddPopem(int StorageId, int OwnerId, int OwnerType, bool PopemCreate, bool PopemWrite, bool PopemEdit, bool PopemRead, bool PopemDownload, bool Mode, string VerityId)
+        public static Belsalia.Extand.ResultData DoAddPopem(int StorageId, int OwnerId, int OwnerType, bool PopemCreate, bool PopemWrite, bool PopemEdit, bool PopemRead, bool PopemDownload, bool Mode, string VerityId)
         {
-            Extand.ResultData h = new Extand.ResultData();
+            Belsalia.Extand.ResultData h = new Belsalia.Extand.ResultData();
 
             if (!Common.GetVerityId(VerityId))
             {
@@ -324,9 +324,9 @@ namespace Process
 
         #region 编辑权限
 
-        public static Extand.ResultData DoEditPopem(int StorageId, int OwnerId, int OwnerType, bool PopemCreate, bool PopemWrite, bool PopemEdit, bool PopemRead, bool PopemDownload, bool Mode, string VerityId)
+        public static Belsalia.Extand.ResultData DoEditPopem(int StorageId, int OwnerId, int OwnerType, bool PopemCreate, bool PopemWrite, bool PopemEdit, bool PopemRead, bool PopemDownload, bool Mode, string VerityId)
         {
-            Extand.ResultData h = new Extand.ResultData();
+            Belsalia.Extand.ResultData h = new Belsalia.Extand.ResultData();
 
             if (!Common.GetVerityId(VerityId))
             {
@@ -381,9 +381,9 @@ namespace Process
 
         #region 删除权限
 
-        public static Extand.ResultData DoDeletePopem(int StorageId, int OwnerId, int OwnerType, bool Mode, string VerityId)
+        public static Belsalia.Extand.ResultData DoDeletePopem(int StorageId, int OwnerId, int OwnerType, bool Mode, string VerityId)
         {
-            Extand.ResultData h = new Extand.ResultData();
+            Belsalia.Extand.ResultData h = new Belsalia.Extand.ResultData();
 
             if (!Common.GetVerityId(VerityId))
             {

@@ -5,7 +5,8 @@ using System.Text;
 namespace Belsalia
 {
     /// <summary>
-    /// 加密：可逆且确定（同一明文同一密钥总得到同一密文），密文为十六进制，可放入 Cookie 和表单
+    /// 加密：可逆且确定（同一明文同一密钥总得到同一密文），密文为十六进制，可放入 Cookie 和表单；
+    /// 密文后附校验码，被改动的密文解密为空串
     /// </summary>
     public static class Security
     {
@@ -20,6 +21,11 @@ namespace Belsalia
             return Algorithm;
         }
 
+        private static string Sign(byte[] Data, byte[] Key)
+        {
+            return BitConverter.ToString(new HMACSHA256(Key).ComputeHash(Data), 0, 8).Replace("-", "");
+        }
+
         public static string Encrypt(string Text) { return Encrypt(Text, null); }
 
         public static string Decrypt(string Text) { return Decrypt(Text, null); }
@@ -30,7 +36,7 @@ namespace Belsalia
             using (SymmetricAlgorithm Algorithm = Create(Key))
             {
                 byte[] Result = Algorithm.CreateEncryptor().TransformFinalBlock(Source, 0, Source.Length);
-                return BitConverter.ToString(Result).Replace("-", "");
+                return BitConverter.ToString(Result).Replace("-", "") + Sign(Result, Algorithm.Key);
             }
         }
 
@@ -41,11 +47,14 @@ namespace Belsalia
         {
             try
             {
-                if (string.IsNullOrEmpty(Text) || Text.Length % 2 != 0) return "";
-                byte[] Source = new byte[Text.Length / 2];
+                if (string.IsNullOrEmpty(Text) || Text.Length % 2 != 0 || Text.Length <= 16) return "";
+                byte[] Source = new byte[Text.Length / 2 - 8];
                 for (int i = 0; i < Source.Length; i++) Source[i] = Convert.ToByte(Text.Substring(i * 2, 2), 16);
                 using (SymmetricAlgorithm Algorithm = Create(Key))
+                {
+                    if (!string.Equals(Sign(Source, Algorithm.Key), Text.Substring(Source.Length * 2), StringComparison.OrdinalIgnoreCase)) return "";
                     return Encoding.UTF8.GetString(Algorithm.CreateDecryptor().TransformFinalBlock(Source, 0, Source.Length));
+                }
             }
             catch
             {

@@ -2,7 +2,7 @@
 # Shared by start.sh and test.sh: builds the site and starts, on 127.0.0.1, a private MariaDB, the SMTP
 # stand-in (python3-aiosmtpd), fastcgi-mono-server4 and nginx for one web root. Every PID started is kept
 # in $RUN/pids; site_stop ends exactly those.
-# Use: RUN=<run dir> WEB=<web root> WEB_PORT= DB_PORT= SMTP_PORT= FCGI_PORT= ; source site.sh; site_start
+# Use: RUN=<run dir> WEB=<web root> WEB_PORT= DB_PORT= SMTP_PORT= FCGI_PORT= ; source site.sh; [site_copy;] site_start
 ROOT=$(cd "$(dirname "${BASH_SOURCE[0]}")/.." && pwd)
 
 site_build() {
@@ -46,6 +46,13 @@ site_web() {
     curl -s -o /dev/null "http://127.0.0.1:$WEB_PORT/Default.aspx" && return 0; sleep 0.2
   done
   echo "the site did not answer on port $WEB_PORT" >&2; return 1
+}
+
+# A copy of the web root for an instance on other ports (tests, parallel work): run again to pick up edits.
+site_copy() {
+  mkdir -p "$WEB"
+  rsync -a --exclude Data --exclude data --exclude Web.config "$ROOT/002_Partial/web/" "$WEB/"
+  sed -e "s/Port=3307/Port=$DB_PORT/; s/127.0.0.1:2525/127.0.0.1:$SMTP_PORT/" "$ROOT/002_Partial/web/Web.config" > "$WEB/Web.config"
 }
 
 site_start() {

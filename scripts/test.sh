@@ -8,8 +8,7 @@ WEB_PORT=8090 DB_PORT=3317 SMTP_PORT=2535 FCGI_PORT=9010
 source "$ROOT/scripts/site.sh"
 site_stop; rm -rf "$RUN"; mkdir -p "$RUN"
 site_build || exit 1
-rsync -a --exclude Data --exclude data "$ROOT/002_Partial/web/" "$WEB/"
-sed -i -e "s/Port=3307/Port=$DB_PORT/; s/127.0.0.1:2525/127.0.0.1:$SMTP_PORT/" "$WEB/Web.config"
+site_copy
 trap site_stop EXIT
 site_start || exit 1
 export SITE_URL=http://127.0.0.1:$WEB_PORT/ SITE_MAIL=$RUN/mail SITE_RUN=$RUN

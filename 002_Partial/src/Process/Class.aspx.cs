@@ -336,7 +336,7 @@ namespace Process
     if(Result.Result==0)
     {
      Result.Message="新增标签分类（" + Attribute.Name + "）成功";
-     Log.Append(Attribute.Name,"新增标签分类（" + Attribute.Name + "）",User.GetTicket(true).UserId,Current.UserAddress,SqlDbExtand.GetId(Name),(int)Log.Type.Attribute,(int)Log.Act.Add);
+     Log.Append(Attribute.Name,"新增标签分类（" + Attribute.Name + "）",User.GetTicket(true).UserId,Current.UserAddress,SqlDbAttribute.GetId(Name),(int)Log.Type.Attribute,(int)Log.Act.Add);
     }
    }
    else

@@ -7,7 +7,8 @@ ROOT=$(cd "$(dirname "${BASH_SOURCE[0]}")/.." && pwd)
 
 site_build() {
   bash "$ROOT/scripts/deps.sh"
-  dotnet build "$ROOT/Site.csproj" -nologo -v q
+  mkdir -p "$ROOT/.run"
+  flock "$ROOT/.run/build.lock" dotnet build "$ROOT/Site.csproj" -nologo -v q
 }
 
 started() { echo "$1" >> "$RUN/pids"; }

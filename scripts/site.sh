@@ -35,7 +35,7 @@ site_db() {
 }
 
 site_web() {
-  mkdir -p "$WEB/Data/Header" "$WEB/Data/Thumb" "$WEB/Data/Temp" "$WEB/data/logs" "$RUN/nginx/tmp" "$RUN/mail"
+  mkdir -p "$WEB/Data/Header" "$WEB/Data/Thumb" "$WEB/Data/Temp" "$WEB/data/logs" "$RUN/nginx/tmp" "$RUN/mail/tmp" "$RUN/mail/new" "$RUN/mail/cur"
   /usr/bin/python3 -m aiosmtpd -n -l "127.0.0.1:$SMTP_PORT" -c aiosmtpd.handlers.Mailbox "$RUN/mail" >"$RUN/smtp.log" 2>&1 &
   started $!
   MONO_IOMAP=all fastcgi-mono-server4 /applications=/:"$WEB" /socket=tcp:127.0.0.1:"$FCGI_PORT" >"$RUN/fastcgi.log" 2>&1 &
@@ -44,7 +44,7 @@ site_web() {
   nginx -c "$RUN/nginx/nginx.conf" >"$RUN/nginx/nginx.out" 2>&1 &
   started $!
   for _ in $(seq 1 600); do
-    curl -s -o /dev/null "http://127.0.0.1:$WEB_PORT/Default.aspx" && return 0; sleep 0.2
+    curl -sf -o /dev/null "http://127.0.0.1:$WEB_PORT/Default.aspx" && return 0; sleep 0.2
   done
   echo "the site did not answer on port $WEB_PORT" >&2; return 1
 }

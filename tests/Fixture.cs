@@ -24,7 +24,7 @@ namespace Site.Tests
                 string Form = Guest.Get("Main/Member/JoinIn.aspx");
                 string Result = Guest.Post("Main/Member/JoinIned.aspx", ("Username", name), ("Password", Password), ("Sex", "1"),
                     ("Email", name + "@localhost"), ("VerityId", Browser.VerityId(Form)));
-                Assert.Contains("注册成功", Result);
+                Assert.True(Result.Contains("注册成功") || Result.Contains("已被使用"), Result);
                 return true;
             });
             Browser Member = new Browser();

@@ -415,7 +415,7 @@ namespace Process
                     {
                         string oHeaderPath = curDbUser.Header; //旧头像图片路径
 
-                        curDbUser.Header = "Data/Header/Header_" + oFilename;
+                        curDbUser.Header = "Data/Header/header_" + oFilename;
                         rd=SqlDbUser.Edit(curDbUser);
                         if (rd.Result==0)
                         {
@@ -578,7 +578,7 @@ namespace Process
                 if (!string.IsNullOrEmpty(oFilepath) && System.IO.File.Exists(oFilepath))
                 {
                     oHeaderPath=curDbUser.Header;
-                    curDbUser.Header = "Data/Header/Header_" + oFilename;
+                    curDbUser.Header = "Data/Header/header_" + oFilename;
                 }
                 if (!Base.IsNull(Password))
                 {

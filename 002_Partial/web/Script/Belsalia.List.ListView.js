@@ -61,6 +61,13 @@ var __LISTVIEW = {
     },
     ItemSend: function (id) { window.location.href = __LOCAL + 'Main/Personal/Message/Post.aspx?ResourcesId=' + this.Id(id) + '&ResourcesType=' + this.Type(id); },
     ItemDownload: function (id) { window.location.href = __LOCAL + 'Main/Handler/Download.ashx?ResourcesId=' + this.Id(id) + '&ResourcesType=' + this.Type(id); },
+    /* File manager: a folder opens in the browser, a file through the reader. */
+    ItemOpen: function (id) {
+        id = String(id);
+        if (this.Type(id) == '2') window.location.href = __LOCAL + 'Main/Broswer/Default.aspx?StorageId=' + id.substring(0, id.indexOf('_')) + '&FolderId=' + this.Id(id);
+        else window.open(__LOCAL + 'Main/Handler/Reader.ashx?FP/' + this.Id(id) + '/file', '_blank');
+    },
+    ItemDetail: function (id) { this.Open(__LOCAL + 'Main/Dialog/ResourceDetail.aspx?ResourceId=' + this.Id(id) + '&ResourceType=' + this.Type(id)); },
     Action: function (query) {
         var self = this;
         __Ajax(__LOCAL + 'Main/Handler/Action.ashx?' + query, function (text) {
@@ -78,6 +85,30 @@ var __LISTVIEW = {
 function DoUserSearch(name) {
     var e = document.getElementById(name), url = window.location.href.replace(new RegExp('([?&])(' + name + '|PageId)=[^&]*', 'g'), '$1');
     window.location.href = url + (url.indexOf('?') < 0 ? '?' : '&') + name + '=' + encodeURIComponent(e.value);
+}
+
+/* The recipient picker (Main/System/User/GetRecvs.aspx): adds the name to the RecvsName field of the message form
+   that opened it, or opens a new message to that user. */
+function AddRecv(id, name) {
+    var f = window.opener && !window.opener.closed ? window.opener.document.getElementById('RecvsName') : null;
+    if (!f) { window.location.href = __LOCAL + 'Main/Personal/Message/Post.aspx?RecvsId=' + id; return; }
+    var names = f.value ? f.value.split(',') : [];
+    if (names.indexOf(name) < 0) names.push(name);
+    f.value = names.join(',');
+}
+
+/* Owner pickers (Main/System/{User,Grade,Level}/GetOwners.aspx): a row's link carries data-owner and data-type
+   (1 grade, 2 level, 3 user) and shows the name; the choice fills the fields OwnerId, OwnerType and OwnerName of the
+   window that opened the picker (or of this page) and closes the picker window. */
+function PickOwner(a) {
+    var w = window.opener && !window.opener.closed ? window.opener : window, d = w.document,
+        v = { OwnerId: a.getAttribute('data-owner'), OwnerType: a.getAttribute('data-type'), OwnerName: a.textContent };
+    for (var k in v) {
+        var e = d.getElementById(k) || d.getElementsByName(k)[0];
+        if (e) { if (/^(INPUT|SELECT|TEXTAREA)$/.test(e.tagName)) e.value = v[k]; else e.textContent = v[k]; }
+    }
+    if (w != window) window.close();
+    return false;
 }
 
 /* validate="IsNull|NotSourceLevel|NotSourceGrade" on form fields; the hint goes into <span id="<field>Hint">. */
@@ -105,4 +136,10 @@ window.addEventListener('load', function () {
     var boxes = document.querySelectorAll('[data-include]');
     for (var k = 0; k < boxes.length; k++)
         (function (b) { __Ajax(__LOCAL + b.getAttribute('data-include'), function (text) { b.innerHTML = text; }); })(boxes[k]);
+    /* data-value="<stored value>" preselects a select, or checks a checkbox/radio whose value equals it. */
+    var preset = document.querySelectorAll('[data-value]');
+    for (var p = 0; p < preset.length; p++) {
+        var v = preset[p].getAttribute('data-value');
+        if (preset[p].type == 'checkbox' || preset[p].type == 'radio') preset[p].checked = preset[p].value == v; else preset[p].value = v;
+    }
 });

@@ -180,7 +180,7 @@ namespace Process
             {
                 if (ResourceType == 2 && Mode) SqlDbPopem.AppendSub(ThePopem);
                 Detail.Message = "修改资源（" + Name + "）权限设置成功";
-                Log.Append(Name, "修改资源（" + Name + "）权限设置", UserId, Belsalia.Current.UserAddress, ResourceId, ResourceType + 7, 4, 0);
+                Log.Append(Name, "修改资源（" + Name + "）权限设置", UserId, Belsalia.Current.UserAddress, ResourceId, ResourceType + 6, 4, 0);
             }
             return Detail;
         }

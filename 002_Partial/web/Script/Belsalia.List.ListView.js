@@ -1,7 +1,8 @@
 /*
  * The one script of the site: what the emitted markup calls.
  * A list lives in <div id="ListView" data-source="<handler url relative to the site>" data-cookie="<cookie prefix>"
- * data-edit="<edit page url with {0} for the id>">; its filter fields sit in <form id="ListFilter">.
+ * data-edit="<edit page url with {0} for the id>"> (optional data-pagesize/data-order: used while its cookies are unset);
+ * its filter fields sit in <form id="ListFilter">.
  * Rows of the file manager carry data-id="<StorageId>_<ResourceId>" data-type="<ResourceType>".
  */
 var __LOCAL = (function () {
@@ -44,8 +45,8 @@ var __LISTVIEW = {
         var b = this.Box(), c = this.Data('cookie');
         if (!b) return;
         this.PageId = page || 1;
-        var url = __LOCAL + this.Data('source') + '&PageId=' + this.PageId + '&PageSize=' + this.GetCookie(c + '_PAGESIZE')
-            + '&Order=' + encodeURIComponent(this.GetCookie(c + '_ORDER')) + '&Thumb=' + (this.GetCookie(c + '_VIEW') != 'false') + this.Filter();
+        var url = __LOCAL + this.Data('source') + '&PageId=' + this.PageId + '&PageSize=' + (this.GetCookie(c + '_PAGESIZE') || this.Data('pagesize'))
+            + '&Order=' + encodeURIComponent(this.GetCookie(c + '_ORDER') || this.Data('order')) + '&Thumb=' + (this.GetCookie(c + '_VIEW') != 'false') + this.Filter();
         __Ajax(url, function (text) { b.innerHTML = text; });
     },
     InitPageSize: function (size) { this.SetCookie(this.Data('cookie') + '_PAGESIZE', size); this.Repaint(1); },
@@ -78,8 +79,27 @@ var __LISTVIEW = {
     },
     ItemTurnLeft: function (id) { this.Action('Do=TurnLeft&FileId=' + this.Id(id)); },
     ItemTurnRight: function (id) { this.Action('Do=TurnRight&FileId=' + this.Id(id)); },
-    ItemDelete: function (id) { if (confirm('确定要删除吗？')) this.Action('Do=Delete&FileId=' + this.Id(id)); }
+    ItemDelete: function (id) { if (confirm('确定要删除吗？')) this.Action('Do=Delete&FileId=' + this.Id(id)); },
+    /* File manager: opens a batch dialog (url with its query) for the checked rows, adding ResourcesId and ResourcesType. */
+    Selected: function (url) {
+        var c = this.Box().querySelectorAll('input[type=checkbox]:checked'), ids = [], types = [];
+        for (var i = 0; i < c.length; i++) { ids.push(this.Id(c[i].value)); types.push(this.Type(c[i].value)); }
+        if (!ids.length) { alert('请先选择文件或文件夹'); return; }
+        this.Open(__LOCAL + url + '&ResourcesId=' + ids.join(',') + '&ResourcesType=' + types.join(','));
+    }
 };
+
+/* Batch dialogs (move, copy, rename, delete): writes the thread's log lines (Main/Handler/Thread.ashx) under the
+   element with that id until the thread is done (State 2), then reloads the window that opened the dialog. */
+function PollThread(id) {
+    __Ajax(__LOCAL + 'Main/Handler/Thread.ashx?Do=State', function (text) {
+        var r = JSON.parse(text), e = document.getElementById(id), pre = e.getElementsByTagName('pre')[0];
+        if (!pre) pre = e.appendChild(document.createElement('pre'));
+        pre.textContent += r.Logs;
+        if (r.State != 2) setTimeout(function () { PollThread(id); }, 1000);
+        else if (window.opener && !window.opener.closed) window.opener.location.reload();
+    });
+}
 
 /* The System user list: reload with the chosen grade or level. */
 function DoUserSearch(name) {

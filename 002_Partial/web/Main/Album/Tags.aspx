@@ -1,0 +1,9 @@
+<%@ Page Language="C#" %><!DOCTYPE html>
+<html>
+<head>
+<% Partial.Album.Meta("相册"); %>
+</head>
+<body>
+<% Partial.Album.Tags(Belsalia.Base.ToInt(Request.QueryString["FileId"])); %>
+</body>
+</html>

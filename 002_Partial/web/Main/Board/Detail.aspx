@@ -1,0 +1,9 @@
+<%@ Page Language="C#" %><!DOCTYPE html>
+<html>
+<head>
+<% Partial.Board.Meta("公告"); %>
+</head>
+<body>
+<% Partial.Board.Detail(Belsalia.Base.ToInt(Request.QueryString["FileId"])); %>
+</body>
+</html>

@@ -1,0 +1,9 @@
+<%@ Page Language="C#" %><!DOCTYPE html>
+<html>
+<head>
+<% Partial.Music.Meta("音乐"); %>
+</head>
+<body>
+<% Partial.Music.Popem(Belsalia.Base.ToInt(Request.QueryString["FileId"])); %>
+</body>
+</html>

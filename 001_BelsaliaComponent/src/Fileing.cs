@@ -279,10 +279,11 @@ namespace Belsalia.Component
                             case "flv":
                             case "3gp":
                                 thumbPath = Current.PhysicalPath + @"Data\Thumb\th_" + guidName + "jpg";
-                                previewPath = string.Empty;
+                                previewPath = SFile.GetPhysicalPath(physicalPath, "pre_" + guidName + "flv");
                                 thumbUrl = "Data/Thumb/th_" + guidName + "jpg";
-                                previewUrl = string.Empty;
+                                previewUrl = extension + @"\pre_" + guidName + @"flv";
                                 SaveThumbByVideo(90, 0x44, filename, thumbPath, Current.PhysicalPath + @"attach\ffmpeg\ffmpeg", Current.PhysicalPath + @"data\logs\");
+                                SavePreviewByVideo(filename, previewPath, Current.PhysicalPath + @"attach\ffmpeg\ffmpeg", Current.PhysicalPath + @"data\logs\");
                                 break;
 
                             case "rtf":
@@ -476,10 +477,11 @@ namespace Belsalia.Component
                         case "flv":
                         case "3gp":
                             thumbPath = Current.PhysicalPath + @"Data\Thumb\th_" + guidName + "jpg";
-                            previewPath = string.Empty;
+                            previewPath = SFile.GetPhysicalPath(physicalPath, "pre_" + guidName + "flv");
                             thumbUrl = "Data/Thumb/th_" + guidName + "jpg";
-                            previewUrl = string.Empty;
+                            previewUrl = extension + @"\pre_" + guidName + @"flv";
                             SaveThumbByVideo(90, 0x44, filename, thumbPath, Current.PhysicalPath + @"attach\ffmpeg\ffmpeg", Current.PhysicalPath + @"data\logs\");
+                            SavePreviewByVideo(filename, previewPath, Current.PhysicalPath + @"attach\ffmpeg\ffmpeg", Current.PhysicalPath + @"data\logs\");
                             break;
 
                         case "rtf":

@@ -1,0 +1,9 @@
+<%@ Page Language="C#" %><!DOCTYPE html>
+<html>
+<head>
+<% Partial.Document.Meta("文档"); %>
+</head>
+<body>
+<% Partial.Document.Popem(Belsalia.Base.ToInt(Request.QueryString["FileId"])); %>
+</body>
+</html>

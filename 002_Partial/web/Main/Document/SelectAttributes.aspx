@@ -1,0 +1,1 @@
+<%@ Page Language="C#" %><% Partial.Document.SelectAttributes(Belsalia.Base.ToInt(Request.QueryString["ClassId"])); %>

@@ -1,0 +1,9 @@
+<%@ Page Language="C#" %><!DOCTYPE html>
+<html>
+<head>
+<% Partial.Soft.Meta("软件"); %>
+</head>
+<body>
+<% Partial.Soft.Detail(Belsalia.Base.ToInt(Request.QueryString["FileId"])); %>
+</body>
+</html>

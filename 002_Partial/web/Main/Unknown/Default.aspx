@@ -1,0 +1,18 @@
+<%@ Page Language="C#" %><%
+    string ClassName = Request.QueryString["ClassName"];
+    if (Belsalia.Component.SqlDbClass.GetId(ClassName) <= 0) { Response.StatusCode = 404; Response.Write("栏目不存在"); Response.End(); }
+%><!DOCTYPE html>
+<html>
+<head>
+<% Partial.Unknown.Meta(ClassName, ClassName); %>
+</head>
+<body>
+<%
+    Partial.Default.Taskbar();
+    Partial.Common.Navigation();
+    Partial.Common.Result();
+    Partial.Unknown.Default(ClassName, Belsalia.Base.ToInt(Request.QueryString["ClassId"]));
+    Partial.Common.Foot();
+%>
+</body>
+</html>

@@ -1,0 +1,25 @@
+<%@ Page Language="C#" %><%
+    string ClassName = Request.QueryString["ClassName"];
+    if (Belsalia.Component.SqlDbClass.GetId(ClassName) <= 0) { Response.StatusCode = 404; Response.Write("栏目不存在"); Response.End(); }
+    if (Request.HttpMethod == "POST")
+    {
+        int FileId = Belsalia.Base.ToInt(Request.Form["FileId"]);
+        Belsalia.Component.DbTicket Ticket = Process.User.GetTicket(false);
+        Belsalia.Current.Session("EasyFRMS_Result", Belsalia.Component.SqlDbPopem.Exists(Ticket.UserId, FileId, 3).PopemEdit
+            ? Process.Popem.DoEdit(FileId, 3, Belsalia.Base.ToInt(Request.Form["OwnerId"]), Belsalia.Base.ToInt(Request.Form["OwnerType"]), Request.Form["PopemCreate"] == "1",
+                Request.Form["PopemWrite"] == "1", Request.Form["PopemEdit"] == "1", Request.Form["PopemRead"] == "1", Request.Form["PopemDownload"] == "1", false)
+            : new Belsalia.Extand.ResultData { Result = 4, Message = "您没有编辑此资源的权限" });
+        Response.Redirect(Belsalia.Current.Path + "Main/Unknown/Popem.aspx?ClassName=" + HttpUtility.UrlEncode(ClassName) + "&FileId=" + FileId);
+    }
+    else
+    {
+%><!DOCTYPE html>
+<html>
+<head>
+<% Partial.Unknown.Meta(ClassName, ClassName); %>
+</head>
+<body>
+<% Partial.Unknown.PopemEdit(ClassName, Belsalia.Base.ToInt(Request.QueryString["FileId"]), Belsalia.Base.ToInt(Request.QueryString["OwnerId"]), Belsalia.Base.ToInt(Request.QueryString["OwnerType"])); %>
+</body>
+</html>
+<% } %>

@@ -1,0 +1,9 @@
+<%@ Page Language="C#" %><!DOCTYPE html>
+<html>
+<head>
+<% Partial.Video.Meta("视频"); %>
+</head>
+<body>
+<% Partial.Video.Logs(Belsalia.Base.ToInt(Request.QueryString["FileId"])); %>
+</body>
+</html>

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" %><% Partial.Video.SelectAttributes(Belsalia.Base.ToInt(Request.QueryString["ClassId"])); %>

@@ -133,9 +133,9 @@ namespace Site.Tests
         {
             var f = Files.Value;
             Browser.Clean(f.Admin.Get($"Main/Album/Edit.aspx?FileId={f.Photo2}"));
-            (string, string)[] Form = { ("FileId", f.Photo2.ToString()), ("Name", "brd-renamed.jpg"), ("Remark", "brd"), ("Topic", "1"), ("Vote", "1") };
-            Assert.Contains("您没有编辑此资源的权限", Fixture.Member("brdmember").Post("Main/Album/Edit.aspx", Form));
-            Assert.Contains("data-result=\"true\"", f.Admin.Post("Main/Album/Edit.aspx", Form));
+            (string, string)[] Form = { ("ResourceId", f.Photo2.ToString()), ("ResourceType", "3"), ("Name", "brd-renamed.jpg"), ("Remark", "brd"), ("Topic", "1"), ("Vote", "1") };
+            Assert.Contains("您没有编辑此资源的权限", Fixture.Member("brdmember").Post("Main/Dialog/ResourceEdit.aspx", Form));
+            Assert.Contains("data-result=\"true\"", f.Admin.Post("Main/Dialog/ResourceEdit.aspx", Form));
             Assert.Contains("<tr><th>名称</th><td>brd-renamed.jpg</td></tr>", f.Admin.Get($"Main/Album/Tags.aspx?FileId={f.Photo2}"));
         }
 
@@ -147,7 +147,7 @@ namespace Site.Tests
             f.Admin.Post("Main/System/Application/AttributeAdd.aspx?ClassId=2", ("ClassId", "2"), ("Name", Name), ("Remark", ""), ("Type", "1"), ("DefaultValue", ""), ("VerityId", Browser.VerityId(Add)));
             string Form = f.Admin.Get($"Main/Album/SetAttributes.aspx?FilesId={f.Photo},{f.Photo2}&ClassId=2");
             string Field = Regex.Match(Form, $"<label for=\"(Attribute\\d+)\">{Name}：").Groups[1].Value;
-            Assert.Contains("data-result=\"true\"", f.Admin.Post($"Main/Album/SetAttributes.aspx?FilesId={f.Photo},{f.Photo2}&ClassId=2", ("FilesId", $"{f.Photo},{f.Photo2}"), (Field, "brdPlace")));
+            Assert.Contains("data-result=\"true\"", f.Admin.Post("Main/Dialog/SetAttributes.aspx", ("FilesId", $"{f.Photo},{f.Photo2}"), (Field, "brdPlace")));
             foreach (int Id in new[] { f.Photo, f.Photo2 })
                 Assert.Contains($"<tr><th>{Name}</th><td>brdPlace</td></tr>", f.Admin.Get($"Main/Album/Tags.aspx?FileId={Id}"));
         }

@@ -140,11 +140,12 @@ namespace Site.Tests
             var f = Files.Value;
             foreach (var (Page, _, Id, Name) in f.Each)
             {
-                string Url = string.Format(Page, "Edit") + "FileId=" + Id, Remark = Browser.Unique("bd2");
-                Browser.Clean(f.Admin.Get(Url));
-                (string, string)[] Form = { ("FileId", Id.ToString()), ("Name", Name), ("Remark", Remark), ("Topic", "1"), ("Vote", "1") };
-                Assert.Contains("您没有编辑此资源的权限", Fixture.Member("bd2member").Post(Url, Form));
-                Assert.Contains("data-result=\"true\"", f.Admin.Post(Url, Form));
+                string Url = string.Format(Page, "Edit") + "FileId=" + Id, Remark = Browser.Unique("bd2"), Edit = f.Admin.Get(Url);
+                Browser.Clean(Edit);
+                string Action = Regex.Match(Edit, "<form method=\"post\" action=\"/([^\"]+)\"").Groups[1].Value;
+                (string, string)[] Form = { ("FileId", Id.ToString()), ("ResourceId", Id.ToString()), ("ResourceType", "3"), ("Name", Name), ("Remark", Remark), ("Topic", "1"), ("Vote", "1") };
+                Assert.Contains("您没有编辑此资源的权限", Fixture.Member("bd2member").Post(Action == "" ? Url : Action, Form));
+                Assert.Contains("data-result=\"true\"", f.Admin.Post(Action == "" ? Url : Action, Form));
                 Assert.Contains($"<tr><th>说明</th><td>{Remark}</td></tr>", f.Admin.Get(string.Format(Page, "Detail") + "FileId=" + Id));
             }
         }
@@ -161,7 +162,7 @@ namespace Site.Tests
                 string Url = string.Format(Page, "SetAttributes") + $"FilesId={Id}&ClassId={ClassId}", Form = f.Admin.Get(Url);
                 Browser.Clean(Form);
                 string Field = Regex.Match(Form, $"<label for=\"(Attribute\\d+)\">{Name}：").Groups[1].Value;
-                Assert.Contains("data-result=\"true\"", f.Admin.Post(Url, ("FilesId", Id.ToString()), (Field, "bd2Tag")));
+                Assert.Contains("data-result=\"true\"", f.Admin.Post("Main/Dialog/SetAttributes.aspx", ("FilesId", Id.ToString()), (Field, "bd2Tag")));
                 Assert.Contains($"<tr><th>{Name}</th><td>bd2Tag</td></tr>", f.Admin.Get(string.Format(Page, "Detail") + "FileId=" + Id));
             }
         }

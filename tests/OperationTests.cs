@@ -90,6 +90,16 @@ namespace Site.Tests
             Assert.Equal((2, 4), Size(Read(Id)));
         }
 
+        /// <summary>A copy in the same storage shares the stored file: rotating the copy leaves the original's file.</summary>
+        [Fact]
+        public void opRotateCopyKeepsOriginal()
+        {
+            int Source = Folder(), Target = Folder(), Id = Fixture.Upload(Admin, S, Source, "rc.jpg", Jpeg);
+            Batch("ResourceCopy.aspx", ("StorageId", S.ToString()), ("FolderId", Target.ToString()), ("ResourcesId", Id.ToString()), ("ResourcesType", "3"), ("SameMode", "0"));
+            Assert.Contains("\"Result\":0", Act(Admin, $"Do=TurnLeft&FileId={Fixture.Find(Admin, S, Target, "rc.jpg", 3)}"));
+            Assert.Equal((4, 2), Size(Read(Id)));
+        }
+
         [Fact]
         public void opMove()
         {

@@ -549,9 +549,12 @@ namespace Process
                     rst = SqlDbFile.Edit(file);
                     if (rst.Result == 0)
                     {
-                        Fileing.Delete(SFile.GetPhysicalPath(f.StoragePath, f.Filename));
-                        Fileing.Delete(SFile.GetPhysicalPath(f.StoragePath, f.Preview));
-                        Fileing.Delete(SFile.GetPhysicalPath(Current.PhysicalPath, f.Thumb));
+                        if (file.Source == 1 && SqlDbFile.Exists(file.StorageId, f.Filename) <= 0)
+                        {
+                            Fileing.Delete(SFile.GetPhysicalPath(f.StoragePath, f.Filename));
+                            Fileing.Delete(SFile.GetPhysicalPath(f.StoragePath, f.Preview));
+                            Fileing.Delete(SFile.GetPhysicalPath(Current.PhysicalPath, f.Thumb));
+                        }
 
                         rst.Message = "左旋转文件（" + file.DisplayPath + file.Name + "）成功";
                         Log.Append(file.Name, "左旋转文件（" + file.Name + "）", OwnerId, OwnerIP, FileId, 9, 4, 0);
@@ -589,9 +592,12 @@ namespace Process
                     rst = SqlDbFile.Edit(file);
                     if (rst.Result == 0)
                     {
-                        Fileing.Delete(SFile.GetPhysicalPath(f.StoragePath, f.Filename));
-                        Fileing.Delete(SFile.GetPhysicalPath(f.StoragePath, f.Preview));
-                        Fileing.Delete(SFile.GetPhysicalPath(Current.PhysicalPath, f.Thumb));
+                        if (file.Source == 1 && SqlDbFile.Exists(file.StorageId, f.Filename) <= 0)
+                        {
+                            Fileing.Delete(SFile.GetPhysicalPath(f.StoragePath, f.Filename));
+                            Fileing.Delete(SFile.GetPhysicalPath(f.StoragePath, f.Preview));
+                            Fileing.Delete(SFile.GetPhysicalPath(Current.PhysicalPath, f.Thumb));
+                        }
 
                         rst.Message = "右旋转文件（" + file.DisplayPath + file.Name + "）成功";
                         Log.Append(file.Name, "右旋转文件（" + file.Name + "）", OwnerId, OwnerIP, FileId, 9, 4, 0);

@@ -3,7 +3,8 @@
  * A list lives in <div id="ListView" data-source="<handler url relative to the site>" data-cookie="<cookie prefix>"
  * data-edit="<edit page url with {0} for the id>"> (optional data-pagesize/data-order: used while its cookies are unset);
  * its filter fields sit in <form id="ListFilter">.
- * Rows of the file manager carry data-id="<StorageId>_<ResourceId>" data-type="<ResourceType>".
+ * Rows of the file manager carry data-id="<StorageId>_<ResourceId>" data-type="<ResourceType>"; a folder and a file may
+ * share that id, so a row's own links and checkbox take the type from their own row.
  */
 var __LOCAL = (function () {
     var s = document.getElementsByTagName('script'), src = s[s.length - 1].src;
@@ -52,8 +53,11 @@ var __LISTVIEW = {
     InitPageSize: function (size) { this.SetCookie(this.Data('cookie') + '_PAGESIZE', size); this.Repaint(1); },
     Setting: function (order) { this.SetCookie(this.Data('cookie') + '_ORDER', order); this.Repaint(1); },
     View: function (thumb) { this.SetCookie(this.Data('cookie') + '_VIEW', thumb ? 'true' : 'false'); this.Repaint(this.PageId); },
-    Row: function (id) { return document.querySelector('[data-id="' + id + '"]'); },
-    Type: function (id) { var r = this.Row(id); return r ? r.getAttribute('data-type') : '3'; },
+    Row: function (id, from) {
+        var r = from && from.closest ? from.closest('[data-id]') : null;
+        return r && r.getAttribute('data-id') == id ? r : document.querySelector('[data-id="' + id + '"]');
+    },
+    Type: function (id, from) { var r = this.Row(id, from || this.Clicked); return r ? r.getAttribute('data-type') : '3'; },
     Id: function (id) { id = String(id); return id.indexOf('_') < 0 ? id : id.substring(id.indexOf('_') + 1); },
     Open: function (url) { window.open(url, '_blank', 'width=640,height=520,scrollbars=yes,resizable=yes'); },
     ItemEdit: function (id) {
@@ -83,7 +87,7 @@ var __LISTVIEW = {
     /* File manager: opens a batch dialog (url with its query) for the checked rows, adding ResourcesId and ResourcesType. */
     Selected: function (url) {
         var c = this.Box().querySelectorAll('input[type=checkbox]:checked'), ids = [], types = [];
-        for (var i = 0; i < c.length; i++) { ids.push(this.Id(c[i].value)); types.push(this.Type(c[i].value)); }
+        for (var i = 0; i < c.length; i++) { ids.push(this.Id(c[i].value)); types.push(this.Type(c[i].value, c[i])); }
         if (!ids.length) { alert('请先选择文件或文件夹'); return; }
         this.Open(__LOCAL + url + '&ResourcesId=' + ids.join(',') + '&ResourcesType=' + types.join(','));
     }
@@ -148,6 +152,9 @@ function __Validate(form) {
     }
     return ok;
 }
+
+/* The element last clicked: the links of a row call __LISTVIEW with the row's id only. */
+document.addEventListener('click', function (ev) { __LISTVIEW.Clicked = ev.target; }, true);
 
 window.addEventListener('load', function () {
     var forms = document.getElementsByTagName('form');

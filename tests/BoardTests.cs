@@ -57,6 +57,30 @@ namespace Site.Tests
         }
 
         [Fact]
+        public void brdMarkupIsShownAsText()
+        {
+            var f = Files.Value;
+            string P = Browser.Unique("brd"), App = "Main/System/Application/", Add = f.Admin.Get(App + "AttributeAdd.aspx?ClassId=1");
+            f.Admin.Post(App + "AttributeAdd.aspx?ClassId=1", ("ClassId", "1"), ("Name", P + "<b>"), ("Remark", "<i>r"), ("Type", "1"), ("DefaultValue", ""), ("VerityId", Browser.VerityId(Add)));
+            string Form = f.Admin.Get($"Main/Board/Post.aspx?ClassId=1&StorageId={f.Storage}&FolderId={f.Folder}");
+            string Attribute = Regex.Match(Form, $"for=\"Attribute(\\d+)\">{P}").Groups[1].Value;
+            try
+            {
+                Assert.Contains($">{P}&lt;b&gt;：", Form);
+                Assert.Contains(">&lt;i&gt;r</span>", Form);
+                int Id = int.Parse(Regex.Match(PostBoard(P + "<b>", "text"), $"Detail.aspx\\?FileId=(\\d+)\">{P}&lt;b&gt;<").Groups[1].Value);
+                Assert.DoesNotContain("<i>r", f.Admin.Get($"Main/Board/Edit.aspx?FileId={Id}"));
+                Assert.DoesNotContain(P + "<b>", new Browser().Get($"BoardDetail.aspx?FileId={Id}"));
+                Assert.Contains($"浏览文件（{P}&lt;b&gt;）", f.Admin.Get($"Main/Music/Logs.aspx?FileId={Id}"));
+                Assert.Contains($">{P}&lt;i&gt;<", f.Admin.Post("Main/Music/TopicPost.aspx", ("FileId", f.Song.ToString()), ("Name", P + "<i>"), ("Remark", "c")));
+            }
+            finally
+            {
+                f.Admin.Get(Regex.Match(f.Admin.Get(App + "Attributes.aspx?ClassId=1"), $"AttributeDelete\\.aspx\\?AttributeId={Attribute}&amp;VerityId=[0-9A-F]+").Value.Replace("&amp;", "&").Insert(0, App));
+            }
+        }
+
+        [Fact]
         public void brdPostEmptyTitle() => Assert.Contains("文件名称不能为空", PostBoard("", "text"));
 
         [Fact]

@@ -191,9 +191,10 @@ namespace Site.Tests
             foreach (var (Page, _, Id, _) in f.Each)
             {
                 Browser.Clean(f.Admin.Get(string.Format(Page, "TopicPost") + "FileId=" + Id));
-                string Name = Browser.Unique("bd2"), Topics = f.Admin.Post(string.Format(Page, "TopicPost"), ("FileId", Id.ToString()), ("Name", Name), ("Remark", "bd2 comment"));
+                string Name = Browser.Unique("bd2") + "<b>", Topics = f.Admin.Post(string.Format(Page, "TopicPost"), ("FileId", Id.ToString()), ("Name", Name), ("Remark", "bd2 comment"));
                 Assert.Contains("添加评论成功", Topics);
-                string TopicId = Regex.Match(Topics, $"TopicId=(\\d+)\">{Name}<").Groups[1].Value;
+                Assert.DoesNotContain(Name, Topics);
+                string TopicId = Regex.Match(Topics, $"TopicId=(\\d+)\">{WebUtility.HtmlEncode(Name)}<").Groups[1].Value;
                 Assert.Contains("bd2 comment", f.Admin.Get(string.Format(Page, "TopicDetail") + $"FileId={Id}&TopicId={TopicId}"));
                 Assert.Contains("\"Result\":0", f.Admin.Get($"Main/Handler/Action.ashx?Do=RemoveTopic&FileId={Id}&TopicId={TopicId}"));
                 Assert.DoesNotContain(Name, f.Admin.Get(string.Format(Page, "Topics") + "FileId=" + Id));

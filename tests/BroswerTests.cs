@@ -56,6 +56,9 @@ namespace Site.Tests
             string Page = f.Admin.Get("Main/Broswer/Default.aspx?Keyword=" + f.Name);
             Assert.Contains("搜索关键词", Page);
             Assert.Contains($"data-id=\"{f.Storage}_{f.JpegId}\"", Page);
+            string List = f.Admin.Get("Main/Handler/ResourceList.ashx?Keyword=" + Uri.EscapeDataString(f.Name + "<b>"));
+            Assert.Contains(f.Name + "&lt;b&gt;", List);
+            Assert.DoesNotContain(f.Name + "<b>", List);
         }
 
         [Fact]
@@ -64,6 +67,11 @@ namespace Site.Tests
             var f = Files.Value;
             int Folder = Fixture.Folder(f.Admin, f.Storage, f.Folder, Browser.Unique("fm"));
             Assert.Contains($"FolderId={Folder}", f.Admin.Get($"Main/Broswer/Default.aspx?StorageId={f.Storage}&FolderId={f.Folder}"));
+            string Name = Browser.Unique("fm") + "<b>", Form = f.Admin.Get($"Main/Dialog/FolderCreate.aspx?StorageId={f.Storage}&FolderId={f.Folder}");
+            f.Admin.Post("Main/Dialog/FolderCreate.aspx", ("StorageId", f.Storage.ToString()), ("FolderId", f.Folder.ToString()), ("Name", Name), ("Remark", ""), ("VerityId", Browser.VerityId(Form)));
+            string List = f.Admin.Get($"Main/Handler/ResourceList.ashx?StorageId={f.Storage}&FolderId={f.Folder}&Thumb=false&PageSize=1000");
+            Assert.Contains(WebUtility.HtmlEncode(Name), List);
+            Assert.DoesNotContain(Name, List);
         }
 
         [Fact]

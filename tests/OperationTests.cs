@@ -81,6 +81,31 @@ namespace Site.Tests
             Assert.Equal(New, Read(Id));
         }
 
+        /// <summary>A user without a space limit (the administrator set to 0 MB) still meets the storage device's capacity (1 MB here).</summary>
+        [Fact]
+        public void opUpdateBeyondStorageCapacity()
+        {
+            int Id = Fixture.Upload(Admin, S, Folder(), "c.txt", Old);
+            string Device = Admin.Get($"Main/System/Storage/Edit.aspx?StorageId={S}"), User = Admin.Get("Main/System/User/Edit.aspx?UserId=1");
+            string Value(string Html, string Field) => Regex.Match(Html, $"name=\"{Field}\" value=\"([^\"]*)\"").Groups[1].Value;
+            void Set(string Capacity, string Space)
+            {
+                Admin.Post($"Main/System/Storage/Edit.aspx?StorageId={S}", ("StorageId", S.ToString()), ("Name", Value(Device, "Name")), ("Path", Value(Device, "Path")),
+                    ("Capacity", Capacity), ("Remark", "fm"), ("VerityId", Browser.VerityId(Device)));
+                Admin.Upload("Main/System/User/Edit.aspx", new[] { ("UserId", "1"), ("Password", ""), ("Sex", "1"), ("BirthdayYear", "1980"), ("BirthdayMonth", "1"),
+                    ("BirthdayDay", "1"), ("Email", "admin@localhost"), ("GradeId", "1"), ("LevelId", "2"), ("Capacity", Space), ("VerityId", Browser.VerityId(User)) });
+            }
+            string Big = new string('x', 2 << 20);
+            try
+            {
+                Set("1", "0");
+                Assert.Contains("存储设备空间不足", Admin.Upload("Main/Dialog/ResourceUpdate.aspx", new[] { ("ResourceId", Id.ToString()), ("ResourceType", "3") }, ("File", "c.txt", Encoding.UTF8.GetBytes(Big))));
+                Assert.Contains("存储设备空间不足", Admin.Upload("Main/Board/Edit.aspx", new[] { ("FileId", Id.ToString()), ("Name", "c.txt"), ("Remark", Big) }));
+            }
+            finally { Set(Value(Device, "Capacity"), "10240"); }
+            Assert.Equal(Old, Read(Id));
+        }
+
         [Fact]
         public void opRotate()
         {

@@ -124,6 +124,23 @@ namespace Site.Tests
         }
 
         [Fact]
+        public void MessageTitleIsShownAsText()
+        {
+            Browser Member = Fixture.Member("perb");
+            string Name = Browser.Unique("per") + "<b>", Shown = System.Net.WebUtility.HtmlEncode(Name);
+            Browser.Admin().Post("Main/Personal/Message/Post.aspx", ("RecvsName", "perb"), ("Name", Name), ("Remark", "r"), ("ResourcesId", ""), ("ResourcesType", ""));
+            string Inbox = Member.Get("Main/Personal/Message/Inbox.aspx"), Home = Member.Get("Main/Personal/Default.aspx");
+            string MessageId = Regex.Match(Inbox, @"MessageId=(\d+)"">" + Shown + "<").Groups[1].Value;
+            string Detail = Member.Get("Main/Personal/Message/Detail.aspx?MessageId=" + MessageId);
+            Member.Get("Main/Personal/Message/Delete.aspx?MessagesId=" + MessageId);
+            foreach (string Html in new[] { Inbox, Home, Detail })
+            {
+                Assert.Contains(Shown, Html);
+                Assert.DoesNotContain(Name, Html);
+            }
+        }
+
+        [Fact]
         public void MessageToUnknownUserIsRefused()
         {
             Browser Member = Fixture.Member("pera");

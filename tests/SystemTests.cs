@@ -82,6 +82,8 @@ namespace Site.Tests
             Html = Admin.Post(App + "AttributeEdit.aspx?AttributeId=" + Id, ("AttributeId", Id), ("Name", Name + "x"), ("Remark", "说明"),
                 ("Type", "3"), ("DefaultValue", "默认"), ("VerityId", Browser.VerityId(Page(Admin, App + "AttributeEdit.aspx?AttributeId=" + Id))));
             Assert.Contains("<tr><td>" + Name + "x</td><td>说明</td><td>多选框</td><td>可为空</td><td>普通</td><td>默认</td>", Html);
+            Assert.Contains("非正常意外操作", Admin.Get(App + "AttributeDelete.aspx?AttributeId=" + Id));
+            Assert.Contains("<tr><td>" + Name + "x</td>", Page(Admin, App + "Attributes.aspx?ClassId=7"));
             Html = Admin.Get(Regex.Match(Html, "AttributeDelete\\.aspx\\?AttributeId=" + Id + "&amp;VerityId=[0-9A-F]+").Value.Replace("&amp;", "&").Insert(0, App));
             Assert.Contains("删除标签分类（" + Name + "x）成功", Html);
             Assert.DoesNotContain("<tr><td>" + Name, Html);
@@ -124,6 +126,10 @@ namespace Site.Tests
             string Html = Member.Get(App + "Default.aspx");
             Assert.EndsWith("Main/System/Default.aspx", Member.LastUrl);
             Assert.Contains("很抱歉，您没有应用管理权限，无法执行应用管理操作。", Html);
+            Assert.DoesNotContain("<th>邮件密码</th><td>admin</td>", Member.Get("Main/System/Default.aspx"));
+            Html = Member.Get("Main/System/Setup.aspx");
+            Assert.EndsWith("Main/System/Default.aspx", Member.LastUrl);
+            Assert.DoesNotContain("name=\"SMTPPassword\" value=\"admin\"", Html);
         }
 
         [Fact]
@@ -139,7 +145,7 @@ namespace Site.Tests
         public void SpecialAttributeCannotBeDeleted()
         {
             Browser Admin = Browser.Admin();
-            string Html = Admin.Get(App + "AttributeDelete.aspx?AttributeId=1");
+            string Html = Admin.Get(App + "AttributeDelete.aspx?AttributeId=1&VerityId=" + Regex.Match(Page(Admin, App + "Attributes.aspx?ClassId=2"), "AttributeId=1&amp;VerityId=([0-9A-F]+)").Groups[1].Value);
             Assert.Contains("特殊文件分类分组不能删除", Html);
             Assert.Contains("<tr><td>相机品牌</td>", Page(Admin, App + "Attributes.aspx?ClassId=2"));
         }

@@ -28,7 +28,7 @@ namespace Site.Tests
 
         private static void DeleteUsers(Browser b, string Prefix)
         {
-            foreach (int Id in Find(b, "Key=" + Prefix).Values) b.Get(Sys + "User/Delete.aspx?UserId=" + Id);
+            foreach (int Id in Find(b, "Key=" + Prefix).Values) Delete(b, "User", Id);
         }
 
         /// <summary>The id of a grade, level or extension field by its name, from its list page.</summary>
@@ -91,7 +91,9 @@ namespace Site.Tests
                 Assert.Contains(">50 MB<", Detail);
                 string Header = Regex.Match(Detail, "src=\"/?(Data/Header/[^\"]+)\"").Groups[1].Value;
                 Assert.NotEmpty(Admin.GetBytes(Header));
-                Detail = Admin.Get(Sys + "User/HeaderClear.aspx?UserId=" + Id);
+                Assert.Contains("非正常意外操作", Admin.Get(Sys + "User/HeaderClear.aspx?UserId=" + Id));
+                Assert.NotEmpty(Admin.GetBytes(Header));
+                Detail = Admin.Get(Sys + "User/HeaderClear.aspx?UserId=" + Id + "&VerityId=" + Regex.Match(Detail, "VerityId=([0-9A-F]+)").Groups[1].Value);
                 Assert.Contains("取消用户（" + P + "）头像成功", Detail);
                 Assert.DoesNotContain("Data/Header/", Admin.Get(Sys + "User/Detail.aspx?UserId=" + Id));
             }
@@ -104,9 +106,76 @@ namespace Site.Tests
             Browser Admin = Browser.Admin();
             string P = Browser.Unique("usr");
             Create(Admin, P);
-            string Result = Admin.Get(Sys + "User/Delete.aspx?UserId=" + Find(Admin, "Key=" + P)[P]);
+            int Id = Find(Admin, "Key=" + P)[P];
+            Assert.Contains("非正常意外操作", Admin.Get(Sys + "User/Delete.aspx?UserId=" + Id));
+            string Link = Regex.Match(Admin.Get(Sys + "User/Default.aspx?Key=" + P), "User/Delete\\.aspx\\?UserId=" + Id + "&amp;VerityId=[0-9A-F]+").Value;
+            string Result = Admin.Get(Sys + Link.Replace("&amp;", "&"));
             Assert.Contains("删除用户（" + P + "）成功", Result);
             Assert.Empty(Find(Admin, "Key=" + P));
+        }
+
+        [Fact]
+        public void EditWithoutAvatarShowsExtensionAsText()
+        {
+            Browser Admin = Browser.Admin();
+            string P = Browser.Unique("usr");
+            Add(Admin, "Extand", ("Name", P), ("Remark", ""), ("Type", "1"), ("DefaultValue", ""));
+            int Field = IdOf(Admin, "Extand", P);
+            try
+            {
+                Create(Admin, P);
+                int Id = Find(Admin, "Key=" + P)[P];
+                string Detail = Admin.Post(Sys + "User/Edit.aspx", ("UserId", Id.ToString()), ("Password", ""), ("Sex", "1"), ("BirthdayYear", "1990"),
+                    ("BirthdayMonth", "5"), ("BirthdayDay", "6"), ("Email", ""), ("GradeId", "1"), ("LevelId", "3"), ("Capacity", "10"),
+                    ("UserExtand" + Field, "<b>v"), ("VerityId", Token(Admin, Sys + "User/Edit.aspx?UserId=" + Id)));
+                Assert.Contains("修改用户（" + P + "）信息成功", Detail);
+                Detail = Admin.Get(Sys + "User/Detail.aspx?UserId=" + Id);
+                Assert.Contains("&lt;b&gt;v", Detail);
+                Assert.DoesNotContain("<b>v", Detail);
+            }
+            finally { DeleteUsers(Admin, P); }
+            Delete(Admin, "Extand", Field);
+        }
+
+        [Fact]
+        public void GroupManagerCannotReachAnotherGroupsUser()
+        {
+            Browser Admin = Browser.Admin();
+            string P = Browser.Unique("usr");
+            Add(Admin, "Level", ("Name", P), ("Remark", ""), ("SetUser", "1"), ("Capacity", "0"));
+            Add(Admin, "Grade", ("Name", P), ("Remark", ""));
+            int Level = IdOf(Admin, "Level", P), Grade = IdOf(Admin, "Grade", P);
+            try
+            {
+                Create(Admin, P + "m", Grade, Level);
+                Create(Admin, P + "o", 1, 3);
+                int Other = Find(Admin, "Key=" + P + "o")[P + "o"];
+                Browser Manager = new Browser();
+                Manager.SignIn(P + "m", "secret1");
+                foreach (string Page in new[] { "Edit", "Detail", "Delete" })
+                    Assert.Contains("很抱歉，您没有用户管理权限", Manager.Get(Sys + "User/" + Page + ".aspx?UserId=" + Other));
+                Assert.Contains(P + "o", Find(Admin, "Key=" + P).Keys);
+            }
+            finally { DeleteUsers(Admin, P); }
+            Delete(Admin, "Level", Level);
+            Delete(Admin, "Grade", Grade);
+        }
+
+        [Fact]
+        public void GradeNameIsShownAsText()
+        {
+            Browser Admin = Browser.Admin();
+            string P = Browser.Unique("usr") + "<b>", Shown = System.Net.WebUtility.HtmlEncode(P);
+            Add(Admin, "Grade", ("Name", P), ("Remark", ""));
+            int Grade = IdOf(Admin, "Grade", Shown), File = Fixture.Upload(Admin, Fixture.StorageId(), 0, Browser.Unique("usr") + ".zip", new byte[] { 80, 75 });
+            try
+            {
+                Assert.Contains(">" + Shown + "</option>", Admin.Get(Sys + "User/Create.aspx"));
+                string List = Admin.Post("Main/Unknown/PopemAdd.aspx?ClassName=Unknown", ("FileId", File.ToString()), ("OwnerId", Grade.ToString()), ("OwnerType", "1"), ("PopemRead", "1"));
+                Assert.Contains("<td>" + Shown + "</td><td>分组</td>", List);
+            }
+            finally { Admin.Get($"Main/Handler/Action.ashx?Do=PopemDelete&ResourceId={File}&ResourceType=3&OwnerId={Grade}&OwnerType=1"); }
+            Delete(Admin, "Grade", Grade);
         }
 
         [Fact]

@@ -85,7 +85,7 @@ namespace Belsalia.Component
                         if (!(string.IsNullOrEmpty(filename) || !File.Exists(filename)))
                         {
                             NewFile.Extension = extension;
-                            NewFile.Length = Content.Length;
+                            NewFile.Length = new FileInfo(filename).Length;
                             NewFile.Filename = extension + @"\" + guidName + extension;
                         }
                     }
@@ -129,7 +129,7 @@ namespace Belsalia.Component
                     if (!(string.IsNullOrEmpty(filename) || !File.Exists(filename)))
                     {
                         OldFile.Extension = extension;
-                        OldFile.Length = Content.Length;
+                        OldFile.Length = new FileInfo(filename).Length;
                         OldFile.Filename = extension + @"\" + guidName + extension;
                     }
                 }

@@ -121,7 +121,7 @@ namespace Belsalia.Component
                         {
                             MySP = new SqlParameter[]
                             {
-                                new SqlParameter("Username", NewUser.Username),
+                                new SqlParameter("Username", Belsalia.Base.ToString(NewUser.Username).Trim()),
                                 new SqlParameter("ExtandName", T),
                                 new SqlParameter("ExtandValue", V)
                             };

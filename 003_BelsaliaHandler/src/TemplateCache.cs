@@ -260,7 +260,7 @@ namespace Belsalia.Handler
 				DateTime=System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss").PadRight(20,Convert.ToChar(" "));
 				if(HasCacheKey(Filename))
 				{
-					HttpContext.Current.Cache[Filename]=DateTime+Content;
+					HttpContext.Current.Cache.Insert(Filename,DateTime+Content,null,Expiration,TimeSpan.Zero);
 				}
 				else
 				{
@@ -331,10 +331,10 @@ namespace Belsalia.Handler
 					// for the reader above.
 					string DateTime=System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss").PadRight(20,Convert.ToChar(" "));
 					// Cache.Add leaves an existing entry unchanged, so an existing key is
-					// overwritten through the indexer instead.
+					// overwritten through Insert instead, with the same expiration.
 					if(HasCacheKey(Filename))
 					{
-						HttpContext.Current.Cache[Filename]=DateTime+Content;
+						HttpContext.Current.Cache.Insert(Filename,DateTime+Content,null,Expiration,TimeSpan.Zero);
 					}
 					else
 					{

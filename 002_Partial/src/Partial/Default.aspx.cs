@@ -54,7 +54,7 @@ namespace Partial
                     sbResult.Replace("$Username$",User.Username);
                     sbResult.Replace("$Capacity$",Base.ToSize(User.Capacity));
                     sbResult.Replace("$Used$", Base.ToSize(User.Used));
-                    sbResult.Replace("$Present$", Math.Floor((double)User.Used / (double)User.Capacity * 100).ToString() + "%"); 
+                    sbResult.Replace("$Present$", (User.Capacity > 0 ? Math.Floor((double)User.Used / (double)User.Capacity * 100) : 0).ToString() + "%"); 
                     HttpContext.Current.Response.Write(sbResult.ToString());
                 }
             }
@@ -114,7 +114,7 @@ namespace Partial
                     SDataSet DS = SqlDbExtand.List();
                     for (int i = 0; i < DS.RowCount; i++)
                     {
-                        sbResult.Replace("$Extand[" + DS.GetString(i, "Name") + "]$", (User == null || User.Extand == null) ? "" : User.Extand.GetString(DS.GetString(i, "Name")));
+                        sbResult.Replace("$Extand[" + DS.GetString(i, "Name") + "]$", (User == null || User.Extand == null) ? "" : HttpUtility.HtmlEncode(User.Extand.GetString(DS.GetString(i, "Name"))));
                     }
                     HttpContext.Current.Response.Write(sbResult.ToString());
                 }
@@ -164,7 +164,7 @@ namespace Partial
                 string sFileText = global::System.IO.File.ReadAllText(sFilePath, Encoding.Default);
                 Process.Log.Append(File.Name, "浏览文件（" + File.Name + "）", Ticket.UserId, Current.UserAddress, FileId, 9, 6, 1440);
                 sbResult.Replace("$FileId$", FileId.ToString());
-                sbResult.Replace("$Name$", File.Name);
+                sbResult.Replace("$Name$", HttpUtility.HtmlEncode(File.Name));
                 sbResult.Replace("$Remark$", Base.ToHTML(sFileText));
                 sbResult.Replace("$Last$", File.Last.ToString());                
                 sbResult.Replace("$Attributes$", Process.Class.GetDetailAttributes(FileId, File.ClassId, "Board"));

@@ -55,7 +55,7 @@ namespace Partial
                 builder.Replace("$Local$", Current.Path);
                 for (int j = 0; j < set.Tables[0].Columns.Count; j++)
                 {
-                    builder.Replace("R[" + set.Tables[0].Columns[j].ColumnName + "]", set.GetString(i, set.Tables[0].Columns[j].ColumnName));
+                    builder.Replace("R[" + set.Tables[0].Columns[j].ColumnName + "]", HttpUtility.HtmlEncode(set.GetString(i, set.Tables[0].Columns[j].ColumnName)));
                 }
                 HttpContext.Current.Response.Write(builder.ToString());
                 for (int k = 0; k < set2.RowCount; k++)
@@ -64,7 +64,7 @@ namespace Partial
                     builder2.Replace("$Local$", Current.Path);
                     for (int m = 0; m < set2.Tables[0].Columns.Count; m++)
                     {
-                        builder2.Replace("R[" + set2.Tables[0].Columns[m].ColumnName + "]", set2.GetString(k, set2.Tables[0].Columns[m].ColumnName));
+                        builder2.Replace("R[" + set2.Tables[0].Columns[m].ColumnName + "]", HttpUtility.HtmlEncode(set2.GetString(k, set2.Tables[0].Columns[m].ColumnName)));
                     }
                     HttpContext.Current.Response.Write(builder2.ToString());
                 }
@@ -96,7 +96,7 @@ namespace Partial
             repeater.Header.Replace("$LengthName$", (file == null) ? "" : Belsalia.Base.ToSize(file.Length));
             repeater.Header.Replace("$First$", (file == null) ? "" : file.First.ToString());
             repeater.Header.Replace("$Last$", (file == null) ? "" : file.Last.ToString());
-            repeater.Header.Replace("$CanDownload$", popem.PopemDownload ? "" : "style=\"display:none;\"");
+            repeater.Header.Replace("$CanDownload$", popem != null && popem.PopemDownload ? "" : "style=\"display:none;\"");
             HttpContext.Current.Response.Write(repeater.Header.ToString());
             foreach (string str in tags.Keys)
             {
@@ -120,7 +120,7 @@ namespace Partial
             TemplateRepeater repeater = WebCache.GetTemplateRepeater(templatePath, DateTime.Now.AddHours(1.0));
             repeater.Header.Replace("$Local$", Current.Path);
             repeater.Header.Replace("$FileId$", FileId.ToString());
-            repeater.Header.Replace("$CanDownload$", popem.PopemDownload ? "" : "style=\"display:none;\"");
+            repeater.Header.Replace("$CanDownload$", popem != null && popem.PopemDownload ? "" : "style=\"display:none;\"");
             HttpContext.Current.Response.Write(repeater.Header.ToString());
             for (int i = 0; i < set.RowCount; i++)
             {
@@ -128,7 +128,7 @@ namespace Partial
                 builder2.Replace("$Local$", Current.Path);
                 for (int j = 0; j < set.Tables[0].Columns.Count; j++)
                 {
-                    builder2.Replace("R[" + set.Tables[0].Columns[j].ColumnName + "]", set.GetString(i, set.Tables[0].Columns[j].ColumnName));
+                    builder2.Replace("R[" + set.Tables[0].Columns[j].ColumnName + "]", HttpUtility.HtmlEncode(set.GetString(i, set.Tables[0].Columns[j].ColumnName)));
                 }
                 HttpContext.Current.Response.Write(builder2.ToString());
             }
@@ -151,7 +151,7 @@ namespace Partial
             list.Header.Replace("$VouchCount$", (file == null) ? "0" : file.VouchCount.ToString());
             list.Header.Replace("$PostDisabled$", (ticket.UserId > 0) ? ((file == null) ? "disabled" : file.Topic ? "" : "disabled") : "disabled");
             list.Header.Replace("$VoteDisabled$", (ticket.UserId > 0) ? ((file == null) ? "disabled" : file.Vote ? "" : "disabled") : "disabled");
-            list.Header.Replace("$CanDownload$", popem.PopemDownload ? "" : "style=\"display:none;\"");
+            list.Header.Replace("$CanDownload$", popem != null && popem.PopemDownload ? "" : "style=\"display:none;\"");
             HttpContext.Current.Response.Write(list.Header.ToString());
             for (int i = 0; i < set.RowCount; i++)
             {
@@ -168,7 +168,7 @@ namespace Partial
                 }
                 for (int j = 0; j < set.Tables[0].Columns.Count; j++)
                 {
-                    builder2.Replace("R[" + set.Tables[0].Columns[j].ColumnName + "]", set.GetString(i, set.Tables[0].Columns[j].ColumnName));
+                    builder2.Replace("R[" + set.Tables[0].Columns[j].ColumnName + "]", HttpUtility.HtmlEncode(set.GetString(i, set.Tables[0].Columns[j].ColumnName)));
                 }
                 HttpContext.Current.Response.Write(builder2.ToString());
             }
@@ -191,7 +191,7 @@ namespace Partial
             builder.Replace("$Remark$", (topic == null) ? "" : Belsalia.Base.ToHTML(topic.GetString("Remark")));
             builder.Replace("$OwnerName$", (topic == null) ? "" : topic.GetString("OwnerName"));
             builder.Replace("$First$", (topic == null) ? "" : topic.GetString("First"));
-            builder.Replace("$CanDownload$", popem.PopemDownload ? "" : "style=\"display:none;\"");
+            builder.Replace("$CanDownload$", popem != null && popem.PopemDownload ? "" : "style=\"display:none;\"");
             HttpContext.Current.Response.Write(builder.ToString());
         }
 
@@ -204,7 +204,7 @@ namespace Partial
             StringBuilder builder = new StringBuilder(WebCache.GetTemplate(templatePath, DateTime.Now.AddHours(1.0)));
             builder.Replace("$Local$", Current.Path);
             builder.Replace("$FileId$", FileId.ToString());
-            builder.Replace("$CanDownload$", popem.PopemDownload ? "" : "style=\"display:none;\"");
+            builder.Replace("$CanDownload$", popem != null && popem.PopemDownload ? "" : "style=\"display:none;\"");
             HttpContext.Current.Response.Write(builder.ToString());
         }
         public static void Edit(int FileId)
@@ -251,7 +251,7 @@ namespace Partial
                 builder.Replace("R[TdCss]", (ticket.Type == 2) ? "normal" : ((set.GetInt(i, "Lock") > 0) ? "disabled" : "normal"));
                 for (int j = 0; j < set.Tables[0].Columns.Count; j++)
                 {
-                    builder.Replace("R[" + set.Tables[0].Columns[j].ColumnName + "]", set.GetString(i, set.Tables[0].Columns[j].ColumnName));
+                    builder.Replace("R[" + set.Tables[0].Columns[j].ColumnName + "]", HttpUtility.HtmlEncode(set.GetString(i, set.Tables[0].Columns[j].ColumnName)));
                 }
                 HttpContext.Current.Response.Write(builder.ToString());
             }

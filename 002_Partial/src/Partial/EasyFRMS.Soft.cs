@@ -235,7 +235,7 @@ namespace Partial
 
 			// The download link stays visible only when the current user has download permission
 			// on this file. Otherwise it is hidden with an inline style.
-			template.Header.Replace("$CanDownload$", (dbPopem.PopemDownload? "" : "style=\"display:none;\""));
+			template.Header.Replace("$CanDownload$", (dbPopem != null && dbPopem.PopemDownload? "" : "style=\"display:none;\""));
 
 			HttpContext.Current.Response.Write(template.Header.ToString());
 
@@ -288,7 +288,7 @@ namespace Partial
 
 			template.Header.Replace("$FileId$", FileId.ToString());
 
-			template.Header.Replace("$CanDownload$", (dbPopem.PopemDownload? "" : "style=\"display:none;\""));
+			template.Header.Replace("$CanDownload$", (dbPopem != null && dbPopem.PopemDownload? "" : "style=\"display:none;\""));
 
 			HttpContext.Current.Response.Write(template.Header.ToString());
 
@@ -356,7 +356,7 @@ namespace Partial
 			// Topic.
 			template.Header.Replace("$VoteDisabled$", (dbTicket.UserId > 0? (dbFile == null? "disabled" : (dbFile.Vote ? "" : "disabled")) : "disabled"));
 
-			template.Header.Replace("$CanDownload$", (dbPopem.PopemDownload? "" : "style=\"display:none;\""));
+			template.Header.Replace("$CanDownload$", (dbPopem != null && dbPopem.PopemDownload? "" : "style=\"display:none;\""));
 
 			HttpContext.Current.Response.Write(template.Header.ToString());
 
@@ -438,7 +438,7 @@ namespace Partial
 
 			tContent.Replace("$First$", (hashTable == null ? "" : HttpUtility.HtmlEncode(hashTable.GetString("First"))));
 
-			tContent.Replace("$CanDownload$", (dbPopem.PopemDownload? "" : "style=\"display:none;\""));
+			tContent.Replace("$CanDownload$", (dbPopem != null && dbPopem.PopemDownload? "" : "style=\"display:none;\""));
 
 			HttpContext.Current.Response.Write(tContent.ToString());
 		}
@@ -469,7 +469,7 @@ namespace Partial
 
 			tContent.Replace("$FileId$", FileId.ToString());
 
-			tContent.Replace("$CanDownload$", (dbPopem.PopemDownload? "" : "style=\"display:none;\""));
+			tContent.Replace("$CanDownload$", (dbPopem != null && dbPopem.PopemDownload? "" : "style=\"display:none;\""));
 
 			HttpContext.Current.Response.Write(tContent.ToString());
 		}

@@ -72,7 +72,7 @@ namespace Partial
 
 				StringBuilder lAttributeBuilder = new StringBuilder(lTemplate.Alternating.ToString());
 				lAttributeBuilder.Replace("$Local$", Current.Path);
-				for (int lColumn = 0; lColumn < lAttributes.Tables[0].Columns.Count; lColumn++) { lAttributeBuilder.Replace("R[" + lAttributes.Tables[0].Columns[lColumn].ColumnName + "]", lAttributes.GetString(lAttributeRow, lAttributes.Tables[0].Columns[lColumn].ColumnName)); }
+				for (int lColumn = 0; lColumn < lAttributes.Tables[0].Columns.Count; lColumn++) { lAttributeBuilder.Replace("R[" + lAttributes.Tables[0].Columns[lColumn].ColumnName + "]", HttpUtility.HtmlEncode(lAttributes.GetString(lAttributeRow, lAttributes.Tables[0].Columns[lColumn].ColumnName))); }
 
 				HttpContext.Current.Response.Write(lAttributeBuilder.ToString());
 
@@ -80,7 +80,7 @@ namespace Partial
 				{
 					StringBuilder lValueBuilder = new StringBuilder(lTemplate.Item.ToString());
 					lValueBuilder.Replace("$Local$", Current.Path);
-					for (int lColumn = 0; lColumn < lValues.Tables[0].Columns.Count; lColumn++) { lValueBuilder.Replace("R[" + lValues.Tables[0].Columns[lColumn].ColumnName + "]", lValues.GetString(lValueRow, lValues.Tables[0].Columns[lColumn].ColumnName)); }
+					for (int lColumn = 0; lColumn < lValues.Tables[0].Columns.Count; lColumn++) { lValueBuilder.Replace("R[" + lValues.Tables[0].Columns[lColumn].ColumnName + "]", HttpUtility.HtmlEncode(lValues.GetString(lValueRow, lValues.Tables[0].Columns[lColumn].ColumnName))); }
 
 					HttpContext.Current.Response.Write(lValueBuilder.ToString());
 				}
@@ -114,7 +114,7 @@ namespace Partial
 			lTemplate.Header.Replace("$LengthName$", lFile == null ? "" : Base.ToSize(lFile.Length));
 			lTemplate.Header.Replace("$First$", lFile == null ? "" : lFile.First.ToString());
 			lTemplate.Header.Replace("$Last$", lFile == null ? "" : lFile.Last.ToString());
-			lTemplate.Header.Replace("$CanDownload$", lPopem.PopemDownload ? "" : "style=\"display:none;\"");
+			lTemplate.Header.Replace("$CanDownload$", lPopem != null && lPopem.PopemDownload ? "" : "style=\"display:none;\"");
 			HttpContext.Current.Response.Write(lTemplate.Header.ToString());
 
 			foreach (string lKey in lTags.Keys)
@@ -172,7 +172,7 @@ namespace Partial
 
 			lTemplate.Header.Replace("$Local$",			Current.Path);
 			lTemplate.Header.Replace("$FileId$",		FileId.ToString());
-			lTemplate.Header.Replace("$CanDownload$",	lPopem.PopemDownload ? "" : "style=\"display:none;\"");
+			lTemplate.Header.Replace("$CanDownload$",	lPopem != null && lPopem.PopemDownload ? "" : "style=\"display:none;\"");
 
 			HttpContext.Current.Response.Write(lTemplate.Header.ToString());
 
@@ -180,7 +180,7 @@ namespace Partial
 			{
 				StringBuilder lBuilder = new StringBuilder(lTemplate.Item.ToString());
 				lBuilder.Replace("$Local$", Current.Path);
-				for (int lColumn = 0; lColumn < lLogs.Tables[0].Columns.Count; lColumn++) { lBuilder.Replace("R[" + lLogs.Tables[0].Columns[lColumn].ColumnName + "]", lLogs.GetString(lRow, lLogs.Tables[0].Columns[lColumn].ColumnName)); }
+				for (int lColumn = 0; lColumn < lLogs.Tables[0].Columns.Count; lColumn++) { lBuilder.Replace("R[" + lLogs.Tables[0].Columns[lColumn].ColumnName + "]", HttpUtility.HtmlEncode(lLogs.GetString(lRow, lLogs.Tables[0].Columns[lColumn].ColumnName))); }
 
 				HttpContext.Current.Response.Write(lBuilder.ToString());
 			}
@@ -207,7 +207,7 @@ namespace Partial
 			lTemplate.Header.Replace("$VouchCount$",		lFile == null ? "0" : lFile.VouchCount.ToString());
 			lTemplate.Header.Replace("$PostDisabled$",		lTicket.UserId > 0 ? lFile == null ? "disabled" : lFile.Topic ? "" : "disabled" : "disabled");
 			lTemplate.Header.Replace("$VoteDisabled$",		lTicket.UserId > 0 ? lFile == null ? "disabled" : lFile.Vote ? "" : "disabled" : "disabled");
-			lTemplate.Header.Replace("$CanDownload$",		lPopem.PopemDownload ? "" : "style=\"display:none;\"");
+			lTemplate.Header.Replace("$CanDownload$",		lPopem != null && lPopem.PopemDownload ? "" : "style=\"display:none;\"");
 			HttpContext.Current.Response.Write(lTemplate.Header.ToString());
 
 			for (int lRow = 0; lRow < lTopics.RowCount; lRow++)
@@ -224,7 +224,7 @@ namespace Partial
 				{
 					lBuilder.Replace("R[Remove]", "");
 				}
-				for (int lColumn = 0; lColumn < lTopics.Tables[0].Columns.Count; lColumn++) { lBuilder.Replace("R[" + lTopics.Tables[0].Columns[lColumn].ColumnName + "]", lTopics.GetString(lRow, lTopics.Tables[0].Columns[lColumn].ColumnName)); }
+				for (int lColumn = 0; lColumn < lTopics.Tables[0].Columns.Count; lColumn++) { lBuilder.Replace("R[" + lTopics.Tables[0].Columns[lColumn].ColumnName + "]", HttpUtility.HtmlEncode(lTopics.GetString(lRow, lTopics.Tables[0].Columns[lColumn].ColumnName))); }
 
 				HttpContext.Current.Response.Write(lBuilder.ToString());
 			}
@@ -253,7 +253,7 @@ namespace Partial
 			lBuilder.Replace("$Remark$",		lTopic == null ? "" : Base.ToHTML(lTopic.GetString("Remark")));
 			lBuilder.Replace("$OwnerName$",		lTopic == null ? "" : HttpUtility.HtmlEncode(lTopic.GetString("OwnerName")));
 			lBuilder.Replace("$First$",			lTopic == null ? "" : lTopic.GetString("First"));
-			lBuilder.Replace("$CanDownload$",	lPopem.PopemDownload ? "" : "style=\"display:none;\"");
+			lBuilder.Replace("$CanDownload$",	lPopem != null && lPopem.PopemDownload ? "" : "style=\"display:none;\"");
 
 			HttpContext.Current.Response.Write(lBuilder.ToString());
 		}
@@ -271,7 +271,7 @@ namespace Partial
 			StringBuilder lBuilder = new StringBuilder(lTemplate);
 			lBuilder.Replace("$Local$", Current.Path);
 			lBuilder.Replace("$FileId$", FileId.ToString());
-			lBuilder.Replace("$CanDownload$",	lPopem.PopemDownload ? "" : "style=\"display:none;\"");
+			lBuilder.Replace("$CanDownload$",	lPopem != null && lPopem.PopemDownload ? "" : "style=\"display:none;\"");
 
 			HttpContext.Current.Response.Write(lBuilder.ToString());
 		}
@@ -329,7 +329,7 @@ namespace Partial
 				StringBuilder lBuilder = new StringBuilder(lTemplate.Item.ToString());
 				lBuilder.Replace("$Local$", Current.Path);
 				lBuilder.Replace("R[TdCss]",	lTicket.Type == 2 ? "normal" : (lPopems.GetInt(lRow, "Lock") > 0 ? "disabled" : "normal"));
-				for (int lColumn = 0; lColumn < lPopems.Tables[0].Columns.Count; lColumn++) { lBuilder.Replace("R[" + lPopems.Tables[0].Columns[lColumn].ColumnName + "]", lPopems.GetString(lRow, lPopems.Tables[0].Columns[lColumn].ColumnName)); }
+				for (int lColumn = 0; lColumn < lPopems.Tables[0].Columns.Count; lColumn++) { lBuilder.Replace("R[" + lPopems.Tables[0].Columns[lColumn].ColumnName + "]", HttpUtility.HtmlEncode(lPopems.GetString(lRow, lPopems.Tables[0].Columns[lColumn].ColumnName))); }
 
 				HttpContext.Current.Response.Write(lBuilder.ToString());
 			}

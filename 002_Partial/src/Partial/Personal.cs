@@ -114,7 +114,7 @@ namespace Partial
             // 用户扩展字段 Extand[]  ExtandField
             SDataSet sDataSet = SqlDbExtand.List();
             for (int i = 0; i < sDataSet.RowCount; i++)
-                templateBuilder.Replace("$Extand[" + sDataSet.GetString(i, "Name") + "]$", user == null || user.Extand == null ? "" : user.Extand.GetString(sDataSet.GetString(i, "Name")));
+                templateBuilder.Replace("$Extand[" + sDataSet.GetString(i, "Name") + "]$", user == null || user.Extand == null ? "" : HttpUtility.HtmlEncode(user.Extand.GetString(sDataSet.GetString(i, "Name"))));
 
             HttpContext.Current.Response.Write(templateBuilder.ToString());
         }
@@ -234,7 +234,7 @@ namespace Partial
                 templateBuilder.Replace("$Local$", Current.Path);
 
                 for (int j = 0; j < sDataSet.Tables[0].Columns.Count; j++)
-                    templateBuilder.Replace("R[" + sDataSet.Tables[0].Columns[j].ColumnName + "]", sDataSet.GetString(i, sDataSet.Tables[0].Columns[j].ColumnName));
+                    templateBuilder.Replace("R[" + sDataSet.Tables[0].Columns[j].ColumnName + "]", HttpUtility.HtmlEncode(sDataSet.GetString(i, sDataSet.Tables[0].Columns[j].ColumnName)));
 
                 HttpContext.Current.Response.Write(templateBuilder.ToString());
             }
@@ -276,7 +276,7 @@ namespace Partial
                 templateBuilder.Replace("$Local$", Current.Path);
 
                 for (int j = 0; j < sDataSet.Tables[0].Columns.Count; j++)
-                    templateBuilder.Replace("R[" + sDataSet.Tables[0].Columns[j].ColumnName + "]", sDataSet.GetString(i, sDataSet.Tables[0].Columns[j].ColumnName));
+                    templateBuilder.Replace("R[" + sDataSet.Tables[0].Columns[j].ColumnName + "]", HttpUtility.HtmlEncode(sDataSet.GetString(i, sDataSet.Tables[0].Columns[j].ColumnName)));
 
                 HttpContext.Current.Response.Write(templateBuilder.ToString());
             }
@@ -321,7 +321,7 @@ namespace Partial
                 templateBuilder.Replace("$Local$", Current.Path);
 
                 for (int j = 0; j < sDataSet.Tables[0].Columns.Count; j++)
-                    templateBuilder.Replace("R[" + sDataSet.Tables[0].Columns[j].ColumnName + "]", sDataSet.GetString(i, sDataSet.Tables[0].Columns[j].ColumnName));
+                    templateBuilder.Replace("R[" + sDataSet.Tables[0].Columns[j].ColumnName + "]", HttpUtility.HtmlEncode(sDataSet.GetString(i, sDataSet.Tables[0].Columns[j].ColumnName)));
 
                 HttpContext.Current.Response.Write(templateBuilder.ToString());
             }
@@ -366,7 +366,7 @@ namespace Partial
                 templateBuilder.Replace("$Local$", Current.Path);
 
                 for (int j = 0; j < sDataSet.Tables[0].Columns.Count; j++)
-                    templateBuilder.Replace("R[" + sDataSet.Tables[0].Columns[j].ColumnName + "]", sDataSet.GetString(i, sDataSet.Tables[0].Columns[j].ColumnName));
+                    templateBuilder.Replace("R[" + sDataSet.Tables[0].Columns[j].ColumnName + "]", HttpUtility.HtmlEncode(sDataSet.GetString(i, sDataSet.Tables[0].Columns[j].ColumnName)));
 
                 HttpContext.Current.Response.Write(templateBuilder.ToString());
             }
@@ -418,7 +418,7 @@ namespace Partial
             else
             {
                 templateBuilder.Replace("$MessageId$", message.MessageId.ToString());
-                templateBuilder.Replace("$Title$", message.Name);
+                templateBuilder.Replace("$Title$", HttpUtility.HtmlEncode(message.Name));
                 templateBuilder.Replace("$Remark$", ToHTML(message.Remark));
                 templateBuilder.Replace("$RecvId$", message.RecvId.ToString());
                 templateBuilder.Replace("$RecvName$", message.RecvUsername);

@@ -39,7 +39,7 @@ namespace Partial
                     TaskbarTemplate.Replace("$Username$", TicketUser.Username);
                     TaskbarTemplate.Replace("$Capacity$", Base.ToSize(TicketUser.Capacity));
                     TaskbarTemplate.Replace("$Used$", Base.ToSize(TicketUser.Used));
-                    TaskbarTemplate.Replace("$Present$", (Math.Floor(((Double)TicketUser.Used / (Double)TicketUser.Capacity) * 100)).ToString() + "%");
+                    TaskbarTemplate.Replace("$Present$", (TicketUser.Capacity > 0 ? Math.Floor(((Double)TicketUser.Used / (Double)TicketUser.Capacity) * 100) : 0).ToString() + "%");
                     HttpContext.Current.Response.Write(TaskbarTemplate.ToString());
                 }
                 else
@@ -92,7 +92,7 @@ namespace Partial
             BaseTemplate.Replace("$SMTPServer$", Setting.SmtpServer);
             BaseTemplate.Replace("$SMTPEmail$", Setting.SmtpEmail);
             BaseTemplate.Replace("$SMTPAccount$", Setting.SmtpAccount);
-            BaseTemplate.Replace("$SMTPPassword$", Setting.SmtpPassword);
+            BaseTemplate.Replace("$SMTPPassword$", Ticket.SetConfig ? Setting.SmtpPassword : String.Empty);
             BaseTemplate.Replace("$FFMpegThumb$", Setting.CommandForThumb);
             BaseTemplate.Replace("$FFMpegPreview$", Setting.CommandForFlv);
             BaseTemplate.Replace("$Result$", Control.Result());
@@ -105,10 +105,18 @@ namespace Partial
             String SetupPath = Current.PhysicalPath + "Template\\System\\Setup.htm";
             StringBuilder SetupTemplate = new StringBuilder(WebCache.GetTemplate(SetupPath, DateTime.Now.AddHours(1)));
             DbTicket Ticket = Process.User.GetTicket(true);
+            if (!Ticket.SetConfig)
+            {
+                ResultData TicketResult = new ResultData();
+                TicketResult.Result = 1;
+                TicketResult.Message = "很抱歉，您没有系统设置权限，无法执行系统设置操作。";
+                Current.Session("EasyFRMS_Result", TicketResult);
+                HttpContext.Current.Response.Redirect(Current.Path + "Main/System/Default.aspx");
+            }
             SetupTemplate.Replace("$Local$", Current.Path);
             SetupTemplate.Replace("$Name$", Setting.Name);
             SetupTemplate.Replace("$Validate$", Setting.SerialId);
-            SetupTemplate.Replace("$WaterImage$", Setting.WaterImage.Replace(Current.Path, ""));
+            SetupTemplate.Replace("$WaterImage$", Setting.WaterImage.StartsWith(Current.Path) ? Setting.WaterImage.Substring(Current.Path.Length) : Setting.WaterImage);
             SetupTemplate.Replace("$SMTPServer$", Setting.SmtpServer);
             SetupTemplate.Replace("$SMTPEmail$", Setting.SmtpEmail);
             SetupTemplate.Replace("$SMTPAccount$", Setting.SmtpAccount);
@@ -263,7 +271,7 @@ namespace Partial
                     ItemContent.Replace("$VerityId$", VerityId);
                     for (Int32 ix = 0; ix < Recordset.Tables[0].Columns.Count; ix++)
                     {
-                        ItemContent.Replace("R[" + Recordset.Tables[0].Columns[ix].ColumnName + "]", Recordset.GetString(ie, Recordset.Tables[0].Columns[ix].ColumnName));
+                        ItemContent.Replace("R[" + Recordset.Tables[0].Columns[ix].ColumnName + "]", HttpUtility.HtmlEncode(Recordset.GetString(ie, Recordset.Tables[0].Columns[ix].ColumnName)));
                     }
                     HttpContext.Current.Response.Write(ItemContent.ToString());
                 }
@@ -610,7 +618,7 @@ namespace Partial
                     ItemContent.Replace("$VerityId$", VerityId);
                     for (Int32 ix = 0; ix < Summary.Tables[0].Columns.Count; ix++)
                     {
-                        ItemContent.Replace("R[" + Summary.Tables[0].Columns[ix].ColumnName + "]", Summary.GetString(ie, Summary.Tables[0].Columns[ix].ColumnName));
+                        ItemContent.Replace("R[" + Summary.Tables[0].Columns[ix].ColumnName + "]", HttpUtility.HtmlEncode(Summary.GetString(ie, Summary.Tables[0].Columns[ix].ColumnName)));
                     }
                     HttpContext.Current.Response.Write(ItemContent.ToString());
                 }
@@ -715,6 +723,7 @@ namespace Partial
                 {
                     CanGroupId = TicketUser == null ? -1 : TicketUser.GradeId;
                 }
+                String VerityId = Process.Common.GetVerityId();
                 SDataSet Recordset = SqlDbUser.List(Key, true, CanGroupId, LevelId, PageId, PageSize, Order, "Template/Image/Header_not.gif");
                 Int32[] Pages = Recordset.GetPages(PageId, PageSize);
                 String SummaryPath = Current.PhysicalPath + "Template\\System\\User\\Summary.htm";
@@ -731,9 +740,10 @@ namespace Partial
                     StringBuilder ItemContent = new StringBuilder(SummaryTemplate.Item.ToString());
                     ItemContent.Replace("$Local$", Current.Path);
                     ItemContent.Replace("R[LockDisplay]", Recordset.GetInt(ie, "LevelId") == LockInt && LockInt > 0 ? "style=\"display:none;\"" : "");
+                    ItemContent.Replace("$VerityId$", VerityId);
                     for (Int32 ix = 0; ix < Recordset.Tables[0].Columns.Count; ix++)
                     {
-                        ItemContent.Replace("R[" + Recordset.Tables[0].Columns[ix].ColumnName + "]", Recordset.GetString(ie, Recordset.Tables[0].Columns[ix].ColumnName));
+                        ItemContent.Replace("R[" + Recordset.Tables[0].Columns[ix].ColumnName + "]", HttpUtility.HtmlEncode(Recordset.GetString(ie, Recordset.Tables[0].Columns[ix].ColumnName)));
                     }
                     HttpContext.Current.Response.Write(ItemContent.ToString());
                 }
@@ -786,7 +796,8 @@ namespace Partial
         public static void UserEdit(Int32 UserId)
         {
             DbTicket Ticket = Process.User.GetTicket(true);
-            if (Ticket.SetUser)
+            DbUser TicketUser = SqlDbUser.Detail(Ticket.UserId, false), RecordGrade = SqlDbUser.Detail(UserId, false);
+            if (Ticket.SetUser && (Ticket.SetConfig || RecordGrade == null || (TicketUser != null && TicketUser.GradeId == RecordGrade.GradeId)))
             {
                 DbUser RecordBase = SqlDbUser.Detail(UserId, true);
                 String EditPath = Current.PhysicalPath + "Template\\System\\User\\Edit.htm";
@@ -844,7 +855,8 @@ namespace Partial
         public static void UserDetail(Int32 UserId)
         {
             DbTicket Ticket = Process.User.GetTicket(true);
-            if (Ticket.SetUser)
+            DbUser TicketUser = SqlDbUser.Detail(Ticket.UserId, false), RecordGrade = SqlDbUser.Detail(UserId, false);
+            if (Ticket.SetUser && (Ticket.SetConfig || RecordGrade == null || (TicketUser != null && TicketUser.GradeId == RecordGrade.GradeId)))
             {
                 DbUser RecordBase = SqlDbUser.Detail(UserId, true);
                 String DetailPath = Current.PhysicalPath + "Template\\System\\User\\Detail.htm";
@@ -913,7 +925,7 @@ namespace Partial
                 StringBuilder ItemContent = new StringBuilder(SummaryTemplate.Item.ToString());
                 for (Int32 ix = 0; ix < Recordset.Tables[0].Columns.Count; ix++)
                 {
-                    ItemContent.Replace("R[" + Recordset.Tables[0].Columns[ix].ColumnName + "]", Recordset.GetString(ie, Recordset.Tables[0].Columns[ix].ColumnName));
+                    ItemContent.Replace("R[" + Recordset.Tables[0].Columns[ix].ColumnName + "]", HttpUtility.HtmlEncode(Recordset.GetString(ie, Recordset.Tables[0].Columns[ix].ColumnName)));
                 }
                 HttpContext.Current.Response.Write(ItemContent.ToString());
             }
@@ -936,7 +948,7 @@ namespace Partial
                 StringBuilder ItemContent = new StringBuilder(SummaryTemplate.Item.ToString());
                 for (Int32 ix = 0; ix < Recordset.Tables[0].Columns.Count; ix++)
                 {
-                    ItemContent.Replace("R[" + Recordset.Tables[0].Columns[ix].ColumnName + "]", Recordset.GetString(ie, Recordset.Tables[0].Columns[ix].ColumnName));
+                    ItemContent.Replace("R[" + Recordset.Tables[0].Columns[ix].ColumnName + "]", HttpUtility.HtmlEncode(Recordset.GetString(ie, Recordset.Tables[0].Columns[ix].ColumnName)));
                 }
                 HttpContext.Current.Response.Write(ItemContent.ToString());
             }
@@ -1329,7 +1341,7 @@ namespace Partial
                 StringBuilder ItemContent = new StringBuilder(SummaryTemplate.Item.ToString());
                 for (Int32 ix = 0; ix < Recordset.Tables[0].Columns.Count; ix++)
                 {
-                    ItemContent.Replace("R[" + Recordset.Tables[0].Columns[ix].ColumnName + "]", Recordset.GetString(ie, Recordset.Tables[0].Columns[ix].ColumnName));
+                    ItemContent.Replace("R[" + Recordset.Tables[0].Columns[ix].ColumnName + "]", HttpUtility.HtmlEncode(Recordset.GetString(ie, Recordset.Tables[0].Columns[ix].ColumnName)));
                 }
                 HttpContext.Current.Response.Write(ItemContent.ToString());
             }
@@ -1355,7 +1367,7 @@ namespace Partial
                     ItemContent.Replace("$VerityId$", VerityId);
                     for (Int32 ix = 0; ix < Recordset.Tables[0].Columns.Count; ix++)
                     {
-                        ItemContent.Replace("R[" + Recordset.Tables[0].Columns[ix].ColumnName + "]", Recordset.GetString(ie, Recordset.Tables[0].Columns[ix].ColumnName));
+                        ItemContent.Replace("R[" + Recordset.Tables[0].Columns[ix].ColumnName + "]", HttpUtility.HtmlEncode(Recordset.GetString(ie, Recordset.Tables[0].Columns[ix].ColumnName)));
                     }
                     HttpContext.Current.Response.Write(ItemContent.ToString());
                 }
@@ -1516,7 +1528,7 @@ namespace Partial
                 StringBuilder ItemContent = new StringBuilder(SummaryTemplate.Item.ToString());
                 for (Int32 ix = 0; ix < Recordset.Tables[0].Columns.Count; ix++)
                 {
-                    ItemContent.Replace("R[" + Recordset.Tables[0].Columns[ix].ColumnName + "]", Recordset.GetString(ie, Recordset.Tables[0].Columns[ix].ColumnName));
+                    ItemContent.Replace("R[" + Recordset.Tables[0].Columns[ix].ColumnName + "]", HttpUtility.HtmlEncode(Recordset.GetString(ie, Recordset.Tables[0].Columns[ix].ColumnName)));
                 }
                 HttpContext.Current.Response.Write(ItemContent.ToString());
             }
@@ -1551,7 +1563,7 @@ namespace Partial
                     ItemContent.Replace("$Local$", Current.Path);
                     for (Int32 ix = 0; ix < Recordset.Tables[0].Columns.Count; ix++)
                     {
-                        ItemContent.Replace("R[" + Recordset.Tables[0].Columns[ix].ColumnName + "]", Recordset.GetString(ie, Recordset.Tables[0].Columns[ix].ColumnName));
+                        ItemContent.Replace("R[" + Recordset.Tables[0].Columns[ix].ColumnName + "]", HttpUtility.HtmlEncode(Recordset.GetString(ie, Recordset.Tables[0].Columns[ix].ColumnName)));
                     }
                     HttpContext.Current.Response.Write(ItemContent.ToString());
                 }

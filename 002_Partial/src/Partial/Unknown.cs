@@ -84,7 +84,7 @@ namespace Partial
 				s.Replace("$Local$", Current.Path);
 				for (int j = 0; j < s_Attribute.Tables[0].Columns.Count; j++)
 				{
-					s.Replace("R[" + s_Attribute.Tables[0].Columns[j].ColumnName + "]", s_Attribute.GetString(i, s_Attribute.Tables[0].Columns[j].ColumnName));
+					s.Replace("R[" + s_Attribute.Tables[0].Columns[j].ColumnName + "]", HttpUtility.HtmlEncode(s_Attribute.GetString(i, s_Attribute.Tables[0].Columns[j].ColumnName)));
 				}
 				HttpContext.Current.Response.Write(s.ToString());
 
@@ -96,7 +96,7 @@ namespace Partial
 					for (int k = 0; k < s_List.Tables[0].Columns.Count; k++)
 					{
 
-						sb.Replace("R[" + s_List.Tables[0].Columns[k].ColumnName + "]", s_List.GetString(j, s_List.Tables[0].Columns[k].ColumnName));
+						sb.Replace("R[" + s_List.Tables[0].Columns[k].ColumnName + "]", HttpUtility.HtmlEncode(s_List.GetString(j, s_List.Tables[0].Columns[k].ColumnName)));
 					}
 
 					HttpContext.Current.Response.Write(sb.ToString());
@@ -234,7 +234,7 @@ namespace Partial
 				sb.Replace("$Local$", Current.Path);
 				for (int j = 0; j < s_List.Tables[0].Columns.Count; j++)
 				{
-					sb.Replace("R[" + s_List.Tables[0].Columns[j].ColumnName + "]", s_List.GetString(i, s_List.Tables[0].Columns[j].ColumnName));
+					sb.Replace("R[" + s_List.Tables[0].Columns[j].ColumnName + "]", HttpUtility.HtmlEncode(s_List.GetString(i, s_List.Tables[0].Columns[j].ColumnName)));
 				}
 				HttpContext.Current.Response.Write(sb.ToString());
 			}
@@ -281,7 +281,7 @@ namespace Partial
 
 				for (int j = 0; j < s_List.Tables[0].Columns.Count; j++)
 				{
-					sb.Replace("R[" + s_List.Tables[0].Columns[j].ColumnName + "]", s_List.GetString(i, s_List.Tables[0].Columns[j].ColumnName));
+					sb.Replace("R[" + s_List.Tables[0].Columns[j].ColumnName + "]", HttpUtility.HtmlEncode(s_List.GetString(i, s_List.Tables[0].Columns[j].ColumnName)));
 				}
 
 				HttpContext.Current.Response.Write(sb.ToString());
@@ -396,7 +396,7 @@ namespace Partial
 				sb.Replace("R[TdCss]", (dbTicket.Type == 2 ? "normal" : (s_List.GetInt(i, "Lock") > 0 ? "disabled" : "normal")));
 				for (int j = 0; j < s_List.Tables[0].Columns.Count; j++)
 				{
-					sb.Replace("R[" + s_List.Tables[0].Columns[j].ColumnName + "]", s_List.GetString(i, s_List.Tables[0].Columns[j].ColumnName));
+					sb.Replace("R[" + s_List.Tables[0].Columns[j].ColumnName + "]", HttpUtility.HtmlEncode(s_List.GetString(i, s_List.Tables[0].Columns[j].ColumnName)));
 				}
 				HttpContext.Current.Response.Write(sb.ToString());
 			}

@@ -94,7 +94,7 @@ namespace Partial
 			template.Header.Replace("$ThumbUrl$", dbFile == null ? "Template/Image/ExtensionBig/unkonwn.gif" : HttpUtility.HtmlEncode(Base.IsNull(dbFile.Thumb) ? "Template/Image/ExtensionBig/" + dbFile.Extension + ".gif" : dbFile.Thumb));
 			template.Header.Replace("$First$", dbFile == null ? "" : dbFile.First.ToString());
 			template.Header.Replace("$Last$", dbFile == null ? "" : dbFile.Last.ToString());
-			template.Header.Replace("$CanDownload$", dbPopem.PopemDownload ? "" : "style=\"display:none;\"");
+			template.Header.Replace("$CanDownload$", dbPopem != null && dbPopem.PopemDownload ? "" : "style=\"display:none;\"");
 			HttpContext.Current.Response.Write(template.Header.ToString());
 			foreach (string key in tags.Keys)
 			{
@@ -149,7 +149,7 @@ namespace Partial
 			TemplateRepeater template = WebCache.GetTemplateRepeater(templateFile, DateTime.Now.AddHours(1));
 			template.Header.Replace("$Local$", Current.Path);
 			template.Header.Replace("$FileId$", FileId.ToString());
-			template.Header.Replace("$CanDownload$", dbPopem.PopemDownload ? "" : "style=\"display:none;\"");
+			template.Header.Replace("$CanDownload$", dbPopem != null && dbPopem.PopemDownload ? "" : "style=\"display:none;\"");
 			HttpContext.Current.Response.Write(template.Header.ToString());
 			for (int I = 0; I < dataSet.RowCount; I++)
 			{
@@ -179,7 +179,7 @@ namespace Partial
 			template.Header.Replace("$VouchCount$", dbFile == null ? "0" : dbFile.VouchCount.ToString());
 			template.Header.Replace("$PostDisabled$", ticket.UserId > 0 ? (dbFile == null ? "disabled" : dbFile.Topic ? "" : "disabled") : "disabled");
 			template.Header.Replace("$VoteDisabled$", ticket.UserId > 0 ? (dbFile == null ? "disabled" : dbFile.Vote ? "" : "disabled") : "disabled");
-			template.Header.Replace("$CanDownload$", dbPopem.PopemDownload ? "" : "style=\"display:none;\"");
+			template.Header.Replace("$CanDownload$", dbPopem != null && dbPopem.PopemDownload ? "" : "style=\"display:none;\"");
 			HttpContext.Current.Response.Write(template.Header.ToString());
 			for (int I = 0; I < dataSet.RowCount; I++)
 			{
@@ -219,7 +219,7 @@ namespace Partial
 			output.Replace("$Remark$", hashTable == null ? "" : Base.ToHTML(hashTable.GetString("Remark")));
 			output.Replace("$OwnerName$", hashTable == null ? "" : HttpUtility.HtmlEncode(hashTable.GetString("OwnerName")));
 			output.Replace("$First$", hashTable == null ? "" : HttpUtility.HtmlEncode(hashTable.GetString("First")));
-			output.Replace("$CanDownload$", dbPopem.PopemDownload ? "" : "style=\"display:none;\"");
+			output.Replace("$CanDownload$", dbPopem != null && dbPopem.PopemDownload ? "" : "style=\"display:none;\"");
 			HttpContext.Current.Response.Write(output.ToString());
 		}
 
@@ -232,7 +232,7 @@ namespace Partial
 			StringBuilder output = new StringBuilder(templateText);
 			output.Replace("$Local$", Current.Path);
 			output.Replace("$FileId$", FileId.ToString());
-			output.Replace("$CanDownload$", dbPopem.PopemDownload ? "" : "style=\"display:none;\"");
+			output.Replace("$CanDownload$", dbPopem != null && dbPopem.PopemDownload ? "" : "style=\"display:none;\"");
 			HttpContext.Current.Response.Write(output.ToString());
 		}
 

@@ -55,13 +55,13 @@ namespace Process
       ElementHtml=Partial.Control.Text("Attribute" + DataSet.GetInt(i,"AttributeId"),DataSet.GetString(i,"Name"),"text",0,(DataSet.GetInt(i,"Required")==1),DataSet.GetString(i,"DefaultValue"));break;
     }
     ItemBuilder.Replace("R[Id]","Attribute" + DataSet.GetInt(i,"AttributeId"));
-    ItemBuilder.Replace("R[Name]",DataSet.GetString(i,"Name") + "：");
+    ItemBuilder.Replace("R[Name]",System.Web.HttpUtility.HtmlEncode(DataSet.GetString(i,"Name")) + "：");
     ItemBuilder.Replace("R[Required]",(DataSet.GetInt(i,"Required")==1?"*":"&nbsp;"));
     ItemBuilder.Replace("R[Element]",ElementHtml);
     // 显示提示信息
     if(!Base.IsNull(DataSet.GetString(i,"Remark")))
     {
-     ItemBuilder.Replace("R[Hint]","<li><span id=\"Attribute" + DataSet.GetInt(i,"AttributeId") + "Hint\" class=\"hint\">" + DataSet.GetString(i,"Remark") + "</span></li>");
+     ItemBuilder.Replace("R[Hint]","<li><span id=\"Attribute" + DataSet.GetInt(i,"AttributeId") + "Hint\" class=\"hint\">" + System.Web.HttpUtility.HtmlEncode(DataSet.GetString(i,"Remark")) + "</span></li>");
     }
     else
     {
@@ -107,7 +107,7 @@ namespace Process
    HtmlBuilder.Append(Repeater.Header.ToString());
    foreach(string Id in TagHashTable.Keys)
    {
-    string[] Atrributes=Id.Split(Convert.ToChar("_"));
+    string[] Atrributes=Id.Split(new char[]{Convert.ToChar("_")},2);
     System.Text.StringBuilder ItemBuilder=new System.Text.StringBuilder(Repeater.Item.ToString());
     ItemBuilder.Replace("R[Id]","Attribute" + (Atrributes.Length>0?Atrributes[0]:""));
     ItemBuilder.Replace("R[Name]",System.Web.HttpUtility.HtmlEncode(Atrributes.Length>1?Atrributes[1]:"") + "：");
@@ -172,13 +172,13 @@ namespace Process
       ElementHtml=Partial.Control.Text("Attribute" + DataSet.GetInt(i,"AttributeId"),DataSet.GetString(i,"Name"),"text",0,(DataSet.GetInt(i,"Required")==1),TagHashTable.GetString(DataSet.GetString(i,"AttributeId")));break;
     }
     ItemBuilder.Replace("R[Id]","Attribute" + DataSet.GetInt(i,"AttributeId"));
-    ItemBuilder.Replace("R[Name]",DataSet.GetString(i,"Name") + "：");
+    ItemBuilder.Replace("R[Name]",System.Web.HttpUtility.HtmlEncode(DataSet.GetString(i,"Name")) + "：");
     ItemBuilder.Replace("R[Required]",DataSet.GetInt(i,"Required")==1?"*":"&nbsp;");
     ItemBuilder.Replace("R[Element]",ElementHtml);
     // 显示提示信息
     if(!Base.IsNull(DataSet.GetString(i,"Remark")))
     {
-     ItemBuilder.Replace("R[Hint]","<li><span id=\"Attribute" + DataSet.GetInt(i,"AttributeId") + "Hint\" class=\"hint\">" + DataSet.GetString(i,"Remark") + "</span></li>");
+     ItemBuilder.Replace("R[Hint]","<li><span id=\"Attribute" + DataSet.GetInt(i,"AttributeId") + "Hint\" class=\"hint\">" + System.Web.HttpUtility.HtmlEncode(DataSet.GetString(i,"Remark")) + "</span></li>");
     }
     else
     {
@@ -393,6 +393,12 @@ namespace Process
   public static ResultData DoDeleteAttribute(int AttributeId,string VerityId)
   {
    ResultData Result=new ResultData();
+   if(!Common.GetVerityId(VerityId))
+   {
+    Result.Result=4;
+    Result.Message="非正常意外操作";
+    return Result;
+   }
    DbAttribute Attribute=SqlDbAttribute.Detail(AttributeId);
    if(Attribute==null)
    {

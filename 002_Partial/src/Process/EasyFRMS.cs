@@ -56,7 +56,7 @@ namespace Process
                 StringBuilder TheBuilder = new StringBuilder();
                 TemplateRepeater TheRepeater = WebCache.GetTemplateRepeater(Belsalia.Current.PhysicalPath + "Template\\Broswer\\Resource" + (Thumb ? "List" : "Thumb") + ".htm", DateTime.Now.AddHours(1));
                 TheRepeater.Header.Replace("$Local$", Belsalia.Current.Path);
-                TheRepeater.Header.Replace("$Title$", Belsalia.Base.IsNull(Keyword) ? Path : "搜索关键词“" + Keyword + "”结果");
+                TheRepeater.Header.Replace("$Title$", HttpUtility.HtmlEncode(Belsalia.Base.IsNull(Keyword) ? Path : "搜索关键词“" + Keyword + "”结果"));
                 TheRepeater.Header.Replace("$StorageId$", StorageId.ToString());
                 TheRepeater.Header.Replace("$FolderId$", FolderId.ToString());
                 TheRepeater.Header.Replace("$CanCreate$", CanCreate ? "true" : "false");
@@ -78,7 +78,7 @@ namespace Process
                     TheRepeat.Replace("R[DoDownload]", CanDownload > 0 ? "<a href=\"javascript:__LISTVIEW.ItemDownload('" + ResourceId + "');\" title=\"下载\"><img src=\"" + Belsalia.Current.Path + "Template/Image/icon_action_download.gif\" align=\"absmiddle\" /></a>" : "");
                     for (int j = 0; j < TheResource.Tables[0].Columns.Count; j++)
                     {
-                        TheRepeat.Replace("R[" + TheResource.Tables[0].Columns[j].ColumnName + "]", TheResource.GetString(i, TheResource.Tables[0].Columns[j].ColumnName));
+                        TheRepeat.Replace("R[" + TheResource.Tables[0].Columns[j].ColumnName + "]", HttpUtility.HtmlEncode(TheResource.GetString(i, TheResource.Tables[0].Columns[j].ColumnName)));
                     }
                     TheBuilder.Append(TheRepeat.ToString());
                 }
@@ -240,13 +240,16 @@ namespace Process
         {
             get
             {
-                string Logs = string.Empty;
-                foreach (Object Item in _Logs)
+                lock (_Logs.SyncRoot)
                 {
-                    Logs += Item.ToString() + "\r\n";
+                    string Logs = string.Empty;
+                    foreach (Object Item in _Logs)
+                    {
+                        Logs += Item.ToString() + "\r\n";
+                    }
+                    _Logs.Clear();
+                    return Logs;
                 }
-                _Logs.Clear();
-                return Logs;
             }
         }
 
@@ -257,7 +260,7 @@ namespace Process
             _Resources = Resources;
             _OwnerId = User.GetTicket(false).UserId;
             _OwnerIP = Belsalia.Current.UserAddress;
-            _Logs = new ArrayList();
+            _Logs = ArrayList.Synchronized(new ArrayList());
             _PhysicalPath = Belsalia.Current.PhysicalPath;
             _UserTicket = WindowsIdentity.GetCurrent();
             this._Main = new Thread(this.ThreadStart);
@@ -267,7 +270,7 @@ namespace Process
         public void ThreadStart()
         {
             WindowsIdentity _User = new WindowsIdentity(_UserTicket.Token);
-            _User.Impersonate();
+            WindowsImpersonationContext _Context = _User.Impersonate();
             _Logs.Add("[" + DateTime.Now.ToString("HH-mm-ss") + "]开始删除文件资源");
             foreach (string Id in _Resources.Keys)
             {
@@ -281,6 +284,8 @@ namespace Process
             }
             _State = 2;
             _Logs.Add("[" + DateTime.Now.ToString("HH-mm-ss") + "]文件资源删除完毕");
+            _Context.Undo();
+            _User.Dispose();
         }
 
         public void ThreadDeleteFolder(int FolderId)
@@ -344,13 +349,16 @@ namespace Process
         {
             get
             {
-                string Logs = string.Empty;
-                foreach (Object Item in _Logs)
+                lock (_Logs.SyncRoot)
                 {
-                    Logs += Item.ToString() + "\r\n";
+                    string Logs = string.Empty;
+                    foreach (Object Item in _Logs)
+                    {
+                        Logs += Item.ToString() + "\r\n";
+                    }
+                    _Logs.Clear();
+                    return Logs;
                 }
-                _Logs.Clear();
-                return Logs;
             }
         }
 
@@ -364,7 +372,7 @@ namespace Process
             _Mode = SameMode;
             _OwnerId = User.GetTicket(false).UserId;
             _OwnerIP = Belsalia.Current.UserAddress;
-            _Logs = new ArrayList();
+            _Logs = ArrayList.Synchronized(new ArrayList());
             _PhysicalPath = Belsalia.Current.PhysicalPath;
             _UserTicket = WindowsIdentity.GetCurrent();
             this._Main = new Thread(this.ThreadStart);
@@ -374,7 +382,7 @@ namespace Process
         public void ThreadStart()
         {
             WindowsIdentity _User = new WindowsIdentity(_UserTicket.Token);
-            _User.Impersonate();
+            WindowsImpersonationContext _Context = _User.Impersonate();
             _Logs.Add("[" + DateTime.Now.ToString("HH-mm-ss") + "]开始移动文件资源");
             foreach (string Id in _Resources.Keys)
             {
@@ -388,6 +396,8 @@ namespace Process
             }
             _State = 2;
             _Logs.Add("[" + DateTime.Now.ToString("HH-mm-ss") + "]文件资源移动完毕");
+            _Context.Undo();
+            _User.Dispose();
         }
 
         public void ThreadMoveFolder(int FolderId, int ParentId)
@@ -456,13 +466,16 @@ namespace Process
         {
             get
             {
-                string Logs = string.Empty;
-                foreach (Object Item in _Logs)
+                lock (_Logs.SyncRoot)
                 {
-                    Logs += Item.ToString() + "\r\n";
+                    string Logs = string.Empty;
+                    foreach (Object Item in _Logs)
+                    {
+                        Logs += Item.ToString() + "\r\n";
+                    }
+                    _Logs.Clear();
+                    return Logs;
                 }
-                _Logs.Clear();
-                return Logs;
             }
         }
 
@@ -476,7 +489,7 @@ namespace Process
             _Mode = SameMode;
             _OwnerId = User.GetTicket(false).UserId;
             _OwnerIP = Belsalia.Current.UserAddress;
-            _Logs = new ArrayList();
+            _Logs = ArrayList.Synchronized(new ArrayList());
             _PhysicalPath = Belsalia.Current.PhysicalPath;
             _UserTicket = WindowsIdentity.GetCurrent();
             this._Main = new Thread(this.ThreadStart);
@@ -486,7 +499,7 @@ namespace Process
         public void ThreadStart()
         {
             WindowsIdentity _User = new WindowsIdentity(_UserTicket.Token);
-            _User.Impersonate();
+            WindowsImpersonationContext _Context = _User.Impersonate();
             _Logs.Add("[" + DateTime.Now.ToString("HH-mm-ss") + "]开始复制文件资源");
             foreach (string Id in _Resources.Keys)
             {
@@ -500,6 +513,8 @@ namespace Process
             }
             _State = 2;
             _Logs.Add("[" + DateTime.Now.ToString("HH-mm-ss") + "]文件资源复制完毕");
+            _Context.Undo();
+            _User.Dispose();
         }
 
         public void ThreadCopyFolder(int FolderId, int ParentId)

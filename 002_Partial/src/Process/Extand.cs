@@ -134,7 +134,7 @@ namespace Process
                 s.Replace("R[Id]", "UserExtand" + dt.GetInt(i, "ExtandId"));
                 s.Replace("R[Name]", dt.GetString(i, "Name") + "：");
                 s.Replace("R[Required]", "&nbsp;");
-                s.Replace("R[Element]", Extand == null ? "" : Extand.GetString(dt.GetString(i, "Name")));
+                s.Replace("R[Element]", Extand == null ? "" : System.Web.HttpUtility.HtmlEncode(Extand.GetString(dt.GetString(i, "Name"))));
                 sb.Append(s.ToString());
             }
             sb.Append(tr.Footer.ToString());

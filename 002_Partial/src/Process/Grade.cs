@@ -41,11 +41,11 @@ namespace Process
                 }
                 if (TheData.GetString(i, "GradeId") == Value || (TheData.GetInt(i, "IsDefault") == 1 && Base.IsNull(Value)))
                 {
-                    h.Append("<option value=\"" + TheData.GetString(i, "GradeId") + "\" selected>" + TheData.GetString(i, "Name") + "</option>");
+                    h.Append("<option value=\"" + TheData.GetString(i, "GradeId") + "\" selected>" + HttpUtility.HtmlEncode(TheData.GetString(i, "Name")) + "</option>");
                 }
                 else
                 {
-                    h.Append("<option value=\"" + TheData.GetString(i, "GradeId") + "\">" + TheData.GetString(i, "Name") + "</option>");
+                    h.Append("<option value=\"" + TheData.GetString(i, "GradeId") + "\">" + HttpUtility.HtmlEncode(TheData.GetString(i, "Name")) + "</option>");
                 }
             }
 

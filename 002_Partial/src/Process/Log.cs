@@ -43,7 +43,7 @@ namespace Process
 
                 for (int i = 0; i < TheData.Tables[0].Columns.Count; i++)
                 {
-                    w.Replace("R[" + TheData.Tables[0].Columns[i].ColumnName + "]", TheData.GetString(j, TheData.Tables[0].Columns[i].ColumnName));
+                    w.Replace("R[" + TheData.Tables[0].Columns[i].ColumnName + "]", HttpUtility.HtmlEncode(TheData.GetString(j, TheData.Tables[0].Columns[i].ColumnName)));
                 }
 
                 h.Append(w.ToString());

@@ -63,7 +63,7 @@ namespace Process
 				StringBuilder tmpBuilder = new StringBuilder(Tr.Item.ToString());
 				tmpBuilder.Replace("$Local$", Current.Path);
 				tmpBuilder.Replace("R[MessageId]", DsData.GetString(Loop, "MessageId"));
-				tmpBuilder.Replace("R[Name]",  		DsData.GetString(Loop, "Name"));
+				tmpBuilder.Replace("R[Name]",  		HttpUtility.HtmlEncode(DsData.GetString(Loop, "Name")));
 				tmpBuilder.Replace("R[State]",  		DsData.GetString(Loop, "State"));
 				Builder.Append(tmpBuilder.ToString());
 			}

@@ -43,12 +43,14 @@ namespace Process
         public string Logs
         {
             get { 
-                string oString=string.Empty;
-                foreach (object oEntry in _Logs) {
-                    oString+=oEntry.ToString()+"\r\n";
+                lock (_Logs.SyncRoot) {
+                    string oString=string.Empty;
+                    foreach (object oEntry in _Logs) {
+                        oString+=oEntry.ToString()+"\r\n";
+                    }
+                    _Logs.Clear();
+                    return oString; 
                 }
-                _Logs.Clear();
-                return oString; 
             }
         }
 
@@ -68,7 +70,7 @@ namespace Process
             _Numeric = Numeric;
             _OwnerId = User.GetTicket(false).UserId;
             _OwnerIP = Current.UserAddress;
-            _Logs = new ArrayList();
+            _Logs = ArrayList.Synchronized(new ArrayList());
             _PhysicalPath=Current.PhysicalPath;
             _UserTicket = WindowsIdentity.GetCurrent();
             _Main = new Thread(ThreadStart);
@@ -81,7 +83,7 @@ namespace Process
         public void ThreadStart()
         {
             WindowsIdentity oTicket = new WindowsIdentity(_UserTicket.Token);
-            oTicket.Impersonate();
+            WindowsImpersonationContext oContext = oTicket.Impersonate();
             _Logs.Add("[" + DateTime.Now.ToString("HH-mm-ss") + "]开始重命名文件资源");
             foreach (string oEntry in _Resources.Keys)
             {
@@ -105,6 +107,8 @@ namespace Process
             }
             _State=2;
             _Logs.Add("[" + DateTime.Now.ToString("HH-mm-ss") + "]文件资源重命名完毕");
+            oContext.Undo();
+            oTicket.Dispose();
         }
 
         /// <summary>

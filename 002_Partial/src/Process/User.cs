@@ -574,7 +574,7 @@ namespace Process
                 string oHeaderPath=string.Empty;   //旧头像图片路径
                 string oFilename = SFile.GetGuidFilename("jpg");
                 string oFilepath = Belsalia.Current.PhysicalPath + "Data\\Header\\header_" + oFilename;
-                Fileing.SaveHeaderByImage(120, 120, UploadFile.InputStream, oFilepath);  //保存头像图片
+                Fileing.SaveHeaderByImage(120, 120, UploadFile == null ? null : UploadFile.InputStream, oFilepath);  //保存头像图片
                 if (!string.IsNullOrEmpty(oFilepath) && System.IO.File.Exists(oFilepath))
                 {
                     oHeaderPath=curDbUser.Header;
@@ -606,7 +606,7 @@ namespace Process
                 }
                 else
                 {
-                    if (!Base.IsNull(oHeaderPath))
+                    if (System.IO.File.Exists(oFilepath))
                     {
                         Fileing.Delete(SFile.GetPhysicalPath(Belsalia.Current.PhysicalPath, curDbUser.Header));
                     }
@@ -628,6 +628,12 @@ namespace Process
         public static ResultData DoClear(int UserId,string VerityId)
         {
             ResultData rd = new ResultData();
+            if (!Common.GetVerityId(VerityId))
+            {
+                rd.Result = 4;
+                rd.Message = "非正常意外操作";
+                return rd;
+            }
             DbUser curDbUser=SqlDbUser.Detail(UserId,true);
             if (curDbUser == null)
             {
@@ -657,6 +663,12 @@ namespace Process
         public static ResultData DoDelete(int UserId,string VerityId)
         {
             ResultData rd = new ResultData();
+            if (!Common.GetVerityId(VerityId))
+            {
+                rd.Result = 4;
+                rd.Message = "非正常意外操作";
+                return rd;
+            }
             DbUser curDbUser=SqlDbUser.Detail(UserId,true);
             if (curDbUser == null)
             {

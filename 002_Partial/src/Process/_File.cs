@@ -55,12 +55,12 @@ namespace Process
 
                 isb.Replace("R[CanSelected]", (CanRead > 0) ? "" : "disabled");
                 isb.Replace("R[ThumbUrl]", (CanRead > 0) ? Base.IsNull(db.GetString(i, "Thumb")) ? "Template/Image/ExtensionBig/" + db.GetString(i, "Extension") + ".gif" : db.GetString(i, "Thumb") : "Template/Image/icon_thumb_stop.gif");
-                isb.Replace("R[SubRemark]", (CanRead > 0) ? Base.SubString(db.GetString(i, "Remark"), 255) : "无权查看");
+                isb.Replace("R[SubRemark]", (CanRead > 0) ? HttpUtility.HtmlEncode(Base.SubString(db.GetString(i, "Remark"), 255)) : "无权查看");
                 isb.Replace("R[Css]", (CanRead > 0) ? "item" : "disabled");
                 isb.Replace("R[LengthName]", Base.ToSize(db.GetLong(i, "Length")));
 
                 for (int j = 0; j < db.Tables[0].Columns.Count; j++)
-                    isb.Replace("R[" + db.Tables[0].Columns[j].ColumnName + "]", db.GetString(i, db.Tables[0].Columns[j].ColumnName));
+                    isb.Replace("R[" + db.Tables[0].Columns[j].ColumnName + "]", HttpUtility.HtmlEncode(db.GetString(i, db.Tables[0].Columns[j].ColumnName)));
 
                 if (db.Tables[0].Rows[i]["Tags"] != null)
                 {
@@ -305,6 +305,12 @@ namespace Process
                 StorageCapacity = store.Capacity;
                 StorageUsed = store.Used;
             }
+            else
+            {
+                rst.Result = 3;
+                rst.Message = "存储设备不存在或已删除";
+                return rst;
+            }
 
             DbUser u = SqlDbUser.Detail(UserId, false);
             if (u == null)
@@ -328,7 +334,7 @@ namespace Process
                 rst.Message = "用户空间不足";
                 return rst;
             }
-            if (UserCapacity > 0 && (StorageUsed - file.Length + Content.Length) > StorageCapacity)
+            if ((StorageUsed - file.Length + Content.Length) > StorageCapacity)
             {
                 rst.Result = 9;
                 rst.Message = "存储设备空间不足";
@@ -407,6 +413,12 @@ namespace Process
                 StorageCapacity = store.Capacity;
                 StorageUsed = store.Used;
             }
+            else
+            {
+                rst.Result = 3;
+                rst.Message = "存储设备不存在或已删除";
+                return rst;
+            }
 
             DbUser u = SqlDbUser.Detail(UserId, false);
             if (u == null)
@@ -430,7 +442,7 @@ namespace Process
                 rst.Message = "用户空间不足";
                 return rst;
             }
-            if (UserCapacity > 0 && (StorageUsed - file.Length + FileData.ContentLength) > StorageCapacity)
+            if ((StorageUsed - file.Length + FileData.ContentLength) > StorageCapacity)
             {
                 rst.Result = 9;
                 rst.Message = "存储设备空间不足";
@@ -672,7 +684,7 @@ namespace Process
                                 {
                                     rst = Fileing.Move(file, ref f, PhysicalPath);
                                 }
-                                rst = DoDelete(ccId, OwnerId, OwnerIP, PhysicalPath);
+                                if (rst.Result == 0) rst = DoDelete(ccId, OwnerId, OwnerIP, PhysicalPath);
                                 if (rst.Result == 0)
                                 {
                                     rst = SqlDbFile.Add(f);
@@ -725,7 +737,7 @@ namespace Process
                             rst = Fileing.Move(file, ref f, PhysicalPath);
                         }
 
-                        rst = SqlDbFile.Add(f);
+                        if (rst.Result == 0) rst = SqlDbFile.Add(f);
                         if (rst.Result == 0)
                         {
                             SDataSet sd = SqlDbFile.GetTags(FileId);
@@ -823,7 +835,7 @@ namespace Process
                                 {
                                     rst = Fileing.Copy(file, ref f, PhysicalPath);
                                 }
-                                rst = DoDelete(ccId, OwnerId, OwnerIP, PhysicalPath);
+                                if (rst.Result == 0) rst = DoDelete(ccId, OwnerId, OwnerIP, PhysicalPath);
                                 if (rst.Result == 0)
                                 {
                                     rst = SqlDbFile.Add(f);
@@ -875,7 +887,7 @@ namespace Process
                             rst = Fileing.Copy(file, ref f, PhysicalPath);
                         }
 
-                        rst = SqlDbFile.Add(f);
+                        if (rst.Result == 0) rst = SqlDbFile.Add(f);
                         if (rst.Result == 0)
                         {
                             SDataSet sd = SqlDbFile.GetTags(FileId);

@@ -793,11 +793,18 @@ namespace Partial
             }
         }
 
+        // A user manager without SetConfig reaches only the users of his own grade, as UserSummary lists them.
+        private static Boolean CanReachUser(DbTicket Ticket, Int32 UserId)
+        {
+            if (Ticket.SetConfig) return true;
+            DbUser TicketUser = SqlDbUser.Detail(Ticket.UserId, false), RecordGrade = SqlDbUser.Detail(UserId, false);
+            return RecordGrade == null || (TicketUser != null && TicketUser.GradeId == RecordGrade.GradeId);
+        }
+
         public static void UserEdit(Int32 UserId)
         {
             DbTicket Ticket = Process.User.GetTicket(true);
-            DbUser TicketUser = SqlDbUser.Detail(Ticket.UserId, false), RecordGrade = SqlDbUser.Detail(UserId, false);
-            if (Ticket.SetUser && (Ticket.SetConfig || RecordGrade == null || (TicketUser != null && TicketUser.GradeId == RecordGrade.GradeId)))
+            if (Ticket.SetUser && CanReachUser(Ticket, UserId))
             {
                 DbUser RecordBase = SqlDbUser.Detail(UserId, true);
                 String EditPath = Current.PhysicalPath + "Template\\System\\User\\Edit.htm";
@@ -855,8 +862,7 @@ namespace Partial
         public static void UserDetail(Int32 UserId)
         {
             DbTicket Ticket = Process.User.GetTicket(true);
-            DbUser TicketUser = SqlDbUser.Detail(Ticket.UserId, false), RecordGrade = SqlDbUser.Detail(UserId, false);
-            if (Ticket.SetUser && (Ticket.SetConfig || RecordGrade == null || (TicketUser != null && TicketUser.GradeId == RecordGrade.GradeId)))
+            if (Ticket.SetUser && CanReachUser(Ticket, UserId))
             {
                 DbUser RecordBase = SqlDbUser.Detail(UserId, true);
                 String DetailPath = Current.PhysicalPath + "Template\\System\\User\\Detail.htm";

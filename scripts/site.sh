@@ -28,7 +28,7 @@ site_db() {
     mariadb --no-defaults --socket="$sock" -uroot -e "CREATE DATABASE easyfr CHARACTER SET utf8mb4 COLLATE utf8mb4_unicode_ci;
       CREATE USER 'easyfr'@'127.0.0.1' IDENTIFIED BY 'easyfr'; GRANT ALL PRIVILEGES ON easyfr.* TO 'easyfr'@'127.0.0.1';
       GRANT SELECT ON mysql.proc TO 'easyfr'@'127.0.0.1';"
-    for f in "$ROOT"/001_BelsaliaComponent/sql/*.sql; do
+    for f in "$ROOT"/sql/*.sql; do
       mariadb --no-defaults --socket="$sock" -uroot easyfr < "$f" || { echo "loading $f failed" >&2; return 1; }
     done
   fi

@@ -33,9 +33,9 @@ BEGIN
 END //
 
 -- The user's own row on the folder (FolderId > 0) or else on the storage; the same columns as ET_POPEM_GET.
-CREATE PROCEDURE ET_POPEM_GETUSER(IN UserId INT, IN StoregeId INT, IN FolderId INT, OUT ReturnValue INT)
+CREATE PROCEDURE ET_POPEM_GETUSER(IN UserId INT, IN StorageId INT, IN FolderId INT, OUT ReturnValue INT)
 BEGIN
-  CALL ET_POPEM_GET(UserId, 3, IF(FolderId > 0, FolderId, StoregeId), IF(FolderId > 0, 2, 1), ReturnValue);
+  CALL ET_POPEM_GET(UserId, 3, IF(FolderId > 0, FolderId, StorageId), IF(FolderId > 0, 2, 1), ReturnValue);
 END //
 
 -- Adds or overwrites one row. 0 set, 1 the owner (grade / level / user) does not exist, 2 the resource does not exist.

@@ -424,7 +424,7 @@ namespace Partial
                 templateBuilder.Replace("$RecvName$", message.RecvUsername);
                 templateBuilder.Replace("$SendId$", message.SendId.ToString());
                 templateBuilder.Replace("$SendName$", message.SendUsername);
-                templateBuilder.Replace("$First$", message.Frist.ToString());
+                templateBuilder.Replace("$First$", message.First.ToString());
                 templateBuilder.Replace("$Last$", message.Last.ToString());
                 templateBuilder.Replace("$Affixs$", Process.Message.GetAffixsList(MessageId));
             }

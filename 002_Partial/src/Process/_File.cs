@@ -348,7 +348,7 @@ namespace Process
             f.Preview = file.Preview;
             f.Filename = file.Filename;
 
-            rst = Fileing.SaveRewriteDate(store.Path, Content, ref file);
+            rst = Fileing.SaveRewriteData(store.Path, Content, ref file);
             if (rst.Result == 0)
             {
                 file.Name = Filename;

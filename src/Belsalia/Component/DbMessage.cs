@@ -20,7 +20,7 @@ namespace Belsalia.Component
 		public int State;
 		public int Type;
 		public int Files;
-		public DateTime Frist;
+		public DateTime First;
 		public DateTime Last;
 		public string StateName{get{switch(State){case 1:return "已读";default:return "未读";}}}
 		/// <summary>

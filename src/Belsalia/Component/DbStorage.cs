@@ -30,29 +30,29 @@ namespace Belsalia.Component
 		{
 			get
 			{
-				ResultData file = new ResultData();
+				ResultData TheResultData = new ResultData();
 				// Result mirrors the state code for 0 to 2; any other code becomes 3 with the
 				// cannot-read message.
 				switch(SFile.GetPathState(Path))
 				{
 					case 0:
-						file.Result = 0;
-						file.Message = "此路径具备完全控制权限";
+						TheResultData.Result = 0;
+						TheResultData.Message = "此路径具备完全控制权限";
 						break;
 					case 1:
-						file.Result = 1;
-						file.Message = "此路径没有可写权限";
+						TheResultData.Result = 1;
+						TheResultData.Message = "此路径没有可写权限";
 						break;
 					case 2:
-						file.Result = 2;
-						file.Message = "此路径没有创建子目录权限";
+						TheResultData.Result = 2;
+						TheResultData.Message = "此路径没有创建子目录权限";
 						break;
 					default:
-						file.Result = 3;
-						file.Message = "无法获取路径状态";
+						TheResultData.Result = 3;
+						TheResultData.Message = "无法获取路径状态";
 						break;
 				}
-				return file;
+				return TheResultData;
 			}
 		}
 	}

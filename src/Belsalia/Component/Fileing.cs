@@ -81,7 +81,7 @@ namespace Belsalia.Component
                     {
                         NewFile.Thumb = string.Empty;
                         NewFile.Preview = string.Empty;
-                        NewFile.Remark = (Base.Length(Content) > 0x76c) ? Base.SubString(Content, 0x76c) : Content;
+                        NewFile.Remark = (Base.Length(Content) > 1900) ? Base.SubString(Content, 1900) : Content;
                         if (!(string.IsNullOrEmpty(filename) || !File.Exists(filename)))
                         {
                             NewFile.Extension = extension;
@@ -99,7 +99,7 @@ namespace Belsalia.Component
             return data;
         }
 
-        public static ResultData SaveRewriteDate(string UploadPath, string Content, ref DbFile OldFile)
+        public static ResultData SaveRewriteData(string UploadPath, string Content, ref DbFile OldFile)
         {
             ResultData data = new ResultData();
             if (!Base.IsNull(Content))
@@ -125,7 +125,7 @@ namespace Belsalia.Component
                 {
                     OldFile.Thumb = string.Empty;
                     OldFile.Preview = string.Empty;
-                    OldFile.Remark = (Base.Length(Content) > 0x76c) ? Base.SubString(Content, 0x76c) : Content;
+                    OldFile.Remark = (Base.Length(Content) > 1900) ? Base.SubString(Content, 1900) : Content;
                     if (!(string.IsNullOrEmpty(filename) || !File.Exists(filename)))
                     {
                         OldFile.Extension = extension;
@@ -162,7 +162,7 @@ namespace Belsalia.Component
                 string guidName = SFile.GetGuidFilename(string.Empty);
                 string physicalPath = SFile.GetPhysicalPath(UploadPath, extension);
                 string filename = SFile.GetPhysicalPath(physicalPath, guidName + extension);
-                Size empty = new Size();
+                Size size = new Size();
                 data = SqlDbResource.CanAdd(NewFile.Name, NewFile.OwnerId, NewFile.StorageId, NewFile.FolderId, extension, 3);
                 if (data.Result == 0)
                 {
@@ -196,14 +196,14 @@ namespace Belsalia.Component
                                 previewPath = SFile.GetPhysicalPath(physicalPath, "pre_" + guidName + "jpg");
                                 thumbUrl = "Data/Thumb/th_" + guidName + "jpg";
                                 previewUrl = extension + @"\pre_" + guidName + @"jpg";
-                                SavePreviewByImage(560.0, filename, previewPath, Current.PhysicalPath, ref empty);
-                                SaveThumbByImage(90, 0x44, previewPath, thumbPath);
+                                SavePreviewByImage(560.0, filename, previewPath, Current.PhysicalPath, ref size);
+                                SaveThumbByImage(90, 68, previewPath, thumbPath);
                                 Hashtable imageExifInfo = Belsalia.Extand.SFileInfo.GetImageExifInfo(filename);
                                 Specials.Add("1", Base.ToString(imageExifInfo["Camera"]).Replace("\0", ""));
                                 Specials.Add("2", Base.ToString(imageExifInfo["Model"]).Replace("\0", ""));
-                                Specials.Add("3", empty.Width.ToString());
-                                Specials.Add("4", empty.Height.ToString());
-                                string[] dateParts = Base.ToString(imageExifInfo["Make"]).Split(new char[] { Convert.ToChar(" ") });
+                                Specials.Add("3", size.Width.ToString());
+                                Specials.Add("4", size.Height.ToString());
+                                string[] dateParts = Base.ToString(imageExifInfo["Make"]).Split(' ');
                                 if (dateParts.Length == 2)
                                 {
                                     NewFile.First = Base.ToDateTime(dateParts[0].Replace(":", "-") + " " + dateParts[1]);
@@ -220,13 +220,13 @@ namespace Belsalia.Component
                                 previewPath = SFile.GetPhysicalPath(physicalPath, "pre_" + guidName + "jpg");
                                 thumbUrl = "Data/Thumb/th_" + guidName + "jpg";
                                 previewUrl = extension + @"\pre_" + guidName + @"jpg";
-                                SaveTempByPsd(filename, tempPath, ref empty);
+                                SaveTempByPsd(filename, tempPath, ref size);
                                 SavePreviewByPsd(560.0, tempPath, previewPath, Current.PhysicalPath);
-                                SaveThumbByPsd(90, 0x44, previewPath, thumbPath);
+                                SaveThumbByPsd(90, 68, previewPath, thumbPath);
                                 Delete(tempPath);
-                                Specials.Add("1", Base.ToString("PhotoShop"));
-                                Specials.Add("3", empty.Width.ToString());
-                                Specials.Add("4", empty.Height.ToString());
+                                Specials.Add("1", "PhotoShop");
+                                Specials.Add("3", size.Width.ToString());
+                                Specials.Add("4", size.Height.ToString());
                                 break;
 
                             case "icon":
@@ -236,9 +236,9 @@ namespace Belsalia.Component
                                 previewPath = string.Empty;
                                 thumbUrl = "Data/Thumb/th_" + guidName + "jpg";
                                 previewUrl = string.Empty;
-                                SaveThumbByIcon(90, 0x44, filename, thumbPath, ref empty);
-                                Specials.Add("3", empty.Width.ToString());
-                                Specials.Add("4", empty.Height.ToString());
+                                SaveThumbByIcon(90, 68, filename, thumbPath, ref size);
+                                Specials.Add("3", size.Width.ToString());
+                                Specials.Add("4", size.Height.ToString());
                                 break;
 
                             case "exe":
@@ -252,7 +252,7 @@ namespace Belsalia.Component
                                     previewUrl = string.Empty;
                                     Belsalia.Extand.SoftInfo info = new Belsalia.Extand.SoftInfo();
                                     SaveTempByApplication(filename, tempPath, ref info);
-                                    SaveThumbByApplication(90, 0x44, tempPath, thumbPath);
+                                    SaveThumbByApplication(90, 68, tempPath, thumbPath);
                                     Delete(tempPath);
                                     Specials.Add("7", info.Company);
                                     break;
@@ -262,7 +262,7 @@ namespace Belsalia.Component
                                 previewPath = string.Empty;
                                 thumbUrl = "Data/Thumb/th_" + guidName + "jpg";
                                 previewUrl = string.Empty;
-                                SaveThumbByFlash(90, 0x44, filename, thumbPath);
+                                SaveThumbByFlash(90, 68, filename, thumbPath);
                                 break;
 
                             case "wmv":
@@ -282,7 +282,7 @@ namespace Belsalia.Component
                                 previewPath = SFile.GetPhysicalPath(physicalPath, "pre_" + guidName + "flv");
                                 thumbUrl = "Data/Thumb/th_" + guidName + "jpg";
                                 previewUrl = extension + @"\pre_" + guidName + @"flv";
-                                SaveThumbByVideo(90, 0x44, filename, thumbPath, Current.PhysicalPath + @"attach\ffmpeg\ffmpeg", Current.PhysicalPath + @"data\logs\");
+                                SaveThumbByVideo(90, 68, filename, thumbPath, Current.PhysicalPath + @"attach\ffmpeg\ffmpeg", Current.PhysicalPath + @"data\logs\");
                                 SavePreviewByVideo(filename, previewPath, Current.PhysicalPath + @"attach\ffmpeg\ffmpeg", Current.PhysicalPath + @"data\logs\");
                                 break;
 
@@ -304,7 +304,7 @@ namespace Belsalia.Component
                                 previewUrl = string.Empty;
                                 string content = string.Empty;
                                 SavePreviewByOffice(filename, ref content);
-                                NewFile.Remark = (Base.Length(content) > 0x76c) ? Base.SubString(content, 0x76c) : content;
+                                NewFile.Remark = (Base.Length(content) > 1900) ? Base.SubString(content, 1900) : content;
                                 break;
 
                             case "mp3":
@@ -363,7 +363,7 @@ namespace Belsalia.Component
                 string guidName = SFile.GetGuidFilename(string.Empty);
                 string physicalPath = SFile.GetPhysicalPath(UploadPath, extension);
                 string filename = SFile.GetPhysicalPath(physicalPath, guidName + extension);
-                Size empty = new Size();
+                Size size = new Size();
                 data = CreateDirectory(filename);
                 if (data.Result == 0)
                 {
@@ -394,14 +394,14 @@ namespace Belsalia.Component
                             previewPath = SFile.GetPhysicalPath(physicalPath, "pre_" + guidName + "jpg");
                             thumbUrl = "Data/Thumb/th_" + guidName + "jpg";
                             previewUrl = extension + @"\pre_" + guidName + @"jpg";
-                            SavePreviewByImage(560.0, filename, previewPath, Current.PhysicalPath, ref empty);
-                            SaveThumbByImage(90, 0x44, previewPath, thumbPath);
+                            SavePreviewByImage(560.0, filename, previewPath, Current.PhysicalPath, ref size);
+                            SaveThumbByImage(90, 68, previewPath, thumbPath);
                             Hashtable imageExifInfo = Belsalia.Extand.SFileInfo.GetImageExifInfo(filename);
                             Specials.Add("1", Base.ToString(imageExifInfo["Camera"]).Replace("\0", ""));
                             Specials.Add("2", Base.ToString(imageExifInfo["Model"]).Replace("\0", ""));
-                            Specials.Add("3", empty.Width.ToString());
-                            Specials.Add("4", empty.Height.ToString());
-                            string[] dateParts = Base.ToString(imageExifInfo["Make"]).Split(new char[] { Convert.ToChar(" ") });
+                            Specials.Add("3", size.Width.ToString());
+                            Specials.Add("4", size.Height.ToString());
+                            string[] dateParts = Base.ToString(imageExifInfo["Make"]).Split(' ');
                             if (dateParts.Length == 2)
                             {
                                 OldFile.First = Base.ToDateTime(dateParts[0].Replace(":", "-") + " " + dateParts[1]);
@@ -418,13 +418,13 @@ namespace Belsalia.Component
                             previewPath = SFile.GetPhysicalPath(physicalPath, "pre_" + guidName + "jpg");
                             thumbUrl = "Data/Thumb/th_" + guidName + "jpg";
                             previewUrl = extension + @"\pre_" + guidName + @"jpg";
-                            SaveTempByPsd(filename, tempPath, ref empty);
+                            SaveTempByPsd(filename, tempPath, ref size);
                             SavePreviewByPsd(560.0, tempPath, previewPath, Current.PhysicalPath);
-                            SaveThumbByPsd(90, 0x44, previewPath, thumbPath);
+                            SaveThumbByPsd(90, 68, previewPath, thumbPath);
                             Delete(tempPath);
-                            Specials.Add("1", Base.ToString("PhotoShop"));
-                            Specials.Add("3", empty.Width.ToString());
-                            Specials.Add("4", empty.Height.ToString());
+                            Specials.Add("1", "PhotoShop");
+                            Specials.Add("3", size.Width.ToString());
+                            Specials.Add("4", size.Height.ToString());
                             break;
 
                         case "icon":
@@ -434,9 +434,9 @@ namespace Belsalia.Component
                             previewPath = string.Empty;
                             thumbUrl = "Data/Thumb/th_" + guidName + "jpg";
                             previewUrl = string.Empty;
-                            SaveThumbByIcon(90, 0x44, filename, thumbPath, ref empty);
-                            Specials.Add("3", empty.Width.ToString());
-                            Specials.Add("4", empty.Height.ToString());
+                            SaveThumbByIcon(90, 68, filename, thumbPath, ref size);
+                            Specials.Add("3", size.Width.ToString());
+                            Specials.Add("4", size.Height.ToString());
                             break;
 
                         case "exe":
@@ -450,7 +450,7 @@ namespace Belsalia.Component
                                 previewUrl = string.Empty;
                                 Belsalia.Extand.SoftInfo info = new Belsalia.Extand.SoftInfo();
                                 SaveTempByApplication(filename, tempPath, ref info);
-                                SaveThumbByApplication(90, 0x44, tempPath, thumbPath);
+                                SaveThumbByApplication(90, 68, tempPath, thumbPath);
                                 Delete(tempPath);
                                 Specials.Add("7", info.Company);
                                 break;
@@ -460,7 +460,7 @@ namespace Belsalia.Component
                             previewPath = string.Empty;
                             thumbUrl = "Data/Thumb/th_" + guidName + "jpg";
                             previewUrl = string.Empty;
-                            SaveThumbByFlash(90, 0x44, filename, thumbPath);
+                            SaveThumbByFlash(90, 68, filename, thumbPath);
                             break;
 
                         case "wmv":
@@ -480,7 +480,7 @@ namespace Belsalia.Component
                             previewPath = SFile.GetPhysicalPath(physicalPath, "pre_" + guidName + "flv");
                             thumbUrl = "Data/Thumb/th_" + guidName + "jpg";
                             previewUrl = extension + @"\pre_" + guidName + @"flv";
-                            SaveThumbByVideo(90, 0x44, filename, thumbPath, Current.PhysicalPath + @"attach\ffmpeg\ffmpeg", Current.PhysicalPath + @"data\logs\");
+                            SaveThumbByVideo(90, 68, filename, thumbPath, Current.PhysicalPath + @"attach\ffmpeg\ffmpeg", Current.PhysicalPath + @"data\logs\");
                             SavePreviewByVideo(filename, previewPath, Current.PhysicalPath + @"attach\ffmpeg\ffmpeg", Current.PhysicalPath + @"data\logs\");
                             break;
 
@@ -502,7 +502,7 @@ namespace Belsalia.Component
                             previewUrl = string.Empty;
                             string content = string.Empty;
                             SavePreviewByOffice(filename, ref content);
-                            OldFile.Remark = (Base.Length(content) > 0x76c) ? Base.SubString(content, 0x76c) : content;
+                            OldFile.Remark = (Base.Length(content) > 1900) ? Base.SubString(content, 1900) : content;
                             break;
 
                         case "mp3":
@@ -555,7 +555,7 @@ namespace Belsalia.Component
                 string guidName = SFile.GetGuidFilename(string.Empty);
                 string physicalPath = SFile.GetPhysicalPath(UploadPath, extension);
                 string filename = SFile.GetPhysicalPath(physicalPath, guidName + extension);
-                System.Drawing.Size empty = new System.Drawing.Size();
+                System.Drawing.Size size = new System.Drawing.Size();
                 data = CreateDirectory(filename);
                 if (data.Result == 0)
                 {
@@ -600,8 +600,8 @@ namespace Belsalia.Component
                     string previewPath = SFile.GetPhysicalPath(physicalPath, "pre_" + guidName + "jpg");
                     string thumbUrl = "Data/Thumb/th_" + guidName + "jpg";
                     string previewUrl = extension + @"\pre_" + guidName + @"jpg";
-                    SavePreviewByImage(560.0, filename, previewPath, Current.PhysicalPath, ref empty);
-                    SaveThumbByImage(90, 0x44, previewPath, thumbPath);
+                    SavePreviewByImage(560.0, filename, previewPath, Current.PhysicalPath, ref size);
+                    SaveThumbByImage(90, 68, previewPath, thumbPath);
                     if (!(string.IsNullOrEmpty(thumbPath) || !File.Exists(thumbPath)))
                     {
                         OldFile.Thumb = thumbUrl;
@@ -633,7 +633,7 @@ namespace Belsalia.Component
                 string guidName = SFile.GetGuidFilename(string.Empty);
                 string physicalPath = SFile.GetPhysicalPath(UploadPath, extension);
                 string filename = SFile.GetPhysicalPath(physicalPath, guidName + extension);
-                System.Drawing.Size empty = new System.Drawing.Size();
+                System.Drawing.Size size = new System.Drawing.Size();
                 data = CreateDirectory(filename);
                 if (data.Result == 0)
                 {
@@ -678,8 +678,8 @@ namespace Belsalia.Component
                     string previewPath = SFile.GetPhysicalPath(physicalPath, "pre_" + guidName + "jpg");
                     string thumbUrl = "Data/Thumb/th_" + guidName + "jpg";
                     string previewUrl = extension + @"\pre_" + guidName + @"jpg";
-                    SavePreviewByImage(560.0, filename, previewPath, Current.PhysicalPath, ref empty);
-                    SaveThumbByImage(90, 0x44, previewPath, thumbPath);
+                    SavePreviewByImage(560.0, filename, previewPath, Current.PhysicalPath, ref size);
+                    SaveThumbByImage(90, 68, previewPath, thumbPath);
                     if (!(string.IsNullOrEmpty(thumbPath) || !File.Exists(thumbPath)))
                     {
                         OldFile.Thumb = thumbUrl;
@@ -714,8 +714,8 @@ namespace Belsalia.Component
                 byte[] outputBuffer = null;
                 try
                 {
-                    System.Drawing.Size empty = new System.Drawing.Size();
-                    outputBuffer = Belsalia.IO.SImage.CutImage(buffer, Width, Height, Belsalia.IO.PositionMode.Center, ref empty);
+                    System.Drawing.Size size = new System.Drawing.Size();
+                    outputBuffer = Belsalia.IO.SImage.CutImage(buffer, Width, Height, Belsalia.IO.PositionMode.Center, ref size);
                     data.Result = 0;
                     data.Message = "保存头像文件成功";
                 }
@@ -837,8 +837,8 @@ namespace Belsalia.Component
                 byte[] outputBuffer = null;
                 try
                 {
-                    System.Drawing.Size empty = new System.Drawing.Size();
-                    outputBuffer = Belsalia.IO.SImage.CenterImage(buffer, Width, Height, "White", Belsalia.IO.PositionMode.Center, ref empty);
+                    System.Drawing.Size size = new System.Drawing.Size();
+                    outputBuffer = Belsalia.IO.SImage.CenterImage(buffer, Width, Height, "White", Belsalia.IO.PositionMode.Center, ref size);
                     data.Result = 0;
                     data.Message = "保存 PSD 文件缩略图成功";
                 }
@@ -924,8 +924,8 @@ namespace Belsalia.Component
                 byte[] outputBuffer = null;
                 try
                 {
-                    System.Drawing.Size empty = new System.Drawing.Size();
-                    outputBuffer = Belsalia.IO.SImage.CenterImage(buffer, Width, Height, "White", Belsalia.IO.PositionMode.Center, ref empty);
+                    System.Drawing.Size size = new System.Drawing.Size();
+                    outputBuffer = Belsalia.IO.SImage.CenterImage(buffer, Width, Height, "White", Belsalia.IO.PositionMode.Center, ref size);
                     data.Result = 0;
                     data.Message = "保存图片文件缩略图成功";
                 }
@@ -1022,8 +1022,8 @@ namespace Belsalia.Component
                 byte[] outputBuffer = null;
                 try
                 {
-                    System.Drawing.Size empty = new System.Drawing.Size();
-                    outputBuffer = Belsalia.IO.SImage.CenterImage(buffer, Width, Height, "White", Belsalia.IO.PositionMode.Center, ref empty);
+                    System.Drawing.Size size = new System.Drawing.Size();
+                    outputBuffer = Belsalia.IO.SImage.CenterImage(buffer, Width, Height, "White", Belsalia.IO.PositionMode.Center, ref size);
                     data.Message = "保存应用程序缩略图成功";
                 }
                 catch (Exception exception)
@@ -1064,8 +1064,8 @@ namespace Belsalia.Component
                 try
                 {
                     string physicalPath = SFile.GetPhysicalPath(PhysicalPath, Setting.WaterImage);
-                    System.Drawing.Size empty = new System.Drawing.Size();
-                    outputBuffer = Belsalia.IO.SImage.ZoomImage(buffer, Zoom, ref empty);
+                    System.Drawing.Size size = new System.Drawing.Size();
+                    outputBuffer = Belsalia.IO.SImage.ZoomImage(buffer, Zoom, ref size);
                     if (!(Base.IsNull(Setting.WaterImage) || !File.Exists(physicalPath)))
                     {
                         byte[] waterBuffer = File.ReadAllBytes(physicalPath);

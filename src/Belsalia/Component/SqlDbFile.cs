@@ -268,24 +268,24 @@ namespace Belsalia.Component
 			myDataSet.Tables[0].Columns.Add("Tags", typeof(object));
 			for (int i = 0; i < myDataSet.RowCount; i++)
 			{
-				SHashTable Tags1 = new SHashTable();
+				SHashTable FileTags = new SHashTable();
 				// This makes one extra GetTags round trip, with its own connection, for every
 				// listed row, so the cost grows with the page size.
-				SDataSet myDataSet1 = GetTags(myDataSet.GetInt(i, "FileId"));
-				for (int j = 0; j < myDataSet1.RowCount; j++)
+				SDataSet TagDataSet = GetTags(myDataSet.GetInt(i, "FileId"));
+				for (int j = 0; j < TagDataSet.RowCount; j++)
 				{
 					// A repeated attribute name appends to the existing entry instead of calling
 					// Add again, which would fail on a duplicate key.
-					if (Tags1.ContainsKey(myDataSet1.GetString(j, "AttributeName")))
+					if (FileTags.ContainsKey(TagDataSet.GetString(j, "AttributeName")))
 					{
-						((Hashtable)Tags1)[myDataSet1.GetString(j, "AttributeName")] = ((Hashtable)Tags1)[myDataSet1.GetString(j, "AttributeName")] + "," + myDataSet1.GetString(j, "TagName");
+						FileTags[TagDataSet.GetString(j, "AttributeName")] = FileTags[TagDataSet.GetString(j, "AttributeName")] + "," + TagDataSet.GetString(j, "TagName");
 					}
 					else
 					{
-						Tags1.Add(myDataSet1.GetString(j, "AttributeName"), myDataSet1.GetString(j, "TagName"));
+						FileTags.Add(TagDataSet.GetString(j, "AttributeName"), TagDataSet.GetString(j, "TagName"));
 					}
 				}
-				myDataSet.Tables[0].Rows[i]["Tags"] = Tags1;
+				myDataSet.Tables[0].Rows[i]["Tags"] = FileTags;
 			}
 			myDataSet.EndInit();
 			DB.Close();

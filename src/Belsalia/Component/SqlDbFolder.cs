@@ -76,9 +76,8 @@ namespace Belsalia.Component
 				TheFolder.ParentId     = Base.ToInt(SDR.GetValue(7));
 				TheFolder.DisplayPath     = Base.ToString(SDR.GetValue(8));
 				TheFolder.Thumb     = Base.ToString(SDR.GetValue(9));
-				// Column 10 of the detail row is skipped on purpose-free ground here: State reads
-				// column 11, so the column order of ET_FOLDER_DETAIL must stay fixed or every
-				// later field shifts.
+				// Column 10 (Summary) is not read: State reads column 11, so the column order of
+				// ET_FOLDER_DETAIL must stay fixed or every later field shifts.
 				TheFolder.State        = Base.ToInt(SDR.GetValue(11));
 				TheFolder.First      = Base.ToDateTime(SDR.GetValue(12));
 				TheFolder.Last      = Base.ToDateTime(SDR.GetValue(13));

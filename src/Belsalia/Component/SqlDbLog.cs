@@ -29,7 +29,7 @@ namespace Belsalia.Component
                     MyReturn.Message = "插入日志成功";
                     break;
                 case 1:
-                    MyReturn.Message = "同一个用户 " + Belsalia.Base.ToTime((long)(Minute * 60)) + " 内不能进行重复操作";
+                    MyReturn.Message = "同一个用户 " + Belsalia.Base.ToTime(Minute * 60) + " 内不能进行重复操作";
                     break;
                 default:
                     MyReturn.Message = "发生未知错误";

@@ -38,7 +38,7 @@ namespace Belsalia.Component
                 MyReturn.SendUsername = Belsalia.Base.ToString(MyDR.GetValue(6));
                 MyReturn.State = Belsalia.Base.ToInt(MyDR.GetValue(7));
                 MyReturn.Files = Belsalia.Base.ToInt(MyDR.GetValue(8));
-                MyReturn.Frist = Belsalia.Base.ToDateTime(MyDR.GetValue(9));
+                MyReturn.First = Belsalia.Base.ToDateTime(MyDR.GetValue(9));
                 MyReturn.Last = Belsalia.Base.ToDateTime(MyDR.GetValue(10));
                 MyDR.Close();
             }
@@ -104,15 +104,15 @@ namespace Belsalia.Component
         }
         public static Belsalia.Extand.ResultData Delete(int MessageId)
         {
-            int Result = 0;
+            int Rows = 0;
             Belsalia.Extand.ResultData MyReturn = new Belsalia.Extand.ResultData();
             Belsalia.Data.SqlDb MyDb = new Belsalia.Data.SqlDb(Setting.ConnectionString);
             SqlParameter[] MySP = new SqlParameter[] { new SqlParameter("MessageId", MessageId) };
-            int MyResult = MyDb.RunProc("ET_MESSAGE_DELETE", MySP, ref Result);
+            int Result = MyDb.RunProc("ET_MESSAGE_DELETE", MySP, ref Rows);
             MyDb.Close();
             MyDb.Dispose();
-            MyReturn.Result = MyResult;
-            switch (MyResult)
+            MyReturn.Result = Result;
+            switch (Result)
             {
                 case 0:
                     MyReturn.Message = "消息删除成功";

@@ -49,14 +49,14 @@ namespace Belsalia.Component
         /// Loads the rights entry a user holds for a given storage and folder pair. Columns 0 to 11
         /// must match the order ET_POPEM_GETUSER returns them in.
         /// </summary>
-        public static DbPopem Detail(int UserId,int StoregeId,int FolderId)
+        public static DbPopem Detail(int UserId,int StorageId,int FolderId)
         {
             DbPopem thePopem = null;
             SqlDb db = new SqlDb(Setting.ConnectionString);
             SqlDataReader data;
             SqlParameter[] dataParams = { 
                                             new SqlParameter("UserId",UserId),
-                                            new SqlParameter("StoregeId",StoregeId),
+                                            new SqlParameter("StorageId",StorageId),
                                             new SqlParameter("FolderId",FolderId)                                               
                                         };
             db.RunProc("ET_POPEM_GETUSER", dataParams, out data);
@@ -90,13 +90,13 @@ namespace Belsalia.Component
         /// Loads the rights entry for one owner, a user or group told apart by OwnerType, on one
         /// resource. It uses the same twelve-column layout as the other Detail overload.
         /// </summary>
-        public static DbPopem Detail(int OnwerId, int OwnerType, int ResourceId, int ResourceType)
+        public static DbPopem Detail(int OwnerId, int OwnerType, int ResourceId, int ResourceType)
         {
             DbPopem thePopem = null;
             SqlDb db = new SqlDb(Setting.ConnectionString);
             SqlDataReader data;
             SqlParameter[] dataParams = { 
-                                            new SqlParameter("OwnerId",OnwerId),
+                                            new SqlParameter("OwnerId",OwnerId),
                                             new SqlParameter("OwnerType",OwnerType),
                                             new SqlParameter("ResourceId",ResourceId),
                                             new SqlParameter("ResourceType",ResourceType)                                            
@@ -178,12 +178,12 @@ namespace Belsalia.Component
         /// Deletes the rights entry for one owner on one resource. Code 1 means no such entry
         /// exists, so removing an entry twice reports 1 rather than failing.
         /// </summary>
-        public static ResultData Remove(int OnwerId, int OwnerType, int ResourceId, int ResourceType)
+        public static ResultData Remove(int OwnerId, int OwnerType, int ResourceId, int ResourceType)
         {
             ResultData resultData = new ResultData();
             SqlDb db = new SqlDb(Setting.ConnectionString);
             SqlParameter[] dataparams = { 
-                                            new SqlParameter("OwnerId",OnwerId),
+                                            new SqlParameter("OwnerId",OwnerId),
                                             new SqlParameter("OwnerType",OwnerType),
                                             new SqlParameter("ResourceId",ResourceId),
                                             new SqlParameter("ResourceType",ResourceType)                                           
@@ -245,12 +245,12 @@ namespace Belsalia.Component
         /// Removes rights through ET_POPEM_REMOVESUB. It takes the same key as Remove, but only
         /// code 0 gets a specific message.
         /// </summary>
-        public static ResultData RemoveSub(int OnwerId, int OwnerType, int ResourceId, int ResourceType)
+        public static ResultData RemoveSub(int OwnerId, int OwnerType, int ResourceId, int ResourceType)
         {
             ResultData resultData = new ResultData();
             SqlDb db = new SqlDb(Setting.ConnectionString);
             SqlParameter[] dataparams = { 
-                                            new SqlParameter("OwnerId",OnwerId),
+                                            new SqlParameter("OwnerId",OwnerId),
                                             new SqlParameter("OwnerType",OwnerType),
                                             new SqlParameter("ResourceId",ResourceId),
                                             new SqlParameter("ResourceType",ResourceType)                                           

@@ -116,7 +116,7 @@ namespace Belsalia.Component
                 {
                     foreach (string T in NewUser.Extand.Keys)
                     {
-                        string[] Values = NewUser.Extand.GetString(T).Split(System.Convert.ToChar(","));
+                        string[] Values = NewUser.Extand.GetString(T).Split(',');
                         foreach (string V in Values)
                         {
                             MySP = new SqlParameter[]
@@ -178,7 +178,7 @@ namespace Belsalia.Component
                 {
                     foreach (string T in TheUser.Extand.Keys)
                     {
-                        string[] Values = TheUser.Extand.GetString(T).Split(System.Convert.ToChar(","));
+                        string[] Values = TheUser.Extand.GetString(T).Split(',');
                         foreach (string V in Values)
                         {
                             MySP = new SqlParameter[]
@@ -217,15 +217,15 @@ namespace Belsalia.Component
         }
         public static Belsalia.Extand.ResultData Delete(int UserId)
         {
-            int Result = 0;
+            int Rows = 0;
             Belsalia.Extand.ResultData MyReturn = new Belsalia.Extand.ResultData();
             Belsalia.Data.SqlDb MyDb = new Belsalia.Data.SqlDb(Setting.ConnectionString);
             SqlParameter[] MySP = new SqlParameter[] { new SqlParameter("UserId", UserId) };
-            int MyResult = MyDb.RunProc("ET_USER_DELETE", MySP, ref Result);
+            int Result = MyDb.RunProc("ET_USER_DELETE", MySP, ref Rows);
             MyDb.Close();
             MyDb.Dispose();
-            MyReturn.Result = MyResult;
-            switch (MyResult)
+            MyReturn.Result = Result;
+            switch (Result)
             {
                 case 0:
                     MyReturn.Message = "用户删除成功";

@@ -39,8 +39,8 @@ namespace Partial
         public static void Default(int ClassId)
         {
             DbTicket ticket = Process.User.GetTicket(false);
-            int _PageSize = Base.ToInt(Current.Cookie("_LISTVIEW_ALBUM_PAGESIZE"));
-            string _Order = HttpContext.Current.Server.UrlDecode(Current.Cookie("_LISTVIEW_ALBUM_ORDER"));
+            int pageSize = Base.ToInt(Current.Cookie("_LISTVIEW_ALBUM_PAGESIZE"));
+            string order = HttpContext.Current.Server.UrlDecode(Current.Cookie("_LISTVIEW_ALBUM_ORDER"));
             string file = Current.PhysicalPath + "Template\\Album\\Default.htm";
             string content = WebCache.GetTemplate(file, DateTime.Now.AddHours(1));
 
@@ -51,7 +51,7 @@ namespace Partial
             buffer.Replace("$EndDate$", "");
             buffer.Replace("$Ticket$", (ticket.UserId > 0 ? "true" : "false"));
             buffer.Replace("$JustOwner$", (ticket.UserId > 0 ? "" : "style=\"display:none;\""));
-            buffer.Replace("$Files$", Process._File.GetFileList(null, null, "Album", ClassId, "", "", 0, 0, 1, _PageSize > 0 ? _PageSize : 24, _Order));
+            buffer.Replace("$Files$", Process._File.GetFileList(null, null, "Album", ClassId, "", "", 0, 0, 1, pageSize > 0 ? pageSize : 24, order));
 
             HttpContext.Current.Response.Write(buffer.ToString());
 
@@ -125,7 +125,7 @@ namespace Partial
             }
             else
             {
-                Process.Log.Append(dbFile.Name, "浏览文件（" + dbFile.Name + "）", ticket.UserId, Current.UserAddress, FileId, 9, 6, 1440);
+                Process.Log.Append(dbFile.Name, "浏览文件（" + dbFile.Name + "）", ticket.UserId, Current.UserAddress, FileId, (int)DbLogMaster.File, (int)DbLogChild._File_Read, (int)DbLogLevel.Middle);
                 buffer.Replace("$FileId$", FileId.ToString());
                 buffer.Replace("$Preview$", HttpUtility.HtmlEncode("Main/Handler/Reader.ashx?FP/" + FileId + "/" + dbFile.Last.ToString() + "." + dbFile.Extension));
             }
@@ -180,7 +180,7 @@ namespace Partial
         public static void Logs(int FileId)
         {
             DbTicket ticket = Process.User.GetTicket(false);
-            SDataSet dataSet = SqlDbLog.List(0, null, FileId, 9, 0, null, null, 0, 1, 12);
+            SDataSet dataSet = SqlDbLog.List(0, null, FileId, (int)DbLogMaster.File, 0, null, null, 0, 1, 12);
             string file = Current.PhysicalPath + "Template\\Album\\Logs.htm";
 
             TemplateRepeater tpl = WebCache.GetTemplateRepeater(file, DateTime.Now.AddHours(1));
@@ -211,7 +211,7 @@ namespace Partial
         public static void Topics(int FileId, int PageId, int PageSize)
         {
             DbTicket ticket = Process.User.GetTicket(false);
-            DbPopem popemval = SqlDbPopem.Exists(ticket.UserId, FileId, (int)ObjectType.Album);
+            DbPopem dbPopem = SqlDbPopem.Exists(ticket.UserId, FileId, (int)ObjectType.Album);
             SDataSet dataSet = SqlDbFile.GetTopics(FileId, PageId, PageSize);
             string file = Current.PhysicalPath + "Template\\Album\\Topics.htm";
 
@@ -233,7 +233,7 @@ namespace Partial
 				buffer.Replace("$Local$", Current.Path);
                 buffer.Replace("$FileId$", FileId.ToString());
 
-                if ((ticket.UserId > 0 && ticket.UserId == dataSet.GetInt(i, "OwnerId")) || (popemval != null && popemval.PopemEdit))
+                if ((ticket.UserId > 0 && ticket.UserId == dataSet.GetInt(i, "OwnerId")) || (dbPopem != null && dbPopem.PopemEdit))
                 {
                     buffer.Replace("R[Remove]", "<img src=\"" + Current.Path + "Template/Image/icon_action_remove.gif\" align=\"absmiddle\" />");
                 }
@@ -351,7 +351,7 @@ namespace Partial
 			{
                 StringBuilder buffer = new StringBuilder(tpl.Item.ToString());
 				buffer.Replace("$Local$", Current.Path);
-                buffer.Replace("R[TdCss]", ticket.Type == 2 ? "normal" : dataSet.GetInt(i, "Lock") > 0 ? "disabled" : "normal");
+                buffer.Replace("R[TdCss]", ticket.Type == (int)DbOwner.Manager ? "normal" : dataSet.GetInt(i, "Lock") > 0 ? "disabled" : "normal");
 				for (int j = 0;j < dataSet.Tables[0].Columns.Count;j++)
 				{
 					buffer.Replace("R[" + dataSet.Tables[0].Columns[j].ColumnName + "]", HttpUtility.HtmlEncode(dataSet.GetString(i, dataSet.Tables[0].Columns[j].ColumnName)));

@@ -159,7 +159,7 @@ namespace Partial
 
                 string Remark = File.ReadAllText(curPath, Encoding.Default);
 
-                Process.Log.Append(rInfo.Name, "浏览文件（" + rInfo.Name + "）", t.UserId, Current.UserAddress, FileId, 9, 6, 1440);
+                Process.Log.Append(rInfo.Name, "浏览文件（" + rInfo.Name + "）", t.UserId, Current.UserAddress, FileId, (int)DbLogMaster.File, (int)DbLogChild._File_Read, (int)DbLogLevel.Middle);
 
                 sbTemplate.Replace("$FileId$", FileId.ToString());
 
@@ -256,7 +256,7 @@ namespace Partial
 
                 sbTemplate.Replace("$Local$", Current.Path);
 
-                sbTemplate.Replace("R[TdCss]", t.Type == 2 ? "normal" : ds.GetInt(i, "Lock") > 0 ? "disabled" : "normal");
+                sbTemplate.Replace("R[TdCss]", t.Type == (int)DbOwner.Manager ? "normal" : ds.GetInt(i, "Lock") > 0 ? "disabled" : "normal");
 
                 for (int j = 0; j < ds.Tables[0].Columns.Count; j++)
                 {

@@ -1,5 +1,3 @@
-#pragma warning disable 1591
-
 namespace Partial
 {
     
@@ -10,14 +8,12 @@ namespace Partial
     public class Broswer
     {
 
-#line hidden
-
         
         public static void Meta(string Title)
         {
             string m_Url = Belsalia.Current.PhysicalPath + "Template\\Broswer\\Meta.htm";
-            // Templates are fetched through the web cache with a one-hour expiry, so edits to the
-            // .htm files may take up to an hour to appear.
+            // Templates are fetched through the web cache for up to an hour; an .htm file changed
+            // on disk is read again at once.
             string m_Html = Belsalia.Handler.WebCache.GetTemplate(m_Url, global::System.DateTime.Now.AddHours(1));
             global::System.Text.StringBuilder Template = new global::System.Text.StringBuilder(m_Html);
 
@@ -63,7 +59,7 @@ namespace Partial
                     // Percentage of quota used, rounded down: 300 of 1000 units gives 30%. A zero
                     // capacity makes the division yield NaN or Infinity rather than throw, and
                     // that text lands in the page.
-                    Template.Replace("$Present$", global::System.Math.Floor((double)user.Used / (double)user.Capacity * 100D) + "%");
+                    Template.Replace("$Present$", global::System.Math.Floor((double)user.Used / user.Capacity * 100D) + "%");
                     
                     global::System.Web.HttpContext.Current.Response.Write(Template.ToString());
                 }
@@ -90,7 +86,7 @@ namespace Partial
             int pagesize = Belsalia.Base.ToInt(Belsalia.Current.Cookie("_LISTVIEW_PAGESIZE"));
             // Only the exact cookie value "false" selects list mode; a missing or other value
             // gives the other layout, so the stored meaning is inverted.
-            bool islist = Belsalia.Current.Cookie("_LISTVIEW_VIEW") == "false" ? true : false;
+            bool islist = Belsalia.Current.Cookie("_LISTVIEW_VIEW") == "false";
             string orderby = global::System.Web.HttpContext.Current.Server.UrlDecode(Belsalia.Current.Cookie("_LISTVIEW_ORDER"));
 
             //设置

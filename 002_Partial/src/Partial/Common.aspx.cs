@@ -19,8 +19,8 @@ namespace Partial
         /// </summary>
         public static void Navigation()
         {
-            SDataSet DS = SqlDbClass.List(); string sTemplate = Current.PhysicalPath + "Template\\Common\\Navigation.htm"; DateTime dtLast = DateTime.Now;
-            TemplateRepeater Template = WebCache.GetTemplateRepeater(sTemplate, dtLast.AddHours(1));
+            SDataSet DS = SqlDbClass.List(); string sTemplate = Current.PhysicalPath + "Template\\Common\\Navigation.htm";
+            TemplateRepeater Template = WebCache.GetTemplateRepeater(sTemplate, DateTime.Now.AddHours(1));
 
             Template.Header.Replace("$Local$", Current.Path);
             HttpContext.Current.Response.Write(Template.Header.ToString());
@@ -57,12 +57,12 @@ namespace Partial
         /// </summary>
         public static void Foot()
         {
-            string sTemplate = Current.PhysicalPath + "Template\\Common\\Foot.htm"; DateTime dtLast = DateTime.Now;
-            string sTemp = WebCache.GetTemplate(sTemplate, dtLast.AddHours(1));
+            string sTemplate = Current.PhysicalPath + "Template\\Common\\Foot.htm";
+            string sTemp = WebCache.GetTemplate(sTemplate, DateTime.Now.AddHours(1));
 
             StringBuilder sbResult = new StringBuilder(sTemp);
             sbResult.Replace("$Local$", Current.Path);
-            sbResult.Replace("$Veritly$", "4.0.0");
+            sbResult.Replace("$Veritly$", Process.Common._VERSION_NUMBER);
             HttpContext.Current.Response.Write(sbResult.ToString());
         }
 
@@ -77,8 +77,8 @@ namespace Partial
                 ResultData resultData = (ResultData)res;
                 Current.Session("EasyFRMS_Result", null);
 
-                string sTemplate = Current.PhysicalPath + "Template\\Common\\result.htm"; DateTime dtLast = DateTime.Now;
-                string sTemp = WebCache.GetTemplate(sTemplate, dtLast.AddHours(1));
+                string sTemplate = Current.PhysicalPath + "Template\\Common\\result.htm";
+                string sTemp = WebCache.GetTemplate(sTemplate, DateTime.Now.AddHours(1));
 
                 StringBuilder sbResult = new StringBuilder(sTemp);
                 sbResult.Replace("$Local$", Current.Path);

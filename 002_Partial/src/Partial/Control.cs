@@ -20,10 +20,9 @@ namespace Partial
                 Belsalia.Current.Session("EasyFRMS_Result", null);
 
                 string R_ResultFile = Belsalia.Current.PhysicalPath + @"Template\Common\result.htm";
-                DateTime R_Expiration = DateTime.Now;
-                // The template is cached for one hour from now; edits to result.htm may not appear
-                // until the cached copy expires.
-                string R_Text = Belsalia.Handler.WebCache.GetTemplate(R_ResultFile, R_Expiration.AddHours(1));
+                // The template is cached for up to an hour; result.htm changed on disk is read
+                // again at once.
+                string R_Text = Belsalia.Handler.WebCache.GetTemplate(R_ResultFile, DateTime.Now.AddHours(1));
 
                 StringBuilder Builder = new StringBuilder(R_Text);
                 Builder.Replace("$Local$", Belsalia.Current.Path);
@@ -56,7 +55,7 @@ namespace Partial
             {
                 // Each optional attribute begins by closing the previous attribute's quote, so the
                 // closing quote always comes from the next append.
-                Builder.Append("\" size=\"" + Size + "");
+                Builder.Append("\" size=\"" + Size);
             }
 
             // Required adds a validate="IsNull" attribute for client-side checking; nothing here

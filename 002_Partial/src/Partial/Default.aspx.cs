@@ -18,8 +18,8 @@ namespace Partial
         /// </summary>
         public static void Meta()
         {
-            string sTemplate = Current.PhysicalPath + "Template\\Default\\Meta.htm"; DateTime dtLast = DateTime.Now;
-            string sTemp = WebCache.GetTemplate(sTemplate, dtLast.AddHours(1));
+            string sTemplate = Current.PhysicalPath + "Template\\Default\\Meta.htm";
+            string sTemp = WebCache.GetTemplate(sTemplate, DateTime.Now.AddHours(1));
 
             StringBuilder sbResult = new StringBuilder(sTemp);            
             sbResult.Replace("$Title$", Setting.Name);
@@ -38,30 +38,30 @@ namespace Partial
                 DbUser User = SqlDbUser.Detail(Ticket.UserId, false);
                 if (User == null)
                 {
-                    string sTemplate = Current.PhysicalPath + "Template\\Common\\Taskbar.htm"; DateTime dtLast = DateTime.Now;
-                    string sTemp = WebCache.GetTemplate(sTemplate, dtLast.AddHours(1));
+                    string sTemplate = Current.PhysicalPath + "Template\\Common\\Taskbar.htm";
+                    string sTemp = WebCache.GetTemplate(sTemplate, DateTime.Now.AddHours(1));
                     StringBuilder sbResult = new StringBuilder(sTemp);
                     sbResult.Replace("$Local$", Current.Path);
                     HttpContext.Current.Response.Write(sbResult.ToString());
                 }
                 else
                 {
-                    string sTemplate = Current.PhysicalPath + "Template\\Common\\Person.htm"; DateTime dtLast = DateTime.Now;
-                    string sTemp = WebCache.GetTemplate(sTemplate, dtLast.AddHours(1));
+                    string sTemplate = Current.PhysicalPath + "Template\\Common\\Person.htm";
+                    string sTemp = WebCache.GetTemplate(sTemplate, DateTime.Now.AddHours(1));
                     StringBuilder sbResult = new StringBuilder(sTemp);
                     sbResult.Replace("$Local$", Current.Path);
                     sbResult.Replace("$Messages$", "<b>(" + User.Messages + ")</b>");
                     sbResult.Replace("$Username$",User.Username);
                     sbResult.Replace("$Capacity$",Base.ToSize(User.Capacity));
                     sbResult.Replace("$Used$", Base.ToSize(User.Used));
-                    sbResult.Replace("$Present$", (User.Capacity > 0 ? Math.Floor((double)User.Used / (double)User.Capacity * 100) : 0).ToString() + "%"); 
+                    sbResult.Replace("$Present$", (User.Capacity > 0 ? Math.Floor((double)User.Used / User.Capacity * 100) : 0).ToString() + "%"); 
                     HttpContext.Current.Response.Write(sbResult.ToString());
                 }
             }
             else
             {
-                string sTemplate = Current.PhysicalPath + "Template\\Common\\Taskbar.htm"; DateTime dtLast = DateTime.Now;
-                string sTemp = WebCache.GetTemplate(sTemplate, dtLast.AddHours(1));
+                string sTemplate = Current.PhysicalPath + "Template\\Common\\Taskbar.htm";
+                string sTemp = WebCache.GetTemplate(sTemplate, DateTime.Now.AddHours(1));
 
                 StringBuilder sbResult = new StringBuilder(sTemp);
                 sbResult.Replace("$Local$", Current.Path);
@@ -83,8 +83,8 @@ namespace Partial
 
                 if (User == null)
                 {
-                    string sTemplate = Current.PhysicalPath + "Template\\Default\\ContentOut.htm"; DateTime dtLast = DateTime.Now;
-                    string sTemp = WebCache.GetTemplate(sTemplate, dtLast.AddHours(1));
+                    string sTemplate = Current.PhysicalPath + "Template\\Default\\ContentOut.htm";
+                    string sTemp = WebCache.GetTemplate(sTemplate, DateTime.Now.AddHours(1));
                     StringBuilder sbResult = new StringBuilder(sTemp);
                     sbResult.Replace("$Local$", Current.Path);
                     sbResult.Replace("$BoardUrl$", (Class == null) ? "" : Class.Url);
@@ -95,8 +95,8 @@ namespace Partial
                 }
                 else
                 {
-                    string sTemplate = Current.PhysicalPath + "Template\\Default\\ContentIn.htm"; DateTime dtLast = DateTime.Now;
-                    string sTemp = WebCache.GetTemplate(sTemplate, dtLast.AddHours(1));
+                    string sTemplate = Current.PhysicalPath + "Template\\Default\\ContentIn.htm";
+                    string sTemp = WebCache.GetTemplate(sTemplate, DateTime.Now.AddHours(1));
                     StringBuilder sbResult = new StringBuilder(sTemp);
                     DbGrade Grade = SqlDbGrade.Detail(User.GradeId);
                     DbLevel Level = SqlDbLevel.Detail(User.LevelId);
@@ -121,8 +121,8 @@ namespace Partial
             }
             else
             {
-                string sTemplate = Current.PhysicalPath + "Template\\Default\\ContentOut.htm"; DateTime dtLast = DateTime.Now;
-                string sTemp = WebCache.GetTemplate(sTemplate, dtLast.AddHours(1));
+                string sTemplate = Current.PhysicalPath + "Template\\Default\\ContentOut.htm";
+                string sTemp = WebCache.GetTemplate(sTemplate, DateTime.Now.AddHours(1));
                 StringBuilder sbResult = new StringBuilder(sTemp);
                 sbResult.Replace("$Local$", Current.Path);
                 sbResult.Replace("$BoardUrl$", (Class == null) ? "" : Class.Url);
@@ -143,8 +143,8 @@ namespace Partial
         {
             DbTicket Ticket = Process.User.GetTicket(false);
 
-            string sTemplate = Current.PhysicalPath + "Template\\Default\\BoardDetail.htm"; DateTime dtLast = DateTime.Now;
-            string sTemp = WebCache.GetTemplate(sTemplate, dtLast.AddHours(1));
+            string sTemplate = Current.PhysicalPath + "Template\\Default\\BoardDetail.htm";
+            string sTemp = WebCache.GetTemplate(sTemplate, DateTime.Now.AddHours(1));
             StringBuilder sbResult = new StringBuilder(sTemp);
 
             DbFile File = SqlDbFile.Detail(FileId);
@@ -162,7 +162,7 @@ namespace Partial
             {
                 string sFilePath = SFile.GetPhysicalPath(File.StoragePath, File.Filename);
                 string sFileText = global::System.IO.File.ReadAllText(sFilePath, Encoding.Default);
-                Process.Log.Append(File.Name, "浏览文件（" + File.Name + "）", Ticket.UserId, Current.UserAddress, FileId, 9, 6, 1440);
+                Process.Log.Append(File.Name, "浏览文件（" + File.Name + "）", Ticket.UserId, Current.UserAddress, FileId, (int)DbLogMaster.File, (int)DbLogChild._File_Read, (int)DbLogLevel.Middle);
                 sbResult.Replace("$FileId$", FileId.ToString());
                 sbResult.Replace("$Name$", HttpUtility.HtmlEncode(File.Name));
                 sbResult.Replace("$Remark$", Base.ToHTML(sFileText));

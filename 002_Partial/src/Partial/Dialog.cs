@@ -82,7 +82,7 @@ namespace Partial
         {
             DbTicket _DbTicket;
             SDataSet _Ds, _Ds2;
-            DbFolder _DbFolder2;
+            DbFolder _DbFolder;
 
             StringBuilder _S;
             string _TemplateFile;
@@ -96,8 +96,8 @@ namespace Partial
             string[] _Types = Base.GetStrings(ResourcesType);
 
             // True when any selected item has type "2". The row loops read this to switch the
-            // permission column from CanWrite to CanCreate. The match is on the exact token, so "
-            // 2" with a space does not count.
+            // permission column from CanWrite to CanCreate. The match is on the exact token, so
+            // " 2" with a space does not count.
             bool _CanCreate = Array.IndexOf(_Types, "2") >= 0;
 
             _TemplateFile = Current.PhysicalPath + "Template\\Dialog\\FolderQueryMove.htm";
@@ -117,7 +117,7 @@ namespace Partial
             {
                 // This is looked up even when FolderId is 0. Its result is only read when FolderId
                 // is positive.
-                _DbFolder2 = SqlDbFolder.Detail(FolderId);
+                _DbFolder = SqlDbFolder.Detail(FolderId);
 
                 _S = new StringBuilder(_TemplateRepeater.Item.ToString());
 
@@ -132,7 +132,7 @@ namespace Partial
                 // The "up" row points at the current folder's parent. If FolderId is 0, or the
                 // folder no longer exists, it points at 0, which the dialog treats as the storage
                 // root.
-                _S.Replace("R[FolderId]", FolderId > 0 ? (_DbFolder2 == null ? "0" : _DbFolder2.ParentId.ToString()) : "0");
+                _S.Replace("R[FolderId]", FolderId > 0 ? (_DbFolder == null ? "0" : _DbFolder.ParentId.ToString()) : "0");
                 _S.Replace("R[Name]", "返回上级目录");
                 _S.Replace("R[OwnerName]", "");
                 // The "up" row hides its control rather than disabling it. Returning to a parent
@@ -210,7 +210,7 @@ namespace Partial
         {
             DbTicket _DbTicket;
             SDataSet _Ds, _Ds2;
-            DbFolder _DbFolder2;
+            DbFolder _DbFolder;
 
             StringBuilder _S;
             string _TemplateFile;
@@ -235,7 +235,7 @@ namespace Partial
 
             if (StorageId > 0)
             {
-                _DbFolder2 = SqlDbFolder.Detail(FolderId);
+                _DbFolder = SqlDbFolder.Detail(FolderId);
 
                 _S = new StringBuilder(_TemplateRepeater.Item.ToString());
 
@@ -247,7 +247,7 @@ namespace Partial
                 _S.Replace("R[StorageId]", FolderId > 0 ? StorageId.ToString() : "0");
                 // The parent of the current folder, or 0 at the root or when the folder is
                 // missing.
-                _S.Replace("R[FolderId]", FolderId > 0 ? (_DbFolder2 == null ? "0" : _DbFolder2.ParentId.ToString()) : "0");
+                _S.Replace("R[FolderId]", FolderId > 0 ? (_DbFolder == null ? "0" : _DbFolder.ParentId.ToString()) : "0");
                 _S.Replace("R[Name]", "返回上级目录");
                 _S.Replace("R[OwnerName]", "");
                 _S.Replace("R[Disabled]", "style=\"display:none;\"");
@@ -382,10 +382,8 @@ namespace Partial
 
                 if (_DbFile != null)
                 {
-                    // Records a view of the file only when it exists. The numeric arguments pass
-                    // through to the log unexplained here. They are kept as they are so this entry
-                    // matches others of the same kind.
-                    Process.Log.Append(_DbFile.Name, "浏览文件（" + _DbFile.Name + "）", _DbTicket.UserId, Current.UserAddress, ResourceId, 9, 6, 1440);
+                    // Records a view of the file only when it exists.
+                    Process.Log.Append(_DbFile.Name, "浏览文件（" + _DbFile.Name + "）", _DbTicket.UserId, Current.UserAddress, ResourceId, (int)DbLogMaster.File, (int)DbLogChild._File_Read, (int)DbLogLevel.Middle);
                 }
 
                 _S.Replace("$Local$", Current.Path);
@@ -555,7 +553,7 @@ namespace Partial
         {
             DbTicket _DbTicket = Process.User.GetTicket(false);
             // Looks up the current user's permission entry on this resource. It may be null, and
-            // the null case is handled at line 535.
+            // the null case is handled where the remove icon is chosen below.
             DbPopem _DbPopem = SqlDbPopem.Exists(_DbTicket.UserId, ResourceId, ResourceType);
 
             // Only files carry comments. For a folder this asks with id 0, which returns that
@@ -820,7 +818,7 @@ namespace Partial
 
                 // A ticket of type 2 sees every entry as editable. Other users see locked entries
                 // (Lock > 0) styled as disabled.
-                _S.Replace("R[TdCss]", _DbTicket.Type == 2 ? "normal" : _Popems.GetInt(_U, "Lock") > 0 ? "disabled" : "normal");
+                _S.Replace("R[TdCss]", _DbTicket.Type == (int)DbOwner.Manager ? "normal" : _Popems.GetInt(_U, "Lock") > 0 ? "disabled" : "normal");
 
                 for (int _V = 0; _V < _Popems.Tables[0].Columns.Count; _V++)
                 {

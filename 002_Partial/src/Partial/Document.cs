@@ -13,8 +13,7 @@ namespace Partial
     {
         public static void Meta(string Title)
         {
-            string physicalPath = Current.PhysicalPath;
-            string templatePath = physicalPath + @"Template\Document\Meta.htm";
+            string templatePath = Current.PhysicalPath + @"Template\Document\Meta.htm";
             StringBuilder builder = new StringBuilder(WebCache.GetTemplate(templatePath, DateTime.Now.AddHours(1.0)));
             builder.Replace("$Title$", (Belsalia.Base.IsNull(Title) ? "" : (Title + " - ")) + Setting.Name);
             builder.Replace("$Local$", Current.Path);
@@ -22,12 +21,10 @@ namespace Partial
         }
         public static void Default(int ClassId)
         {
-            string cookie;
             DbTicket ticket = Process.User.GetTicket(false);
-            int num = Belsalia.Base.ToInt(Current.Cookie("_LISTVIEW_DOCUMENT_PAGESIZE"));
-            cookie = HttpContext.Current.Server.UrlDecode(Current.Cookie("_LISTVIEW_DOCUMENT_ORDER"));
-            string physicalPath = Current.PhysicalPath;
-            string templatePath = physicalPath + @"Template\Document\Default.htm";
+            int pageSize = Belsalia.Base.ToInt(Current.Cookie("_LISTVIEW_DOCUMENT_PAGESIZE"));
+            string order = HttpContext.Current.Server.UrlDecode(Current.Cookie("_LISTVIEW_DOCUMENT_ORDER"));
+            string templatePath = Current.PhysicalPath + @"Template\Document\Default.htm";
             StringBuilder builder = new StringBuilder(WebCache.GetTemplate(templatePath, DateTime.Now.AddHours(1.0)));
             builder.Replace("$Local$", Current.Path);
             builder.Replace("$ClassId$", ClassId.ToString());
@@ -35,7 +32,7 @@ namespace Partial
             builder.Replace("$EndDate$", "");
             builder.Replace("$Ticket$", (ticket.UserId > 0) ? "true" : "false");
             builder.Replace("$JustOwner$", (ticket.UserId > 0) ? "" : "style=\"display:none;\"");
-            builder.Replace("$Files$", Process._File.GetFileList(null, null, "Document", ClassId, "", "", 0, 0, 1, (num > 0) ? num : 0x18, cookie));
+            builder.Replace("$Files$", Process._File.GetFileList(null, null, "Document", ClassId, "", "", 0, 0, 1, (pageSize > 0) ? pageSize : 24, order));
             HttpContext.Current.Response.Write(builder.ToString());
             Current.Session("EasyFRMS_Return", Current.Url);
         }
@@ -43,14 +40,13 @@ namespace Partial
         {
             DbTicket ticket = Process.User.GetTicket(false);
             SDataSet set = SqlDbAttribute.List(ClassId);
-            string physicalPath = Current.PhysicalPath;
-            string templatePath = physicalPath + @"Template\Document\SelectAttributes.htm";
+            string templatePath = Current.PhysicalPath + @"Template\Document\SelectAttributes.htm";
             TemplateDataList list = WebCache.GetTemplateDataList(templatePath, DateTime.Now.AddHours(1.0));
             list.Header.Replace("$Local$", Current.Path);
             HttpContext.Current.Response.Write(list.Header.ToString());
             for (int i = 0; i < set.RowCount; i++)
             {
-                SDataSet set2 = SqlDbAttribute.GetItems(null, set.GetInt(i, "AttributeId"), 1, 50, "Vouch Desc, Name Asc");
+                SDataSet items = SqlDbAttribute.GetItems(null, set.GetInt(i, "AttributeId"), 1, 50, "Vouch Desc, Name Asc");
                 StringBuilder builder = new StringBuilder(list.Alternating.ToString());
                 builder.Replace("$Local$", Current.Path);
                 for (int j = 0; j < set.Tables[0].Columns.Count; j++)
@@ -58,13 +54,13 @@ namespace Partial
                     builder.Replace("R[" + set.Tables[0].Columns[j].ColumnName + "]", HttpUtility.HtmlEncode(set.GetString(i, set.Tables[0].Columns[j].ColumnName)));
                 }
                 HttpContext.Current.Response.Write(builder.ToString());
-                for (int k = 0; k < set2.RowCount; k++)
+                for (int k = 0; k < items.RowCount; k++)
                 {
                     StringBuilder builder2 = new StringBuilder(list.Item.ToString());
                     builder2.Replace("$Local$", Current.Path);
-                    for (int m = 0; m < set2.Tables[0].Columns.Count; m++)
+                    for (int m = 0; m < items.Tables[0].Columns.Count; m++)
                     {
-                        builder2.Replace("R[" + set2.Tables[0].Columns[m].ColumnName + "]", HttpUtility.HtmlEncode(set2.GetString(k, set2.Tables[0].Columns[m].ColumnName)));
+                        builder2.Replace("R[" + items.Tables[0].Columns[m].ColumnName + "]", HttpUtility.HtmlEncode(items.GetString(k, items.Tables[0].Columns[m].ColumnName)));
                     }
                     HttpContext.Current.Response.Write(builder2.ToString());
                 }
@@ -79,12 +75,11 @@ namespace Partial
             DbPopem popem = SqlDbPopem.Exists(ticket.UserId, FileId, 3);
             DbFile file = SqlDbFile.Detail(FileId);
             SHashTable tags = Process._File.GetTags(FileId);
-            string physicalPath = Current.PhysicalPath;
-            string templatePath = physicalPath + @"Template\Document\Detail.htm";
+            string templatePath = Current.PhysicalPath + @"Template\Document\Detail.htm";
             TemplateRepeater repeater = WebCache.GetTemplateRepeater(templatePath, DateTime.Now.AddHours(1.0));
             if (file != null)
             {
-                Process.Log.Append(file.Name, "浏览文件（" + file.Name + "）", ticket.UserId, Current.UserAddress, FileId, 9, 6, 0x5a0);
+                Process.Log.Append(file.Name, "浏览文件（" + file.Name + "）", ticket.UserId, Current.UserAddress, FileId, (int)DbLogMaster.File, (int)DbLogChild._File_Read, (int)DbLogLevel.Middle);
             }
             repeater.Header.Replace("$Local$", Current.Path);
             repeater.Header.Replace("$FileId$", FileId.ToString());
@@ -98,13 +93,13 @@ namespace Partial
             repeater.Header.Replace("$Last$", (file == null) ? "" : file.Last.ToString());
             repeater.Header.Replace("$CanDownload$", popem != null && popem.PopemDownload ? "" : "style=\"display:none;\"");
             HttpContext.Current.Response.Write(repeater.Header.ToString());
-            foreach (string str in tags.Keys)
+            foreach (string key in tags.Keys)
             {
-                StringBuilder builder2 = new StringBuilder(repeater.Item.ToString());
-                builder2.Replace("$Local$", Current.Path);
-                builder2.Replace("R[Name]", str);
-                builder2.Replace("R[Value]", tags.GetString(str));
-                HttpContext.Current.Response.Write(builder2.ToString());
+                StringBuilder builder = new StringBuilder(repeater.Item.ToString());
+                builder.Replace("$Local$", Current.Path);
+                builder.Replace("R[Name]", key);
+                builder.Replace("R[Value]", tags.GetString(key));
+                HttpContext.Current.Response.Write(builder.ToString());
             }
             repeater.Footer.Replace("$Local$", Current.Path);
             HttpContext.Current.Response.Write(repeater.Footer.ToString());
@@ -114,9 +109,8 @@ namespace Partial
         {
             DbTicket ticket = Process.User.GetTicket(false);
             DbPopem popem = SqlDbPopem.Exists(ticket.UserId, FileId, 3);
-            SDataSet set = SqlDbLog.List(0, null, FileId, 9, 0, null, null, 0, 1, 12);
-            string physicalPath = Current.PhysicalPath;
-            string templatePath = physicalPath + @"Template\Document\Logs.htm";
+            SDataSet set = SqlDbLog.List(0, null, FileId, (int)DbLogMaster.File, 0, null, null, 0, 1, 12);
+            string templatePath = Current.PhysicalPath + @"Template\Document\Logs.htm";
             TemplateRepeater repeater = WebCache.GetTemplateRepeater(templatePath, DateTime.Now.AddHours(1.0));
             repeater.Header.Replace("$Local$", Current.Path);
             repeater.Header.Replace("$FileId$", FileId.ToString());
@@ -124,13 +118,13 @@ namespace Partial
             HttpContext.Current.Response.Write(repeater.Header.ToString());
             for (int i = 0; i < set.RowCount; i++)
             {
-                StringBuilder builder2 = new StringBuilder(repeater.Item.ToString());
-                builder2.Replace("$Local$", Current.Path);
+                StringBuilder builder = new StringBuilder(repeater.Item.ToString());
+                builder.Replace("$Local$", Current.Path);
                 for (int j = 0; j < set.Tables[0].Columns.Count; j++)
                 {
-                    builder2.Replace("R[" + set.Tables[0].Columns[j].ColumnName + "]", HttpUtility.HtmlEncode(set.GetString(i, set.Tables[0].Columns[j].ColumnName)));
+                    builder.Replace("R[" + set.Tables[0].Columns[j].ColumnName + "]", HttpUtility.HtmlEncode(set.GetString(i, set.Tables[0].Columns[j].ColumnName)));
                 }
-                HttpContext.Current.Response.Write(builder2.ToString());
+                HttpContext.Current.Response.Write(builder.ToString());
             }
             repeater.Footer.Replace("$Local$", Current.Path);
             HttpContext.Current.Response.Write(repeater.Footer.ToString());
@@ -142,8 +136,7 @@ namespace Partial
             DbPopem popem = SqlDbPopem.Exists(ticket.UserId, FileId, 3);
             SDataSet set = SqlDbFile.GetTopics(FileId, PageId, PageSize);
             DbFile file = SqlDbFile.Detail(FileId);
-            string physicalPath = Current.PhysicalPath;
-            string templatePath = physicalPath + @"Template\Document\Topics.htm";
+            string templatePath = Current.PhysicalPath + @"Template\Document\Topics.htm";
             TemplateDataList list = WebCache.GetTemplateDataList(templatePath, DateTime.Now.AddHours(1.0));
             list.Header.Replace("$Local$", Current.Path);
             list.Header.Replace("$FileId$", FileId.ToString());
@@ -155,22 +148,22 @@ namespace Partial
             HttpContext.Current.Response.Write(list.Header.ToString());
             for (int i = 0; i < set.RowCount; i++)
             {
-                StringBuilder builder2 = new StringBuilder(list.Item.ToString());
-                builder2.Replace("$Local$", Current.Path);
-                builder2.Replace("$FileId$", FileId.ToString());
+                StringBuilder builder = new StringBuilder(list.Item.ToString());
+                builder.Replace("$Local$", Current.Path);
+                builder.Replace("$FileId$", FileId.ToString());
                 if (((ticket.UserId > 0) && (ticket.UserId == set.GetInt(i, "OwnerId"))) || ((popem != null) && popem.PopemEdit))
                 {
-                    builder2.Replace("R[Remove]", "<img src=\"" + Current.Path + "Template/Image/icon_action_remove.gif\" align=\"absmiddle\" />");
+                    builder.Replace("R[Remove]", "<img src=\"" + Current.Path + "Template/Image/icon_action_remove.gif\" align=\"absmiddle\" />");
                 }
                 else
                 {
-                    builder2.Replace("R[Remove]", "");
+                    builder.Replace("R[Remove]", "");
                 }
                 for (int j = 0; j < set.Tables[0].Columns.Count; j++)
                 {
-                    builder2.Replace("R[" + set.Tables[0].Columns[j].ColumnName + "]", HttpUtility.HtmlEncode(set.GetString(i, set.Tables[0].Columns[j].ColumnName)));
+                    builder.Replace("R[" + set.Tables[0].Columns[j].ColumnName + "]", HttpUtility.HtmlEncode(set.GetString(i, set.Tables[0].Columns[j].ColumnName)));
                 }
-                HttpContext.Current.Response.Write(builder2.ToString());
+                HttpContext.Current.Response.Write(builder.ToString());
             }
             list.Footer.Replace("$Local$", Current.Path);
             list.Footer.Replace("$Pages$", Control.Pages(set.GetPages(PageId, PageSize), PageId, "PageId", PageMode.Link));
@@ -182,8 +175,7 @@ namespace Partial
             DbTicket ticket = Process.User.GetTicket(false);
             DbPopem popem = SqlDbPopem.Exists(ticket.UserId, FileId, 3);
             SHashTable topic = SqlDbFile.GetTopic(TopicId);
-            string physicalPath = Current.PhysicalPath;
-            string templatePath = physicalPath + @"Template\Document\TopicDetail.htm";
+            string templatePath = Current.PhysicalPath + @"Template\Document\TopicDetail.htm";
             StringBuilder builder = new StringBuilder(WebCache.GetTemplate(templatePath, DateTime.Now.AddHours(1.0)));
             builder.Replace("$Local$", Current.Path);
             builder.Replace("$FileId$", FileId.ToString());
@@ -199,8 +191,7 @@ namespace Partial
         {
             DbTicket ticket = Process.User.GetTicket(false);
             DbPopem popem = SqlDbPopem.Exists(ticket.UserId, FileId, 3);
-            string physicalPath = Current.PhysicalPath;
-            string templatePath = physicalPath + @"Template\Document\TopicPost.htm";
+            string templatePath = Current.PhysicalPath + @"Template\Document\TopicPost.htm";
             StringBuilder builder = new StringBuilder(WebCache.GetTemplate(templatePath, DateTime.Now.AddHours(1.0)));
             builder.Replace("$Local$", Current.Path);
             builder.Replace("$FileId$", FileId.ToString());
@@ -210,8 +201,7 @@ namespace Partial
         public static void Edit(int FileId)
         {
             DbTicket ticket = Process.User.GetTicket(false);
-            string physicalPath = Current.PhysicalPath;
-            string templatePath = physicalPath + @"Template\Document\Edit.htm";
+            string templatePath = Current.PhysicalPath + @"Template\Document\Edit.htm";
             StringBuilder builder = new StringBuilder(WebCache.GetTemplate(templatePath, DateTime.Now.AddHours(1.0)));
             builder.Replace("$Local$", Current.Path);
             builder.Replace("$FileId$", FileId.ToString());
@@ -234,8 +224,7 @@ namespace Partial
         public static void Popem(int FileId)
         {
             DbTicket ticket = Process.User.GetTicket(false);
-            string physicalPath = Current.PhysicalPath;
-            string templatePath = physicalPath + @"Template\Document\Popem.htm";
+            string templatePath = Current.PhysicalPath + @"Template\Document\Popem.htm";
             TemplateRepeater repeater = WebCache.GetTemplateRepeater(templatePath, DateTime.Now.AddHours(1.0));
             repeater.Header.Replace("$Local$", Current.Path);
             SDataSet set = SqlDbPopem.List(FileId, 3);
@@ -248,7 +237,7 @@ namespace Partial
             {
                 StringBuilder builder = new StringBuilder(repeater.Item.ToString());
                 builder.Replace("$Local$", Current.Path);
-                builder.Replace("R[TdCss]", (ticket.Type == 2) ? "normal" : ((set.GetInt(i, "Lock") > 0) ? "disabled" : "normal"));
+                builder.Replace("R[TdCss]", (ticket.Type == (int)DbOwner.Manager) ? "normal" : ((set.GetInt(i, "Lock") > 0) ? "disabled" : "normal"));
                 for (int j = 0; j < set.Tables[0].Columns.Count; j++)
                 {
                     builder.Replace("R[" + set.Tables[0].Columns[j].ColumnName + "]", HttpUtility.HtmlEncode(set.GetString(i, set.Tables[0].Columns[j].ColumnName)));
@@ -261,8 +250,7 @@ namespace Partial
         public static void PopemAdd(int FileId)
         {
             DbTicket ticket = Process.User.GetTicket(false);
-            string physicalPath = Current.PhysicalPath;
-            string templatePath = physicalPath + @"Template\Document\PopemAdd.htm";
+            string templatePath = Current.PhysicalPath + @"Template\Document\PopemAdd.htm";
             StringBuilder builder = new StringBuilder(WebCache.GetTemplate(templatePath, DateTime.Now.AddHours(1.0)));
             builder.Replace("$Local$", Current.Path);
             builder.Replace("$FileId$", FileId.ToString());
@@ -272,8 +260,7 @@ namespace Partial
         public static void PopemEdit(int FileId, int OwnerId, int OwnerType)
         {
             DbTicket ticket = Process.User.GetTicket(false);
-            string physicalPath = Current.PhysicalPath;
-            string templatePath = physicalPath + @"Template\Document\PopemEdit.htm";
+            string templatePath = Current.PhysicalPath + @"Template\Document\PopemEdit.htm";
             StringBuilder builder = new StringBuilder(WebCache.GetTemplate(templatePath, DateTime.Now.AddHours(1.0)));
             builder.Replace("$Local$", Current.Path);
             builder.Replace("$FileId$", FileId.ToString());
@@ -308,8 +295,7 @@ namespace Partial
         public static void SetAttributes(string FilesId, int ClassId)
         {
             DbTicket ticket = Process.User.GetTicket(false);
-            string physicalPath = Current.PhysicalPath;
-            string templatePath = physicalPath + @"Template\Document\SetAttributes.htm";
+            string templatePath = Current.PhysicalPath + @"Template\Document\SetAttributes.htm";
             StringBuilder builder = new StringBuilder(WebCache.GetTemplate(templatePath, DateTime.Now.AddHours(1.0)));
             builder.Replace("$Local$", Current.Path);
             builder.Replace("$FilesId$", HttpUtility.HtmlEncode(FilesId));

@@ -21,8 +21,8 @@ namespace Partial
 			//获取模板
 			string TemplatePath = Current.PhysicalPath + "Template\\Soft\\Meta.htm";
 
-			// Templates come from a cache entry that expires one hour from now, so edits to a
-			// template file can take up to an hour to show.
+			// Templates are cached for up to an hour; a template file changed on disk is read again
+			// at once.
 			string Template = WebCache.GetTemplate(TemplatePath, DateTime.Now.AddHours(1));
 
 			StringBuilder tContent = new StringBuilder(Template);
@@ -277,7 +277,7 @@ namespace Partial
 
 			DbPopem dbPopem = SqlDbPopem.Exists(dbTicket.UserId, FileId, (int)DbImpart.Soft);
 
-			SDataSet dataSet = SqlDbLog.List(0, null, FileId, (int)DbLogMaster.File, 0, (string)null, (string)null, 0, 1, 12);
+			SDataSet dataSet = SqlDbLog.List(0, null, FileId, (int)DbLogMaster.File, 0, null, null, 0, 1, 12);
 
 			//获取模板
 			string TemplatePath = Current.PhysicalPath + "Template\\Soft\\Logs.htm";
@@ -520,8 +520,8 @@ namespace Partial
 
 				tContent.Replace("$Remark$", HttpUtility.HtmlEncode(dbFile.Remark));
 
-				// false selects per-file editing of attributes for this file's class.
-				// SetAttributes passes true for the batch form.
+				// false offers the special attributes too; SetAttributes passes true to leave them
+				// out.
 				tContent.Replace("$Attributes$", Process.Class.GetEditAttributes(FileId, dbFile.ClassId, "Soft", false));
 			}
 
@@ -728,8 +728,8 @@ namespace Partial
 			// post it again.
 			tContent.Replace("$FilesId$", HttpUtility.HtmlEncode(FilesId));
 
-			// File id 0 with batch = true: the attributes belong to the class and are not filled
-			// from any single file.
+			// File id 0 has no tags, so every field starts empty; true leaves the special
+			// attributes out.
 			tContent.Replace("$Attributes$", Process.Class.GetEditAttributes(0, ClassId, "Soft", true));
 
 			HttpContext.Current.Response.Write(tContent.ToString());

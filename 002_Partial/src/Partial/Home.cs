@@ -98,7 +98,7 @@ namespace Partial
 
             sbTemplate.Replace("$Used$", Used.ToString());
 
-            sbTemplate.Replace("$Present$", (Capacity > 0 ? Math.Floor((double)Used / (double)Capacity * 100) : 0).ToString() + "%");
+            sbTemplate.Replace("$Present$", (Capacity > 0 ? Math.Floor((double)Used / Capacity * 100) : 0).ToString() + "%");
 
             sbTemplate.Replace("$Header$", HttpUtility.HtmlEncode(Header));
 

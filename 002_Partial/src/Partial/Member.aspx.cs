@@ -16,8 +16,8 @@ namespace Partial
         /// </summary>
         public static void Meta(string Title)
         {
-            string sTemplate = Current.PhysicalPath + "Template\\Member\\Meta.htm"; DateTime dtLast = DateTime.Now;
-            string sTemp = WebCache.GetTemplate(sTemplate, dtLast.AddHours(1));
+            string sTemplate = Current.PhysicalPath + "Template\\Member\\Meta.htm";
+            string sTemp = WebCache.GetTemplate(sTemplate, DateTime.Now.AddHours(1));
 
             StringBuilder sbResult = new StringBuilder(sTemp);
             sbResult.Replace("$Title$", ((Base.IsNull(Title)) ? "" : Title + " - ") + Setting.Name);
@@ -29,8 +29,8 @@ namespace Partial
         /// </summary>
         public static void Head(string Title)
         {
-            string sTemplate = Current.PhysicalPath + "Template\\Member\\Head.htm"; DateTime dtLast = DateTime.Now;
-            string sTemp = WebCache.GetTemplate(sTemplate, dtLast.AddHours(1));
+            string sTemplate = Current.PhysicalPath + "Template\\Member\\Head.htm";
+            string sTemp = WebCache.GetTemplate(sTemplate, DateTime.Now.AddHours(1));
 
             StringBuilder sbResult = new StringBuilder(sTemp);
             sbResult.Replace("$Title$", Title);
@@ -55,8 +55,8 @@ namespace Partial
                 return;
             }
 
-            string sTemplate = Current.PhysicalPath + "Template\\Member\\JoinIn.htm"; DateTime dtLast = DateTime.Now;
-            string sTemp = WebCache.GetTemplate(sTemplate, dtLast.AddHours(1));
+            string sTemplate = Current.PhysicalPath + "Template\\Member\\JoinIn.htm";
+            string sTemp = WebCache.GetTemplate(sTemplate, DateTime.Now.AddHours(1));
 
             StringBuilder sbResult = new StringBuilder(sTemp);
             sbResult.Replace("$Local$", Current.Path);
@@ -82,10 +82,10 @@ namespace Partial
 
             SHashTable Param = new SHashTable();
             //遍历个人属性数据集
-            string[] Params = HttpContext.Current.Request.Params.AllKeys;
-            for (int i = 0; i < Params.Length; i++)
+            string[] Keys = HttpContext.Current.Request.Params.AllKeys;
+            for (int i = 0; i < Keys.Length; i++)
             {
-                string sKeyName = Params[i];
+                string sKeyName = Keys[i];
                 if (sKeyName.StartsWith("UserExtand"))
                 {
                     int iExtandId = Base.ToInt(sKeyName.Replace("UserExtand", ""));
@@ -97,8 +97,8 @@ namespace Partial
 
             ResultData Result = Process.User.DoJoinIn(Username, Password, Sex, Birthday, Email, 0, 0, Param, VerityId);
 
-            string sTemplate = Current.PhysicalPath + "Template\\Member\\JoinIned.htm"; DateTime dtLast = DateTime.Now;
-            string sTemp = WebCache.GetTemplate(sTemplate, dtLast.AddHours(1));
+            string sTemplate = Current.PhysicalPath + "Template\\Member\\JoinIned.htm";
+            string sTemp = WebCache.GetTemplate(sTemplate, DateTime.Now.AddHours(1));
 
             StringBuilder sbResult = new StringBuilder(sTemp);
             string sMessage = Result.Message;
@@ -122,8 +122,8 @@ namespace Partial
         /// </summary>
         public static void UnJoinIn()
         {
-            string sTemplate = Current.PhysicalPath + "Template\\Member\\UnJoinIn.htm"; DateTime dtLast = DateTime.Now;
-            string sTemp = WebCache.GetTemplate(sTemplate, dtLast.AddHours(1));
+            string sTemplate = Current.PhysicalPath + "Template\\Member\\UnJoinIn.htm";
+            string sTemp = WebCache.GetTemplate(sTemplate, DateTime.Now.AddHours(1));
 
             StringBuilder sbResult = new StringBuilder(sTemp);
             sbResult.Replace("$Local$", Current.Path);
@@ -135,8 +135,8 @@ namespace Partial
         /// </summary>
         public static void SignIn()
         {
-            string sTemplate = Current.PhysicalPath + "Template\\Member\\SignIn.htm"; DateTime dtLast = DateTime.Now;
-            string sTemp = WebCache.GetTemplate(sTemplate, dtLast.AddHours(1));
+            string sTemplate = Current.PhysicalPath + "Template\\Member\\SignIn.htm";
+            string sTemp = WebCache.GetTemplate(sTemplate, DateTime.Now.AddHours(1));
 
             StringBuilder sbResult = new StringBuilder(sTemp);
             sbResult.Replace("$Local$", Current.Path);
@@ -150,8 +150,8 @@ namespace Partial
         /// </summary>
         public static void Forget()
         {
-            string sTemplate = Current.PhysicalPath + "Template\\Member\\Forget.htm"; DateTime dtLast = DateTime.Now;
-            string sTemp = WebCache.GetTemplate(sTemplate, dtLast.AddHours(1));
+            string sTemplate = Current.PhysicalPath + "Template\\Member\\Forget.htm";
+            string sTemp = WebCache.GetTemplate(sTemplate, DateTime.Now.AddHours(1));
 
             StringBuilder sbResult = new StringBuilder(sTemp);
             sbResult.Replace("$Local$", Current.Path);
@@ -160,7 +160,7 @@ namespace Partial
         }
 
         /// <summary>
-        /// 输出页面内容 在页面输出 - 账号密码找回
+        /// 在页面输出 - 账号密码找回
         /// </summary>
         public static void Forgeted()
         {
@@ -170,8 +170,8 @@ namespace Partial
 
             ResultData Result = Process.User.DoForget(Username, Email, VerityId);
 
-            string sTemplate = Current.PhysicalPath + "Template\\Member\\Forgeted.htm"; DateTime dtLast = DateTime.Now;
-            string sTemp = WebCache.GetTemplate(sTemplate, dtLast.AddHours(1));
+            string sTemplate = Current.PhysicalPath + "Template\\Member\\Forgeted.htm";
+            string sTemp = WebCache.GetTemplate(sTemplate, DateTime.Now.AddHours(1));
 
             StringBuilder sbResult = new StringBuilder(sTemp);
             sbResult.Replace("$Local$", Current.Path);

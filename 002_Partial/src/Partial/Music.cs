@@ -31,7 +31,7 @@ namespace Partial
 			Belsalia.Component.DbTicket lTicket = Process.User.GetTicket(false);
 
 			int lPageSize = Base.ToInt(Current.Cookie("_LISTVIEW_ALBUM_PAGESIZE"));
-			string lOrderBy = global::System.Web.HttpContext.Current.Server.UrlDecode(Current.Cookie("_LISTVIEW_ALBUM_ORDER"));
+			string lOrderBy = HttpContext.Current.Server.UrlDecode(Current.Cookie("_LISTVIEW_ALBUM_ORDER"));
 
 			string pTemplate = Current.PhysicalPath + "Template\\Music\\Default.htm";
 
@@ -102,7 +102,7 @@ namespace Partial
 			string pTemplate = Current.PhysicalPath + "Template\\Music\\Detail.htm";
 			TemplateRepeater lTemplate = WebCache.GetTemplateRepeater(pTemplate, DateTime.Now.AddHours(1));
 
-			if (lFile != null) { Process.Log.Append(lFile.Name, "浏览文件（" + lFile.Name + "）", lTicket.UserId, Current.UserAddress, FileId, 9, 6, 1440); }
+			if (lFile != null) { Process.Log.Append(lFile.Name, "浏览文件（" + lFile.Name + "）", lTicket.UserId, Current.UserAddress, FileId, (int)Belsalia.Component.DbLogMaster.File, (int)Belsalia.Component.DbLogChild._File_Read, (int)Belsalia.Component.DbLogLevel.Middle); }
 
 			lTemplate.Header.Replace("$Local$", Current.Path);
 			lTemplate.Header.Replace("$FileId$", FileId.ToString());
@@ -165,7 +165,7 @@ namespace Partial
 			Belsalia.Component.DbTicket lTicket = Process.User.GetTicket(false);
 			Belsalia.Component.DbPopem lPopem = Belsalia.Component.SqlDbPopem.Exists(lTicket.UserId, FileId, 3);
 
-			SDataSet lLogs = Belsalia.Component.SqlDbLog.List(0, null, FileId, 9, 0, null, null, 0, 1, 12);
+			SDataSet lLogs = Belsalia.Component.SqlDbLog.List(0, null, FileId, (int)Belsalia.Component.DbLogMaster.File, 0, null, null, 0, 1, 12);
 
 			string pTemplate = Current.PhysicalPath + "Template\\Music\\Logs.htm";
 			TemplateRepeater lTemplate = WebCache.GetTemplateRepeater(pTemplate, DateTime.Now.AddHours(1));
@@ -328,7 +328,7 @@ namespace Partial
 			{
 				StringBuilder lBuilder = new StringBuilder(lTemplate.Item.ToString());
 				lBuilder.Replace("$Local$", Current.Path);
-				lBuilder.Replace("R[TdCss]",	lTicket.Type == 2 ? "normal" : (lPopems.GetInt(lRow, "Lock") > 0 ? "disabled" : "normal"));
+				lBuilder.Replace("R[TdCss]",	lTicket.Type == (int)Belsalia.Component.DbOwner.Manager ? "normal" : (lPopems.GetInt(lRow, "Lock") > 0 ? "disabled" : "normal"));
 				for (int lColumn = 0; lColumn < lPopems.Tables[0].Columns.Count; lColumn++) { lBuilder.Replace("R[" + lPopems.Tables[0].Columns[lColumn].ColumnName + "]", HttpUtility.HtmlEncode(lPopems.GetString(lRow, lPopems.Tables[0].Columns[lColumn].ColumnName))); }
 
 				HttpContext.Current.Response.Write(lBuilder.ToString());

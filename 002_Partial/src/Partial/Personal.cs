@@ -64,7 +64,7 @@ namespace Partial
                     return;
                 }
 
-                Current.Cookie("EasyFRMS_Ticket", (string)null, DateTime.Now.AddHours(1));
+                Current.Cookie("EasyFRMS_Ticket", null, DateTime.Now.AddHours(1));
                 Current.Session("EasyFRMS_Ticket", null);
             }
 

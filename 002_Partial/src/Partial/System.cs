@@ -39,7 +39,7 @@ namespace Partial
                     TaskbarTemplate.Replace("$Username$", TicketUser.Username);
                     TaskbarTemplate.Replace("$Capacity$", Base.ToSize(TicketUser.Capacity));
                     TaskbarTemplate.Replace("$Used$", Base.ToSize(TicketUser.Used));
-                    TaskbarTemplate.Replace("$Present$", (TicketUser.Capacity > 0 ? Math.Floor(((Double)TicketUser.Used / (Double)TicketUser.Capacity) * 100) : 0).ToString() + "%");
+                    TaskbarTemplate.Replace("$Present$", (TicketUser.Capacity > 0 ? Math.Floor(((Double)TicketUser.Used / TicketUser.Capacity) * 100) : 0).ToString() + "%");
                     HttpContext.Current.Response.Write(TaskbarTemplate.ToString());
                 }
                 else
@@ -86,7 +86,7 @@ namespace Partial
             BaseTemplate.Replace("$Local$", Current.Path);
             BaseTemplate.Replace("$Name$", Setting.Name);
             BaseTemplate.Replace("$Validate$", SerialMessage);
-            BaseTemplate.Replace("$Veritly$", "4.0.0");
+            BaseTemplate.Replace("$Veritly$", Process.Common._VERSION_NUMBER);
             BaseTemplate.Replace("$MachineCode$", Current.MachineCode);
             BaseTemplate.Replace("$WaterImage$", Current.Path + Setting.WaterImage);
             BaseTemplate.Replace("$SMTPServer$", Setting.SmtpServer);
@@ -713,7 +713,7 @@ namespace Partial
 
         public static void UserSummary(String Key, Int32 GradeId, Int32 LevelId, Int32 PageId, Int32 PageSize, String Order)
         {
-            Int32 LockInt = SqlDbLevel.GetSpecial(2);
+            Int32 ManagerLevelId = SqlDbLevel.GetSpecial((int)DbOwner.Manager);
             DbTicket Ticket = Process.User.GetTicket(true);
             if (Ticket.SetUser)
             {
@@ -739,7 +739,7 @@ namespace Partial
                 {
                     StringBuilder ItemContent = new StringBuilder(SummaryTemplate.Item.ToString());
                     ItemContent.Replace("$Local$", Current.Path);
-                    ItemContent.Replace("R[LockDisplay]", Recordset.GetInt(ie, "LevelId") == LockInt && LockInt > 0 ? "style=\"display:none;\"" : "");
+                    ItemContent.Replace("R[LockDisplay]", Recordset.GetInt(ie, "LevelId") == ManagerLevelId && ManagerLevelId > 0 ? "style=\"display:none;\"" : "");
                     ItemContent.Replace("$VerityId$", VerityId);
                     for (Int32 ix = 0; ix < Recordset.Tables[0].Columns.Count; ix++)
                     {
@@ -797,8 +797,8 @@ namespace Partial
         private static Boolean CanReachUser(DbTicket Ticket, Int32 UserId)
         {
             if (Ticket.SetConfig) return true;
-            DbUser TicketUser = SqlDbUser.Detail(Ticket.UserId, false), RecordGrade = SqlDbUser.Detail(UserId, false);
-            return RecordGrade == null || (TicketUser != null && TicketUser.GradeId == RecordGrade.GradeId);
+            DbUser TicketUser = SqlDbUser.Detail(Ticket.UserId, false), TargetUser = SqlDbUser.Detail(UserId, false);
+            return TargetUser == null || (TicketUser != null && TicketUser.GradeId == TargetUser.GradeId);
         }
 
         public static void UserEdit(Int32 UserId)
@@ -1087,10 +1087,10 @@ namespace Partial
                 else
                 {
                     SDataSet Recordset = SqlDbExtand.GetItems(ExtandId);
-                    String[] DefaultValue = new String[Recordset.RowCount];
+                    String[] Items = new String[Recordset.RowCount];
                     for (Int32 ie = 0; ie < Recordset.RowCount; ie++)
                     {
-                        DefaultValue[ie] = Recordset.GetString(ie, "Name");
+                        Items[ie] = Recordset.GetString(ie, "Name");
                     }
                     DetailTemplate.Replace("$ExtandId$", RecordBase.ExtandId.ToString());
                     DetailTemplate.Replace("$Name$", RecordBase.Name);
@@ -1100,7 +1100,7 @@ namespace Partial
                     DetailTemplate.Replace("$DefaultValue$", RecordBase.DefaultValue);
                     DetailTemplate.Replace("$TypeName$", RecordBase.TypeName);
                     DetailTemplate.Replace("$RequiredName$", RecordBase.RequiredName);
-                    DetailTemplate.Replace("$Items$", Control.Select("ExtandItem", "预设值", "width-180", false, 7, true, String.Empty, DefaultValue));
+                    DetailTemplate.Replace("$Items$", Control.Select("ExtandItem", "预设值", "width-180", false, 7, true, String.Empty, Items));
                 }
                 HttpContext.Current.Response.Write(DetailTemplate.ToString());
                 Current.Session("EasyFRMS_Return", Current.Url);
@@ -1219,7 +1219,7 @@ namespace Partial
                     EditTemplate.Replace("$UserDisplay$", RecordBase.Type > 0 ? "style=\"display:none\"" : "");
                     EditTemplate.Replace("$RegisterDisplay$", RecordBase.Type != 1 ? "style=\"display:none\"" : "");
                     EditTemplate.Replace("$FileDisplay$", RecordBase.Type > 0 ? "style=\"display:none\"" : "");
-                    EditTemplate.Replace("$CapacityDisplay$", RecordBase.Type == 2 ? "style=\"display:none\"" : "");
+                    EditTemplate.Replace("$CapacityDisplay$", RecordBase.Type == (int)DbOwner.Manager ? "style=\"display:none\"" : "");
                     EditTemplate.Replace("$DefaultDisplay$", RecordBase.Type > 0 ? "style=\"display:none\"" : "");
                 }
                 HttpContext.Current.Response.Write(EditTemplate.ToString());
@@ -1553,7 +1553,7 @@ namespace Partial
                 {
                     CanGroupId = TicketUser == null ? 0 : TicketUser.GradeId;
                 }
-                SDataSet Recordset = SqlDbLog.List(OwnerId, (String)null, RelationId, RelationType, OperateType, StartDate, EndDate, CanGroupId, PageId, PageSize);
+                SDataSet Recordset = SqlDbLog.List(OwnerId, null, RelationId, RelationType, OperateType, StartDate, EndDate, CanGroupId, PageId, PageSize);
                 Int32[] Pages = Recordset.GetPages(PageId, PageSize);
                 String SummaryPath = Current.PhysicalPath + "Template\\System\\Log\\Summary.htm";
                 TemplateDataList SummaryTemplate = WebCache.GetTemplateDataList(SummaryPath, DateTime.Now.AddHours(1));

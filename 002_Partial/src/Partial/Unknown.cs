@@ -18,8 +18,7 @@ namespace Partial
 		public static void Meta(string ClassName, string Title)
 		{
 			string FilePath = Current.PhysicalPath + "Template\\" + ClassName + "\\Meta.htm";
-			DateTime Now = DateTime.Now;
-			string Template = WebCache.GetTemplate(FilePath, Now.AddHours(1.0));
+			string Template = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1.0));
 
 			#region 将Meta.htm模板当作文件路劲输出
 			StringBuilder sb = new StringBuilder(Template);
@@ -33,13 +32,12 @@ namespace Partial
 		public static void Default(string ClassName, int ClassId)
 		{
 			DbTicket dbTicket = Process.User.GetTicket(false);
-			int i_PS = Base.ToInt(Current.Cookie("_LISTVIEW_" + ClassName.ToUpper() + "_PAGESIZE"));										//Cookie读，每页显示多少条记录(Belsalia.List.ListView.js+InitPageSize)
-			string s_OD = HttpContext.Current.Server.UrlDecode(Current.Cookie("_LISTVIEW_" + ClassName.ToUpper() + "_ORDER"));				//Cookie读，排序方式(Belsalia.List.ListView.js+Setting)
+			int pageSize = Base.ToInt(Current.Cookie("_LISTVIEW_" + ClassName.ToUpper() + "_PAGESIZE"));										//Cookie读，每页显示多少条记录(Belsalia.List.ListView.js+InitPageSize)
+			string order = HttpContext.Current.Server.UrlDecode(Current.Cookie("_LISTVIEW_" + ClassName.ToUpper() + "_ORDER"));				//Cookie读，排序方式(Belsalia.List.ListView.js+Setting)
 
 			//加载组建
 			string FilePath = Current.PhysicalPath + "Template\\"+ClassName+"\\Default.htm";
-			DateTime Now = DateTime.Now;
-			string Template = WebCache.GetTemplate(FilePath, Now.AddHours(1.0));
+			string Template = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1.0));
 
 			#region 将Default.htm模板当作文件路劲输出
 			StringBuilder sb = new StringBuilder(Template);
@@ -51,8 +49,7 @@ namespace Partial
 			sb.Replace("$JustOwner$", (dbTicket.UserId > 0 ? "" : "style=\"display:none;\""));
 
 			//加载存储服务器（加载文件列表）
-			string s_F = Process._File.GetFileList(null, null, ClassName, ClassId, "", "", 0, 0, 1, i_PS > 0 ? i_PS : 24, s_OD);
-			sb.Replace("$Files$", s_F);
+			sb.Replace("$Files$", Process._File.GetFileList(null, null, ClassName, ClassId, "", "", 0, 0, 1, pageSize > 0 ? pageSize : 24, order));
 
 			#endregion
 
@@ -69,8 +66,7 @@ namespace Partial
 
 			#region 将SelectAttributes.htm模板当作文件路劲输出
 			string FilePath = Current.PhysicalPath + "Template\\" + ClassName + "\\SelectAttributes.htm";
-			DateTime Now = DateTime.Now;
-			TemplateDataList TL = WebCache.GetTemplateDataList(FilePath, Now.AddHours(1.0));
+			TemplateDataList TL = WebCache.GetTemplateDataList(FilePath, DateTime.Now.AddHours(1.0));
 
 			TL.Header.Replace("$Local$", Current.Path);
 
@@ -118,8 +114,7 @@ namespace Partial
 
 			#region 将Detail.htm模板当作文件路劲输出
 			string FilePath = Current.PhysicalPath + "Template\\" + ClassName + "\\Detail.htm";
-			DateTime Now = DateTime.Now;
-			TemplateRepeater TL = WebCache.GetTemplateRepeater(FilePath, Now.AddHours(1.0));
+			TemplateRepeater TL = WebCache.GetTemplateRepeater(FilePath, DateTime.Now.AddHours(1.0));
 
 			TL.Header.Replace("$Local$", Current.Path);
 			TL.Header.Replace("$FileId$", FileId.ToString());
@@ -153,8 +148,7 @@ namespace Partial
 			DbTicket dbTicket = Process.User.GetTicket(false);
 			#region 将Preview.htm模板当作文件路劲输出
 			string FilePath = Current.PhysicalPath + "Template\\" + ClassName + "\\Preview.htm";
-			DateTime Now = DateTime.Now;
-			string Template = WebCache.GetTemplate(FilePath, Now.AddHours(1.0));
+			string Template = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1.0));
 
 			StringBuilder sb = new StringBuilder(Template);
 			DbFile dbFile = SqlDbFile.Detail(FileId);
@@ -166,7 +160,7 @@ namespace Partial
 			}
 			else
 			{
-				Process.Log.Append(dbFile.Name, "浏览文件（" + dbFile.Name + "）", dbTicket.UserId, Current.UserAddress, FileId, 9, 6, 1440);
+				Process.Log.Append(dbFile.Name, "浏览文件（" + dbFile.Name + "）", dbTicket.UserId, Current.UserAddress, FileId, (int)DbLogMaster.File, (int)DbLogChild._File_Read, (int)DbLogLevel.Middle);
 
 				sb.Replace("$FileId$", FileId.ToString());
 				sb.Replace("$Preview$", "Main/Handler/Reader.ashx?FP/" + FileId + "/" + dbFile.Last.ToString() + "."  +dbFile.Extension);
@@ -183,8 +177,7 @@ namespace Partial
 
             #region 将Tags.htm模板当作文件路劲输出
 			string FilePath = Current.PhysicalPath + "Template\\" + ClassName + "\\Tags.htm";
-			DateTime Now = DateTime.Now;
-            TemplateRepeater TL = WebCache.GetTemplateRepeater(FilePath, Now.AddHours(1.0));
+            TemplateRepeater TL = WebCache.GetTemplateRepeater(FilePath, DateTime.Now.AddHours(1.0));
 
             TL.Header.Replace("$Local$", Current.Path);
             TL.Header.Replace("$FileId$", FileId.ToString());
@@ -216,12 +209,11 @@ namespace Partial
 		public static void Logs(string ClassName, int FileId)
 		{
 			DbTicket dbTicket = Process.User.GetTicket(false);
-			SDataSet s_List = SqlDbLog.List(0, null, FileId, 9, 0, null, null, 0, 1, 12);
+			SDataSet s_List = SqlDbLog.List(0, null, FileId, (int)DbLogMaster.File, 0, null, null, 0, 1, 12);
 
 			#region 将Logs.htm模板当作文件路劲输出
 			string FilePath = Current.PhysicalPath + "Template\\" + ClassName + "\\Logs.htm";
-			DateTime Now = DateTime.Now;
-			TemplateRepeater TL = WebCache.GetTemplateRepeater(FilePath, Now.AddHours(1.0));
+			TemplateRepeater TL = WebCache.GetTemplateRepeater(FilePath, DateTime.Now.AddHours(1.0));
 
 			TL.Header.Replace("$Local$", Current.Path);
 			TL.Header.Replace("$FileId$", FileId.ToString());
@@ -251,8 +243,7 @@ namespace Partial
 
 			#region 将Topic.htm模板当作文件路劲输出
 			string FilePath = Current.PhysicalPath + "Template\\" + ClassName + "\\Topics.htm";
-			DateTime Now = DateTime.Now;
-			TemplateDataList TL = WebCache.GetTemplateDataList(FilePath, Now.AddHours(1.0));
+			TemplateDataList TL = WebCache.GetTemplateDataList(FilePath, DateTime.Now.AddHours(1.0));
 
 			TL.Header.Replace("$Local$", Current.Path);
 			TL.Header.Replace("$FileId$", FileId.ToString());
@@ -299,8 +290,7 @@ namespace Partial
 
 			#region 将TopicDetail.htm模板当作文件路劲输出
 			string FilePath = Current.PhysicalPath + "Template\\" + ClassName + "\\TopicDetail.htm";
-			DateTime Now = DateTime.Now;
-			string Template = WebCache.GetTemplate(FilePath, Now.AddHours(1.0));
+			string Template = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1.0));
 
 			StringBuilder sb = new StringBuilder(Template);
 			sb.Replace("$Local$", Current.Path);
@@ -319,8 +309,7 @@ namespace Partial
 
 			#region 将TopicPost.htm模板当作文件路劲输出
 			string FilePath = Current.PhysicalPath + "Template\\" + ClassName + "\\TopicPost.htm";
-			DateTime Now = DateTime.Now;
-			string Template = WebCache.GetTemplate(FilePath, Now.AddHours(1.0));
+			string Template = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1.0));
 
 			StringBuilder sb = new StringBuilder(Template);
 			sb.Replace("$Local$", Current.Path);
@@ -335,8 +324,7 @@ namespace Partial
 
 			#region 将Edit.htm模板当作文件路劲输出
 			string FilePath = Current.PhysicalPath + "Template\\" + ClassName + "\\Edit.htm";
-			DateTime Now = DateTime.Now;
-			string Template = WebCache.GetTemplate(FilePath, Now.AddHours(1.0));
+			string Template = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1.0));
 
 			StringBuilder sb = new StringBuilder(Template);
 			sb.Replace("$Local$", Current.Path);
@@ -353,7 +341,7 @@ namespace Partial
 				else
 				{
 					string FullName = SFile.GetPhysicalPath(dbFile.StoragePath, dbFile.Filename);
-					string Remark = File.ReadAllText(FullName, global::System.Text.Encoding.Default);
+					string Remark = File.ReadAllText(FullName, Encoding.Default);
 					sb.Replace("$Remark$", Remark);
 				}
 				sb.Replace("$Attributes$", Process.Class.GetEditAttributes(FileId, dbFile.ClassId, ClassName, false));
@@ -376,13 +364,12 @@ namespace Partial
 
 			#region 将Popem.htm模板当作文件路劲输出
 			string FilePath = Current.PhysicalPath + "Template\\" + ClassName + "\\Popem.htm";
-			DateTime Now = DateTime.Now;
-			TemplateRepeater TL = WebCache.GetTemplateRepeater(FilePath, Now.AddHours(1.0));
+			TemplateRepeater TL = WebCache.GetTemplateRepeater(FilePath, DateTime.Now.AddHours(1.0));
 
 			SDataSet s_List = SqlDbPopem.List(FileId, 3);
 			DbFile dbFile = SqlDbFile.Detail(FileId);
 			TL.Header.Replace("$Local$", Current.Path);
-			TL.Header.Replace("$Name$", (dbFile == null ? "" : HttpUtility.HtmlEncode(dbFile.Name))); ;
+			TL.Header.Replace("$Name$", (dbFile == null ? "" : HttpUtility.HtmlEncode(dbFile.Name)));
 			TL.Header.Replace("$FileId$", FileId.ToString());
 			TL.Header.Replace("$Result$", Control.Result());
 			HttpContext.Current.Response.Write(TL.Header.ToString());
@@ -392,8 +379,8 @@ namespace Partial
 				//循环输出Item
 				StringBuilder sb = new StringBuilder(TL.Item.ToString());
 				sb.Replace("$Local$", Current.Path);
-				//如果是系统管理员 或者 是锁定行，那么就禁用
-				sb.Replace("R[TdCss]", (dbTicket.Type == 2 ? "normal" : (s_List.GetInt(i, "Lock") > 0 ? "disabled" : "normal")));
+				//系统管理员不禁用，其他用户遇到锁定行则禁用
+				sb.Replace("R[TdCss]", (dbTicket.Type == (int)DbOwner.Manager ? "normal" : (s_List.GetInt(i, "Lock") > 0 ? "disabled" : "normal")));
 				for (int j = 0; j < s_List.Tables[0].Columns.Count; j++)
 				{
 					sb.Replace("R[" + s_List.Tables[0].Columns[j].ColumnName + "]", HttpUtility.HtmlEncode(s_List.GetString(i, s_List.Tables[0].Columns[j].ColumnName)));
@@ -411,8 +398,7 @@ namespace Partial
 
 			#region 将PopemAdd.htm模板当作文件路劲输出
 			string FilePath = Current.PhysicalPath + "Template\\" + ClassName + "\\PopemAdd.htm";
-			DateTime Now = DateTime.Now;
-			string Template = WebCache.GetTemplate(FilePath, Now.AddHours(1.0));
+			string Template = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1.0));
 
 			StringBuilder sb = new StringBuilder(Template);
 			sb.Replace("$Local$", Current.Path);
@@ -427,8 +413,7 @@ namespace Partial
 
 			#region 将PopemEdit.htm模板当作文件路劲输出
 			string FilePath = Current.PhysicalPath + "Template\\" + ClassName + "\\PopemEdit.htm";
-			DateTime Now = DateTime.Now;
-			string Template = WebCache.GetTemplate(FilePath, Now.AddHours(1.0));
+			string Template = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1.0));
 
 			StringBuilder sb = new StringBuilder(Template);
 			sb.Replace("$Local$", Current.Path);
@@ -469,8 +454,7 @@ namespace Partial
 
 			#region 将SetAttributes.htm模板当作文件路劲输出
 			string FilePath = Current.PhysicalPath + "Template\\" + ClassName + "\\SetAttributes.htm";
-			DateTime Now = DateTime.Now;
-			string Template = WebCache.GetTemplate(FilePath, Now.AddHours(1.0));
+			string Template = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1.0));
 
 			StringBuilder sb = new StringBuilder(Template);
 			sb.Replace("$Local$", Current.Path);
@@ -487,8 +471,7 @@ namespace Partial
 
 			#region 将FolderQuery.htm模板当作文件路劲输出
 			string FilePath = Current.PhysicalPath + "Template\\" + ClassName + "\\FolderQuery.htm";
-			DateTime Now = DateTime.Now;
-			TemplateRepeater TL = WebCache.GetTemplateRepeater(FilePath, Now.AddHours(1.0));
+			TemplateRepeater TL = WebCache.GetTemplateRepeater(FilePath, DateTime.Now.AddHours(1.0));
 
 			TL.Header.Replace("$Local$", Current.Path);
 			TL.Header.Replace("$ClassId$", ClassId.ToString());
@@ -556,8 +539,7 @@ namespace Partial
 
 			#region 将Post.htm模板当作文件路劲输出
 			string FilePath = Current.PhysicalPath + "Template\\" + ClassName + "\\Post.htm";
-			DateTime Now = DateTime.Now;
-			string Template = WebCache.GetTemplate(FilePath, Now.AddHours(1.0));
+			string Template = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1.0));
 
 			StringBuilder sb = new StringBuilder(Template);
 			sb.Replace("$Local$", Current.Path);

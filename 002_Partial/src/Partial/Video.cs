@@ -82,7 +82,7 @@ namespace Partial
 			SHashTable tags = _File.GetTags(FileId);
 			string templateFile = Current.PhysicalPath + "Template\\Video\\Detail.htm";
 			TemplateRepeater template = WebCache.GetTemplateRepeater(templateFile, DateTime.Now.AddHours(1));
-			if (dbFile != null) Log.Append(dbFile.Name, "浏览文件（" + dbFile.Name + "）", ticket.UserId, Current.UserAddress, FileId, 9, 6, 1440);
+			if (dbFile != null) Log.Append(dbFile.Name, "浏览文件（" + dbFile.Name + "）", ticket.UserId, Current.UserAddress, FileId, (int)DbLogMaster.File, (int)DbLogChild._File_Read, (int)DbLogLevel.Middle);
 			template.Header.Replace("$Local$", Current.Path);
 			template.Header.Replace("$FileId$", FileId.ToString());
 			template.Header.Replace("$Name$", dbFile == null ? "" : HttpUtility.HtmlEncode(dbFile.Name));
@@ -125,17 +125,17 @@ namespace Partial
 			{
 				string Extension = Base.ToString(dbFile.Extension).ToUpper();
 				string fileExtension = HttpUtility.HtmlEncode(dbFile.Extension);
-				StringBuilder swf = new StringBuilder();
+				StringBuilder player = new StringBuilder();
 				if (Extension == "RA" || Extension == "RM" || Extension == "RAM" || Extension == "RMVB")
-					swf.Append("<embed width=\"100%\" height=\"360\" loop=\"false\" autostart=\"true\" src=\"" + Current.Path + "Main/Handler/Reader.ashx?FP/" + FileId + "/" + dbFile.Last + "." + fileExtension + "\" quality=\"high\" type=\"application/vnd.rn-realmedia\" menu=\"true\"></embed>");
+					player.Append("<embed width=\"100%\" height=\"360\" loop=\"false\" autostart=\"true\" src=\"" + Current.Path + "Main/Handler/Reader.ashx?FP/" + FileId + "/" + dbFile.Last + "." + fileExtension + "\" quality=\"high\" type=\"application/vnd.rn-realmedia\" menu=\"true\"></embed>");
 				else if (Extension == "FLV")
-					swf.Append("<embed width=\"100%\" height=\"360\" src=\"" + Current.Path + "Attach/FlvPlayer/vcastr.swf\" wmode=\"opaque\" FlashVars=\"vcastr_file=" + Current.Path + "Main/Handler/Reader.ashx?FP/" + FileId + "/" + dbFile.Last + "." + fileExtension + "&vcastr_title=" + HttpUtility.HtmlEncode(dbFile.Name) + "&IsContinue=0\" menu=\"false\" quality=\"high\" type=\"application/x-shockwave-flash\" pluginspage=\"http://www.macromedia.com/go/getflashplayer\"></embed>");
+					player.Append("<embed width=\"100%\" height=\"360\" src=\"" + Current.Path + "Attach/FlvPlayer/vcastr.swf\" wmode=\"opaque\" FlashVars=\"vcastr_file=" + Current.Path + "Main/Handler/Reader.ashx?FP/" + FileId + "/" + dbFile.Last + "." + fileExtension + "&vcastr_title=" + HttpUtility.HtmlEncode(dbFile.Name) + "&IsContinue=0\" menu=\"false\" quality=\"high\" type=\"application/x-shockwave-flash\" pluginspage=\"http://www.macromedia.com/go/getflashplayer\"></embed>");
 				else if (Extension == "SWF")
-					swf.Append("<embed width=\"100%\" height=\"360\" loop=\"false\" autostart=\"true\" src=\"" + Current.Path + "Main/Handler/Reader.ashx?FP/" + FileId + "/" + dbFile.Last + "." + fileExtension + "\" quality=\"high\" type=\"application/x-shockwave-flash\" menu=\"true\"></embed>");
+					player.Append("<embed width=\"100%\" height=\"360\" loop=\"false\" autostart=\"true\" src=\"" + Current.Path + "Main/Handler/Reader.ashx?FP/" + FileId + "/" + dbFile.Last + "." + fileExtension + "\" quality=\"high\" type=\"application/x-shockwave-flash\" menu=\"true\"></embed>");
 				else
-					swf.Append("<embed width=\"100%\" height=\"360\" loop=\"false\" autostart=\"true\" src=\"" + Current.Path + "Main/Handler/Reader.ashx?FP/" + FileId + "/" + dbFile.Last + "." + fileExtension + "\" quality=\"high\" type=\"video/x-ms-wmv\" menu=\"true\"></embed>");
+					player.Append("<embed width=\"100%\" height=\"360\" loop=\"false\" autostart=\"true\" src=\"" + Current.Path + "Main/Handler/Reader.ashx?FP/" + FileId + "/" + dbFile.Last + "." + fileExtension + "\" quality=\"high\" type=\"video/x-ms-wmv\" menu=\"true\"></embed>");
 				output.Replace("$FileId$", FileId.ToString());
-				output.Replace("$Preview$", swf.ToString());
+				output.Replace("$Preview$", player.ToString());
 			}
 			HttpContext.Current.Response.Write(output.ToString());
 		}
@@ -144,7 +144,7 @@ namespace Partial
 		{
 			DbTicket ticket = User.GetTicket(false);
 			DbPopem dbPopem = SqlDbPopem.Exists(ticket.UserId, FileId, 3);
-			SDataSet dataSet = SqlDbLog.List(0, null, FileId, 9, 0, null, null, 0, 1, 12);
+			SDataSet dataSet = SqlDbLog.List(0, null, FileId, (int)DbLogMaster.File, 0, null, null, 0, 1, 12);
 			string templateFile = Current.PhysicalPath + "Template\\Video\\Logs.htm";
 			TemplateRepeater template = WebCache.GetTemplateRepeater(templateFile, DateTime.Now.AddHours(1));
 			template.Header.Replace("$Local$", Current.Path);
@@ -276,7 +276,7 @@ namespace Partial
 			{
 				StringBuilder item = new StringBuilder(template.Item.ToString());
 				item.Replace("$Local$", Current.Path);
-				item.Replace("R[TdCss]", ticket.Type == 2 ? "normal" : (dataSet.GetInt(I, "Lock") > 0 ? "disabled" : "normal"));
+				item.Replace("R[TdCss]", ticket.Type == (int)DbOwner.Manager ? "normal" : (dataSet.GetInt(I, "Lock") > 0 ? "disabled" : "normal"));
 				for (int J = 0; J < dataSet.Tables[0].Columns.Count; J++)
 				{
 					item.Replace("R[" + dataSet.Tables[0].Columns[J].ColumnName + "]", HttpUtility.HtmlEncode(dataSet.GetString(I, dataSet.Tables[0].Columns[J].ColumnName)));

@@ -107,10 +107,10 @@ namespace Process
    HtmlBuilder.Append(Repeater.Header.ToString());
    foreach(string Id in TagHashTable.Keys)
    {
-    string[] Atrributes=Id.Split(new char[]{Convert.ToChar("_")},2);
+    string[] Attributes=Id.Split(new char[]{'_'},2);
     System.Text.StringBuilder ItemBuilder=new System.Text.StringBuilder(Repeater.Item.ToString());
-    ItemBuilder.Replace("R[Id]","Attribute" + (Atrributes.Length>0?Atrributes[0]:""));
-    ItemBuilder.Replace("R[Name]",System.Web.HttpUtility.HtmlEncode(Atrributes.Length>1?Atrributes[1]:"") + "：");
+    ItemBuilder.Replace("R[Id]","Attribute" + (Attributes.Length>0?Attributes[0]:""));
+    ItemBuilder.Replace("R[Name]",System.Web.HttpUtility.HtmlEncode(Attributes.Length>1?Attributes[1]:"") + "：");
     ItemBuilder.Replace("R[Required]","&nbsp;");
     ItemBuilder.Replace("R[Element]",System.Web.HttpUtility.HtmlEncode(TagHashTable.GetString(Id)));
     HtmlBuilder.Append(ItemBuilder.ToString());
@@ -531,9 +531,9 @@ namespace Process
     if(!Base.IsNull(Tags))
     {
     	string[] TagArray=Base.GetStrings(Tags);
-     foreach(string Attribute in TagArray)
+     foreach(string Tag in TagArray)
      {
-      int TagId=Base.ToInt(Attribute);
+      int TagId=Base.ToInt(Tag);
       DbTag Item=Belsalia.Component.SqlDbAttribute.GetTag(TagId);
       if(Item==null)
       {

@@ -4,7 +4,7 @@ namespace Process
 {
     public class Common
     {
-        public const string _VERITLY_NUMBER = "4.0.0";
+        public const string _VERSION_NUMBER = "4.0.0";
         public const string _SESSION_TICKET = "EasyFRMS_Ticket";
         public const string _SESSION_RESULT = "EasyFRMS_Result";
         public const string _SESSION_RETURN = "EasyFRMS_Return";

@@ -21,7 +21,7 @@ namespace Process
 {
     public class Resource
     {
-        public static string GetResourceList(DbTicket TheTicket, bool Thumb, string Keyword, int StorageId, int FolderId, int PageId, int PageSize, string Order)
+        public static string GetResourceList(DbTicket TheTicket, bool IsList, string Keyword, int StorageId, int FolderId, int PageId, int PageSize, string Order)
         {
             if (StorageId > 0 || !Belsalia.Base.IsNull(Keyword))
             {
@@ -54,7 +54,7 @@ namespace Process
                     TheResource = SqlDbResource.List(Keyword, TheTicket.UserId, 0, null, -1, -1, 0, 1, PageId, PageSize, Order);
                 }
                 StringBuilder TheBuilder = new StringBuilder();
-                TemplateRepeater TheRepeater = WebCache.GetTemplateRepeater(Belsalia.Current.PhysicalPath + "Template\\Broswer\\Resource" + (Thumb ? "List" : "Thumb") + ".htm", DateTime.Now.AddHours(1));
+                TemplateRepeater TheRepeater = WebCache.GetTemplateRepeater(Belsalia.Current.PhysicalPath + "Template\\Broswer\\Resource" + (IsList ? "List" : "Thumb") + ".htm", DateTime.Now.AddHours(1));
                 TheRepeater.Header.Replace("$Local$", Belsalia.Current.Path);
                 TheRepeater.Header.Replace("$Title$", HttpUtility.HtmlEncode(Belsalia.Base.IsNull(Keyword) ? Path : "搜索关键词“" + Keyword + "”结果"));
                 TheRepeater.Header.Replace("$StorageId$", StorageId.ToString());
@@ -87,13 +87,13 @@ namespace Process
                 TheBuilder.Append(TheRepeater.Footer.ToString());
                 return TheBuilder.ToString();
             }
-            return Storage.GetStorageList(TheTicket, Thumb);
+            return Storage.GetStorageList(TheTicket, IsList);
         }
 
         public static string GetAffixsList(string ResourcesId, string ResourcesType)
         {
             string[] Resources = Belsalia.Base.GetStrings(ResourcesId);
-            string[] ResourcesList = Belsalia.Base.GetStrings(ResourcesType);
+            string[] ResourceTypes = Belsalia.Base.GetStrings(ResourcesType);
             StringBuilder TheBuilder = new StringBuilder();
             TemplateRepeater TheRepeater = WebCache.GetTemplateRepeater(Belsalia.Current.PhysicalPath + "Template\\Personal\\Message\\Affixs.htm", DateTime.Now.AddHours(1));
             TheRepeater.Header.Replace("$Local$", Belsalia.Current.Path);
@@ -106,8 +106,8 @@ namespace Process
                     StringBuilder TheRepeat = new StringBuilder(TheRepeater.Item.ToString());
                     TheRepeat.Replace("$Local$", Belsalia.Current.Path);
                     TheRepeat.Replace("R[ResourceId]", Resources[i]);
-                    TheRepeat.Replace("R[ResourceType]", ResourcesList[i]);
-                    if (ResourcesList[i] == "3")
+                    TheRepeat.Replace("R[ResourceType]", ResourceTypes[i]);
+                    if (ResourceTypes[i] == "3")
                     {
                         DbFile TheFile = SqlDbFile.Detail(Belsalia.Base.ToInt(Resources[i]));
                         TheRepeat.Replace("R[ResourceName]", TheFile == null ? "" : TheFile.Name);

@@ -27,7 +27,7 @@ namespace Process {
                 int nStorageId = StorageId;
                 string sChildHTML = GetFolderTree(TheTicket, nStorageId, nFolderId, 0, string.Empty);
                 DbFolder oFolderDetail = SqlDbFolder.Detail(nFolderId);
-                while ((object)oFolderDetail != null) {
+                while (oFolderDetail != null) {
                     sChildHTML = GetFolderTree(TheTicket, StorageId, oFolderDetail.ParentId, nFolderId, sChildHTML);
                     nFolderId = oFolderDetail.ParentId;
                     nStorageId = oFolderDetail.StorageId;
@@ -71,14 +71,14 @@ namespace Process {
                 sbStep.Replace("R[Css]", nCanRead > 0 ? "item" : "disabled");
                 //判断文件夹是否要打开
                 if (oFolderList.GetInt(i, "FolderId") == FolderId && nCanRead > 0) {
-                    string sHotTile = nCanRead > 0 ? "minus" : "join";
-                    sbStep.Replace("R[DotCss]", (oFolderList.GetInt(i, "HasChild") > 0 ? sHotTile : "join") + sClass);
+                    string sDotCss = nCanRead > 0 ? "minus" : "join";
+                    sbStep.Replace("R[DotCss]", (oFolderList.GetInt(i, "HasChild") > 0 ? sDotCss : "join") + sClass);
                     sbStep.Replace("R[Childs]", ChildHTML);
                     sbStep.Replace("R[Loaded]", "true");
                     sbStep.Replace("R[Display]", " style=\"display:;\"");
                 } else {
-                    string sHotTile = nCanRead > 0 ? "plus" : "join";
-                    sbStep.Replace("R[DotCss]", (oFolderList.GetInt(i, "HasChild") > 0 ? sHotTile : "join") + sClass);
+                    string sDotCss = nCanRead > 0 ? "plus" : "join";
+                    sbStep.Replace("R[DotCss]", (oFolderList.GetInt(i, "HasChild") > 0 ? sDotCss : "join") + sClass);
                     sbStep.Replace("R[Childs]", string.Empty);
                     sbStep.Replace("R[Loaded]", "false");
                     sbStep.Replace("R[Display]", " style=\"display:none;\"");
@@ -141,7 +141,7 @@ namespace Process {
         public static ResultData DoEdit(int FolderId, int OwnerId, string OwnerIP, string Name, string Remark) {
             ResultData rd = new ResultData();
             DbFolder oFolderDetail = SqlDbFolder.Detail(FolderId);
-            if ((object)oFolderDetail == null) {
+            if (oFolderDetail == null) {
                 rd.Result = 3;
                 rd.Message = "文件夹不存在或已删除";
             } else {
@@ -175,13 +175,13 @@ namespace Process {
             DbFolder oFolderDetail = SqlDbFolder.Detail(FolderId);
             DbFolder oParentDetail = SqlDbFolder.Detail(ParentId);
             DbStorage oStorageDetail = SqlDbStorage.Detail(StorageId);
-            if ((object)oFolderDetail == null) {
+            if (oFolderDetail == null) {
                 rd.Result = 6;
                 rd.Message = "源文件夹不存在或已删除";
-            } else if ((object)oStorageDetail == null) {
+            } else if (oStorageDetail == null) {
                 rd.Result = 5;
                 rd.Message = "存储设备不存在或已删除";
-            } else if (ParentId > 0 && (object)oParentDetail == null) {
+            } else if (ParentId > 0 && oParentDetail == null) {
                 rd.Result = 4;
                 rd.Message = "目标文件夹不存在或已删除";
             } else {
@@ -214,7 +214,7 @@ namespace Process {
                     }
                 } else {
                     rd.Result = 1;
-                    rd.Message = "目标路径（" + ((object)oParentDetail == null ? oStorageDetail.Name + ">" : oParentDetail.DisplayPath + oParentDetail.Name + "/") + "）没有移动权限";
+                    rd.Message = "目标路径（" + (oParentDetail == null ? oStorageDetail.Name + ">" : oParentDetail.DisplayPath + oParentDetail.Name + "/") + "）没有移动权限";
                 }
             }
             return rd;
@@ -237,13 +237,13 @@ namespace Process {
             DbFolder oFolderDetail = SqlDbFolder.Detail(FolderId);
             DbFolder oParentDetail = SqlDbFolder.Detail(ParentId);
             DbStorage oStorageDetail = SqlDbStorage.Detail(StorageId);
-            if ((object)oFolderDetail == null) {
+            if (oFolderDetail == null) {
                 rd.Result = 6;
                 rd.Message = "源文件夹不存在或已删除";
-            } else if ((object)oStorageDetail == null) {
+            } else if (oStorageDetail == null) {
                 rd.Result = 5;
                 rd.Message = "存储设备不存在或已删除";
-            } else if (ParentId > 0 && (object)oParentDetail == null) {
+            } else if (ParentId > 0 && oParentDetail == null) {
                 rd.Result = 4;
                 rd.Message = "目标文件夹不存在或已删除";
             } else {
@@ -276,7 +276,7 @@ namespace Process {
                     }
                 } else {
                     rd.Result = 1;
-                    rd.Message = "目标路径（" + ((object)oParentDetail == null ? oStorageDetail.Name + ">" : oParentDetail.DisplayPath + oParentDetail.Name + "/") + "）没有复制权限";
+                    rd.Message = "目标路径（" + (oParentDetail == null ? oStorageDetail.Name + ">" : oParentDetail.DisplayPath + oParentDetail.Name + "/") + "）没有复制权限";
                 }
             }
             return rd;
@@ -293,7 +293,7 @@ namespace Process {
         public static ResultData DoDelete(int FolderId, int OwnerId, string OwnerIP) {
             ResultData rd = new ResultData();
             DbFolder oFolderDetail = SqlDbFolder.Detail(FolderId);
-            if ((object)oFolderDetail == null) {
+            if (oFolderDetail == null) {
                 rd.Result = 3;
                 rd.Message = "文件夹不存在或已删除";
             } else {

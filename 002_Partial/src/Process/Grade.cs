@@ -13,7 +13,7 @@ namespace Process
     {
         #region 获取用户分组下拉框
 
-        public static string GetSelect(string Name, string Title, string Value, string OnChange, string Validate, bool NoSupper)
+        public static string GetSelect(string Name, string Title, string Value, string OnChange, string Validate, bool NoSuper)
         {
             StringBuilder h = new StringBuilder();
             h.Append("<select id=\"" + Name + "\" name=\"" + Name + "\" title=\"" + Title + "\" ");
@@ -35,7 +35,7 @@ namespace Process
             SDataSet TheData = SqlDbGrade.List();
             for (int i = 0; i < TheData.RowCount; i++)
             {
-                if (TheData.GetString(i, "GradeId") != Value && NoSupper)
+                if (TheData.GetString(i, "GradeId") != Value && NoSuper)
                 {
                     continue;
                 }

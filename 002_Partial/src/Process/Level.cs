@@ -11,7 +11,7 @@ namespace Process
 {
     public class Level
     {
-        public static string GetSelect(string Name, string Title, string Value, string OnChange, string Validate, bool NoSupper)
+        public static string GetSelect(string Name, string Title, string Value, string OnChange, string Validate, bool NoSuper)
         {  
             StringBuilder sb = new StringBuilder();
             sb.Append("<select id=\"" + Name + "\" name=\"" + Name + "\" title=\"" + Title + "\" ");
@@ -28,7 +28,7 @@ namespace Process
             SDataSet dt = SqlDbLevel.List();           
             for (int i = 0; i < dt.RowCount; i++)
             {
-                if (dt.GetInt(i, "Type") != 1 && !(dt.GetInt(i, "Type") == 2 && NoSupper))
+                if (dt.GetInt(i, "Type") != 1 && !(dt.GetInt(i, "Type") == (int)DbOwner.Manager && NoSuper))
                 {
                     if (dt.GetInt(i, "LevelId").ToString() == Value || (dt.GetInt(i, "IsDefault") == 1 && Belsalia.Base.IsNull(Value)))
                     {
@@ -89,10 +89,10 @@ namespace Process
                     Config.Name = Name;
                     Config.Remark = Remark;
                     Config.Lock = Lock;
-                    Config.SetConfig = Config.Type == 2 ? true : SetConfig;
-                    Config.SetUser = Config.Type == 2 ? true : SetUser;
-                    Config.SetRegister = Config.Type == 2 ? true : SetRegister;
-                    Config.SetFile = Config.Type == 2 ? true : SetFile;
+                    Config.SetConfig = Config.Type == (int)DbOwner.Manager ? true : SetConfig;
+                    Config.SetUser = Config.Type == (int)DbOwner.Manager ? true : SetUser;
+                    Config.SetRegister = Config.Type == (int)DbOwner.Manager ? true : SetRegister;
+                    Config.SetFile = Config.Type == (int)DbOwner.Manager ? true : SetFile;
                     Config.Capacity = Capacity;
                     Config.IsDefault = IsDefault;
                     Result = SqlDbLevel.Edit(Config);

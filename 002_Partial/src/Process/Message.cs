@@ -23,8 +23,7 @@ namespace Process
 			SDataSet DsData = SqlDbMessage.GetFiles(MessageId);
 
 			StringBuilder Builder = new StringBuilder();
-			string sPageName = Current.PhysicalPath + "Template\\Personal\\Message\\Affixs.htm";
-			TemplateRepeater Tr = WebCache.GetTemplateRepeater(sPageName, DateTime.Now.AddHours(1));
+			TemplateRepeater Tr = WebCache.GetTemplateRepeater(Current.PhysicalPath + "Template\\Personal\\Message\\Affixs.htm", DateTime.Now.AddHours(1));
 				
 			Tr.Header.Replace("$Local$", Current.Path);
 			Tr.Header.Replace("$DisplayDownload$", DsData.RowCount == 0 ? "style=\"display:none;\"" : "");
@@ -53,8 +52,7 @@ namespace Process
 			SDataSet DsData = SqlDbMessage.List(null, User.GetTicket(false).UserId, -1, 1, 6);
 			
 			StringBuilder Builder = new StringBuilder();
-			string sPageName = Current.PhysicalPath + "Template\\Personal\\Messages.htm";
-			TemplateRepeater Tr = WebCache.GetTemplateRepeater(sPageName, DateTime.Now.AddHours(1));
+			TemplateRepeater Tr = WebCache.GetTemplateRepeater(Current.PhysicalPath + "Template\\Personal\\Messages.htm", DateTime.Now.AddHours(1));
 				
 			Tr.Header.Replace("$Local$", Current.Path);
 			Builder.Append(Tr.Header.ToString());

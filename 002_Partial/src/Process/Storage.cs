@@ -70,13 +70,13 @@ namespace Process
 
         #region 获取存储设备 List
 
-        public static string GetStorageList(DbTicket TheTicket, bool Thumb)
+        public static string GetStorageList(DbTicket TheTicket, bool IsList)
         {
             SDataSet TheData = SqlDbStorage.List(TheTicket.UserId);
 
             StringBuilder h = new StringBuilder();
 
-            TemplateRepeater TheList = WebCache.GetTemplateRepeater(Current.PhysicalPath + "Template\\Broswer\\Storage" + (Thumb ? "List" : "Thumb") + ".htm", DateTime.Now.AddHours(1));
+            TemplateRepeater TheList = WebCache.GetTemplateRepeater(Current.PhysicalPath + "Template\\Broswer\\Storage" + (IsList ? "List" : "Thumb") + ".htm", DateTime.Now.AddHours(1));
             TheList.Header.Replace("$Local$", Current.Path);
             TheList.Header.Replace("$Title$", Belsalia.Component.Setting.Name);
             TheList.Header.Replace("$StorageId$", "0");

@@ -89,17 +89,17 @@ namespace Process
             {
                 if (_State == 0)
                 {
-                    int ofoldId = Base.ToInt(oEntry);
+                    int oResourceId = Base.ToInt(oEntry);
                     int oType = Base.ToInt(_Resources[oEntry]);
                     if (oType == 3)
                     {
-                        ThreadRenameFile(_Name, _Numeric, ofoldId);
+                        ThreadRenameFile(_Name, _Numeric, oResourceId);
                     }
                     else
                     {
                         if (_Mode)  //如果为文件夹模式则进行递归
                         {
-                            ThreadRenameFolder(ofoldId);
+                            ThreadRenameFolder(oResourceId);
                         }
                     }
                     _Numeric++;

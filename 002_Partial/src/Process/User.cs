@@ -61,12 +61,12 @@ namespace Process
             if (oTicket != null)
             {
                 string oDecrypt = Belsalia.Security.Decrypt(oTicket.ToString());
-                string[] oStrings = oDecrypt.Split(Convert.ToChar(","));
+                string[] oStrings = oDecrypt.Split(',');
                 if (oStrings.Length == 6)
                 {
                     curTicket.UserId = Base.ToInt(oStrings[0]);
                     curTicket.Type = Base.ToInt(oStrings[1]);
-                    if (curTicket.Type == 2)
+                    if (curTicket.Type == (int)DbOwner.Manager)
                     {
                         curTicket.SetConfig = true;
                         curTicket.SetFile = true;
@@ -407,8 +407,7 @@ namespace Process
                         return rd;
                     }
 
-                    string oExtension="jpg";
-                    string oFilename = SFile.GetGuidFilename(oExtension);
+                    string oFilename = SFile.GetGuidFilename("jpg");
                     string oFilepath=Belsalia.Current.PhysicalPath + "Data\\Header\\header_" + oFilename;
                     Fileing.SaveHeaderByImage(120, 120, UploadFile.InputStream, oFilepath);  //保存头像图片
                     if (!string.IsNullOrEmpty(oFilepath) && System.IO.File.Exists(oFilepath))

@@ -9,7 +9,6 @@ using Belsalia.Data;
 using Belsalia.Handler;
 using Belsalia.Extand;
 using Belsalia.Component;
-using PTI = Partial;
 
 namespace Process
 {
@@ -17,7 +16,7 @@ namespace Process
     {
         public static string GetFileList(string Key, string Tags, string ClassName, int ClassId, string StartDate, string EndDate, int DateField, int JustOwner, int PageId, int PageSize, string Order)
         {
-            SDataSet fat = SqlDbAttribute.List(ClassId);
+            SDataSet attributes = SqlDbAttribute.List(ClassId);
 
             DbTicket Ticket = User.GetTicket(false);
             SDataSet db = SqlDbFile.List(Key, ClassId, Tags, Ticket.UserId, (JustOwner > 0) ? Ticket.UserId : 0, null, 0, -1, 0, 1, StartDate, EndDate, DateField, PageId, PageSize, Order);
@@ -65,9 +64,9 @@ namespace Process
                 if (db.Tables[0].Rows[i]["Tags"] != null)
                 {
                     SHashTable hs = (SHashTable)db.Tables[0].Rows[i]["Tags"];
-                    for (int j = 0; j < fat.RowCount; j++)
+                    for (int j = 0; j < attributes.RowCount; j++)
                     {
-                        isb.Replace("R[Tag_" + fat.GetString(j, "Name") + "]", hs.GetString(fat.GetString(j, "Name")));
+                        isb.Replace("R[Tag_" + attributes.GetString(j, "Name") + "]", hs.GetString(attributes.GetString(j, "Name")));
                     }
                 }
 
@@ -75,7 +74,7 @@ namespace Process
             }
 
             tpr.Footer.Replace("$Local$", Current.Path);
-            tpr.Footer.Replace("$Pages$", PTI.Control.Pages(db.GetPages(PageId, PageSize), PageId, "__LISTVIEW.Repaint({0});", PTI.PageMode.Ajax));
+            tpr.Footer.Replace("$Pages$", Partial.Control.Pages(db.GetPages(PageId, PageSize), PageId, "__LISTVIEW.Repaint({0});", Partial.PageMode.Ajax));
 
             sb.Append(tpr.Footer.ToString());
 
@@ -115,8 +114,7 @@ namespace Process
             DbUser u = SqlDbUser.Detail(UserId, false);
             if (u == null)
             {
-                int special = SqlDbLevel.GetSpecial(1);
-                DbLevel l = SqlDbLevel.Detail(special);
+                DbLevel l = SqlDbLevel.Detail(SqlDbLevel.GetSpecial(1));
                 if (l != null)
                 {
                     UserUsed = SqlDbUser.GetUsed(UserAddress);
@@ -212,8 +210,7 @@ namespace Process
             DbUser u = SqlDbUser.Detail(UserId, false);
             if (u == null)
             {
-                int special = SqlDbLevel.GetSpecial(1);
-                DbLevel l = SqlDbLevel.Detail(special);
+                DbLevel l = SqlDbLevel.Detail(SqlDbLevel.GetSpecial(1));
                 if (l != null)
                 {
                     UserUsed = SqlDbUser.GetUsed(UserAddress);
@@ -283,7 +280,6 @@ namespace Process
 
         public static ResultData DoRewrite(int FileId, string Filename, string Content, SHashTable Tags)
         {
-            SHashTable Data = new SHashTable();
             ResultData rst = new ResultData();
 
             DbFile file = SqlDbFile.Detail(FileId);
@@ -315,8 +311,7 @@ namespace Process
             DbUser u = SqlDbUser.Detail(UserId, false);
             if (u == null)
             {
-                int special = SqlDbLevel.GetSpecial(1);
-                DbLevel l = SqlDbLevel.Detail(special);
+                DbLevel l = SqlDbLevel.Detail(SqlDbLevel.GetSpecial(1));
                 if (l != null)
                 {
                     UserUsed = SqlDbUser.GetUsed(UserAddress);
@@ -423,8 +418,7 @@ namespace Process
             DbUser u = SqlDbUser.Detail(UserId, false);
             if (u == null)
             {
-                int special = SqlDbLevel.GetSpecial(1);
-                DbLevel l = SqlDbLevel.Detail(special);
+                DbLevel l = SqlDbLevel.Detail(SqlDbLevel.GetSpecial(1));
                 if (l != null)
                 {
                     UserUsed = SqlDbUser.GetUsed(UserAddress);
@@ -672,19 +666,19 @@ namespace Process
                 DbPopem p = SqlDbPopem.Exists(OwnerId, FolderId, 2);
                 if (p.PopemWrite)
                 {
-                    int ccId = SqlDbFile.GetId(f.Name, StorageId, FolderId, 0);
-                    if (ccId > 0)
+                    int sameFileId = SqlDbFile.GetId(f.Name, StorageId, FolderId, 0);
+                    if (sameFileId > 0)
                     {
                         if (Convert)
                         {
-                            p = SqlDbPopem.Exists(OwnerId, ccId, 3);
+                            p = SqlDbPopem.Exists(OwnerId, sameFileId, 3);
                             if (p.PopemEdit)
                             {
                                 if (file.StorageId != f.StorageId)
                                 {
                                     rst = Fileing.Move(file, ref f, PhysicalPath);
                                 }
-                                if (rst.Result == 0) rst = DoDelete(ccId, OwnerId, OwnerIP, PhysicalPath);
+                                if (rst.Result == 0) rst = DoDelete(sameFileId, OwnerId, OwnerIP, PhysicalPath);
                                 if (rst.Result == 0)
                                 {
                                     rst = SqlDbFile.Add(f);
@@ -823,19 +817,19 @@ namespace Process
                 DbPopem p = SqlDbPopem.Exists(OwnerId, FolderId, 2);
                 if (p.PopemWrite)
                 {
-                    int ccId = SqlDbFile.GetId(f.Name, StorageId, FolderId, 0);
-                    if (ccId > 0)
+                    int sameFileId = SqlDbFile.GetId(f.Name, StorageId, FolderId, 0);
+                    if (sameFileId > 0)
                     {
                         if (Convert)
                         {
-                            p = SqlDbPopem.Exists(OwnerId, ccId, 3);
+                            p = SqlDbPopem.Exists(OwnerId, sameFileId, 3);
                             if (p.PopemEdit)
                             {
                                 if (file.StorageId != f.StorageId)
                                 {
                                     rst = Fileing.Copy(file, ref f, PhysicalPath);
                                 }
-                                if (rst.Result == 0) rst = DoDelete(ccId, OwnerId, OwnerIP, PhysicalPath);
+                                if (rst.Result == 0) rst = DoDelete(sameFileId, OwnerId, OwnerIP, PhysicalPath);
                                 if (rst.Result == 0)
                                 {
                                     rst = SqlDbFile.Add(f);

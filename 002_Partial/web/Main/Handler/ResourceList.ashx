@@ -12,7 +12,7 @@ public class ResourceList : IHttpHandler, System.Web.SessionState.IRequiresSessi
         int PageId = Belsalia.Base.ToInt(Request.QueryString["PageId"]);
         int PageSize = Belsalia.Base.ToInt(Request.QueryString["PageSize"]);
         Context.Response.ContentType = "text/html";
-        // Thumb=false is the list view, which GetResourceList takes as its Thumb flag (as Broswer.Default passes it).
+        // Thumb=false is the list view: GetResourceList takes it as its IsList flag (as Broswer.Default passes it).
         Context.Response.Write(Process.Resource.GetResourceList(Process.User.GetTicket(false), Request.QueryString["Thumb"] == "false",
             Request.QueryString["Keyword"], Belsalia.Base.ToInt(Request.QueryString["StorageId"]), Belsalia.Base.ToInt(Request.QueryString["FolderId"]),
             PageId > 0 ? PageId : 1, PageSize > 0 ? PageSize : 12, Request.QueryString["Order"]));

@@ -52,8 +52,8 @@ site_web() {
 # A copy of the web root for an instance on other ports (tests, parallel work): run again to pick up edits.
 site_copy() {
   mkdir -p "$WEB"
-  rsync -a --exclude Data --exclude data --exclude Web.config "$ROOT/002_Partial/web/" "$WEB/"
-  sed -e "s/Port=3307/Port=$DB_PORT/; s/127.0.0.1:2525/127.0.0.1:$SMTP_PORT/" "$ROOT/002_Partial/web/Web.config" > "$WEB/Web.config"
+  rsync -a --exclude Data --exclude data --exclude Web.config "$ROOT/web/" "$WEB/"
+  sed -e "s/Port=3307/Port=$DB_PORT/; s/127.0.0.1:2525/127.0.0.1:$SMTP_PORT/" "$ROOT/web/Web.config" > "$WEB/Web.config"
 }
 
 site_start() {

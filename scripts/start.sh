@@ -3,7 +3,7 @@
 # MariaDB (data under .run/), the SMTP stand-in and fastcgi-mono-server4 behind nginx. Ctrl-C stops what it started.
 set -euo pipefail
 ROOT=$(cd "$(dirname "$0")/.." && pwd)
-RUN=$ROOT/.run/site WEB=$ROOT/002_Partial/web
+RUN=$ROOT/.run/site WEB=$ROOT/web
 WEB_PORT=${WEB_PORT:-8080} DB_PORT=3307 SMTP_PORT=2525 FCGI_PORT=${FCGI_PORT:-9000}
 source "$ROOT/scripts/site.sh"
 site_build

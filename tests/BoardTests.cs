@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Site.Tests
 {
-    /// <summary>Category boards part 1, Board, Album and Music (issue 9): J2–J8, J17, J39, J41, J42, J45, J50–J53 and their rules.</summary>
+    /// <summary>Category boards Board, Album and Music: posting, reading, filters, paging, edits, attributes, permissions, comments and their rules.</summary>
     public class BoardTests
     {
         /// <summary>A file made by ffmpeg from a lavfi source (-f lavfi -i …).</summary>
@@ -30,7 +30,7 @@ namespace Site.Tests
                 Fixture.Upload(Admin, Storage, Folder, "brd.mp3", Mp3));
         });
 
-        /// <summary>J39: the board's post link → folder picker → Post.aspx; returns the page the post lands on.</summary>
+        /// <summary>The board's post link → folder picker → Post.aspx; returns the page the post lands on.</summary>
         private static string PostBoard(string Name, string Text)
         {
             var f = Files.Value;

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Site.Tests
 {
-    /// <summary>Category boards part 2, Video, Document, Soft and the generic category (issue 10): J9–J17, J39, J41, J42, J45, J50–J53 and the rule.</summary>
+    /// <summary>Category boards Video, Document, Soft and the generic category: posting, reading, filters, paging, edits, attributes, permissions, comments and the rule.</summary>
     public class Boards2Tests
     {
         private static readonly byte[] Pdf = Encoding.ASCII.GetBytes("%PDF-1.4\n1 0 obj<</Type/Catalog/Pages 2 0 R>>endobj 2 0 obj<</Type/Pages/Kids[3 0 R]/Count 1>>endobj " +
@@ -76,7 +76,7 @@ namespace Site.Tests
             Assert.Contains("浏览文件（bd2a.dll）", f.Admin.Get($"Main/Soft/Logs.aspx?FileId={f.Soft}"));
         }
 
-        /// <summary>J39: the generic category's post link → folder picker → Post.aspx; returns the new item's id.</summary>
+        /// <summary>The generic category's post link → folder picker → Post.aspx; returns the new item's id.</summary>
         private static int PostText(string Name, string Text)
         {
             var f = Files.Value;

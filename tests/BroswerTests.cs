@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Site.Tests
 {
-    /// <summary>Storage devices and the file manager (issue 6): J62, J35–J38, J18, J40 and their rules.</summary>
+    /// <summary>Storage devices and the file manager and their rules.</summary>
     public class BroswerTests
     {
         // A 40×30 red JPEG.

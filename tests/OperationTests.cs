@@ -9,8 +9,8 @@ using Xunit;
 namespace Site.Tests
 {
     /// <summary>
-    /// File operations (issue 7): J41, J43, J44, J46–J54, J63 and their rules; the permission rule of ET_POPEM_EXISTS and
-    /// the result codes of ET_FILE_ADD through the pages (issue 4; codes 4 and 5: BroswerTests).
+    /// File operations and their rules; the permission rule of ET_POPEM_EXISTS and
+    /// the result codes of ET_FILE_ADD through the pages (codes 4 and 5: BroswerTests).
     /// </summary>
     public class OperationTests
     {
@@ -252,7 +252,7 @@ namespace Site.Tests
             Assert.DoesNotContain("s.txt", List(Admin, Source));
         }
 
-        // ET_POPEM_EXISTS (issue 4): who may read a file, through the reader.
+        // ET_POPEM_EXISTS: who may read a file, through the reader.
 
         [Fact]
         public void opNoRowCannotRead()
@@ -289,7 +289,7 @@ namespace Site.Tests
             Assert.Equal(New, Read(Id));
         }
 
-        // ET_FILE_ADD's result codes through FileUpload.aspx (issue 4).
+        // ET_FILE_ADD's result codes through FileUpload.aspx.
 
         [Fact]
         public void opUploadNoWriteRight() =>

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Site.Tests
 {
-    /// <summary>Control panel, users and their groupings (J64–J70), as the administrator. Every test deletes the users it creates.</summary>
+    /// <summary>Control panel, users and their groupings, as the administrator. Every test deletes the users it creates.</summary>
     public class UserTests
     {
         private const string Sys = "Main/System/";

@@ -27,9 +27,9 @@ namespace Partial
         {
             string FilePath = Current.PhysicalPath + "Template\\Board\\Meta.htm";
 
-            string Context = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1));
+            string Template = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1));
 
-            StringBuilder sbTemplate = new StringBuilder(Context);
+            StringBuilder sbTemplate = new StringBuilder(Template);
 
             sbTemplate.Replace("$Title$", (Base.IsNull(Title) ? "" : Title + " - ") + Setting.Name);
 
@@ -48,9 +48,9 @@ namespace Partial
 
             string FilePath = Current.PhysicalPath + "Template\\Board\\Default.htm";
 
-            string Context = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1));
+            string Template = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1));
 
-            StringBuilder sbTemplate = new StringBuilder(Context);
+            StringBuilder sbTemplate = new StringBuilder(Template);
 
             sbTemplate.Replace("$Local$", Current.Path);
 
@@ -77,18 +77,18 @@ namespace Partial
 
             string FilePath = Current.PhysicalPath + "Template\\Board\\SelectAttributes.htm";
 
-            TemplateDataList Context = WebCache.GetTemplateDataList(FilePath, DateTime.Now.AddHours(1));
+            TemplateDataList Template = WebCache.GetTemplateDataList(FilePath, DateTime.Now.AddHours(1));
 
-            Context.Header.Replace("$Local$", Current.Path);
+            Template.Header.Replace("$Local$", Current.Path);
 
-            HttpContext.Current.Response.Write(Context.Header.ToString());
+            HttpContext.Current.Response.Write(Template.Header.ToString());
 
             for (int i = 0; i < dt.RowCount; i++)
             {
                 //输出指定AttributeId行
                 SDataSet child_dt = SqlDbAttribute.GetItems(null, dt.GetInt(i, "AttributeId"), 1, 50, "Vouch Desc, Name Asc");
 
-                StringBuilder sbCategory = new StringBuilder(Context.Alternating.ToString());
+                StringBuilder sbCategory = new StringBuilder(Template.Alternating.ToString());
 
                 sbCategory.Replace("$Local$", Current.Path);
 
@@ -101,7 +101,7 @@ namespace Partial
 
                 for (int j = 0; j < child_dt.RowCount; j++)
                 {
-                    StringBuilder sbAttribute = new StringBuilder(Context.Item.ToString());
+                    StringBuilder sbAttribute = new StringBuilder(Template.Item.ToString());
 
                     sbAttribute.Replace("$Local$", Current.Path);
 
@@ -114,9 +114,9 @@ namespace Partial
                 }
             }
 
-            Context.Footer.Replace("$Local$", Current.Path);
+            Template.Footer.Replace("$Local$", Current.Path);
 
-            HttpContext.Current.Response.Write(Context.Footer.ToString());
+            HttpContext.Current.Response.Write(Template.Footer.ToString());
         }
 
         /// <summary>
@@ -129,9 +129,9 @@ namespace Partial
 
             string FilePath = Current.PhysicalPath + "Template\\Board\\Detail.htm";
 
-            string Context = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1));
+            string Template = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1));
 
-            StringBuilder sbTemplate = new StringBuilder(Context);
+            StringBuilder sbTemplate = new StringBuilder(Template);
 
             DbFile rInfo = SqlDbFile.Detail(FileId);
 
@@ -189,9 +189,9 @@ namespace Partial
 
             string FilePath = Current.PhysicalPath + "Template\\Board\\Edit.htm";
 
-            string Context = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1));
+            string Template = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1));
 
-            StringBuilder sbTemplate = new StringBuilder(Context);
+            StringBuilder sbTemplate = new StringBuilder(Template);
 
             sbTemplate.Replace("$Local$", Current.Path);
 
@@ -234,25 +234,25 @@ namespace Partial
 
             string FilePath = Current.PhysicalPath + "Template\\Board\\Popem.htm";
 
-            TemplateRepeater Context = WebCache.GetTemplateRepeater(FilePath, DateTime.Now.AddHours(1));
+            TemplateRepeater Template = WebCache.GetTemplateRepeater(FilePath, DateTime.Now.AddHours(1));
 
-            Context.Header.Replace("$Local$", Current.Path);
+            Template.Header.Replace("$Local$", Current.Path);
 
             SDataSet ds = SqlDbPopem.List(FileId, 3);
 
             DbFile rInfo = SqlDbFile.Detail(FileId);
 
-            Context.Header.Replace("$Name$", rInfo == null ? "" : HttpUtility.HtmlEncode(rInfo.Name));
+            Template.Header.Replace("$Name$", rInfo == null ? "" : HttpUtility.HtmlEncode(rInfo.Name));
 
-            Context.Header.Replace("$FileId$", FileId.ToString());
+            Template.Header.Replace("$FileId$", FileId.ToString());
 
-            Context.Header.Replace("$Result$", Control.Result());
+            Template.Header.Replace("$Result$", Control.Result());
 
-            HttpContext.Current.Response.Write(Context.Header.ToString());
+            HttpContext.Current.Response.Write(Template.Header.ToString());
 
             for (int i = 0; i < ds.RowCount; i++)
             {
-                StringBuilder sbTemplate = new StringBuilder(Context.Item.ToString());
+                StringBuilder sbTemplate = new StringBuilder(Template.Item.ToString());
 
                 sbTemplate.Replace("$Local$", Current.Path);
 
@@ -266,9 +266,9 @@ namespace Partial
                 HttpContext.Current.Response.Write(sbTemplate.ToString());
             }
 
-            Context.Footer.Replace("$Local$", Current.Path);
+            Template.Footer.Replace("$Local$", Current.Path);
 
-            HttpContext.Current.Response.Write(Context.Footer.ToString());
+            HttpContext.Current.Response.Write(Template.Footer.ToString());
         }
 
 
@@ -282,9 +282,9 @@ namespace Partial
 
             string FilePath = Current.PhysicalPath + "Template\\Board\\PopemAdd.htm";
 
-            string Context = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1));
+            string Template = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1));
 
-            StringBuilder sbTemplate = new StringBuilder(Context);
+            StringBuilder sbTemplate = new StringBuilder(Template);
 
             sbTemplate.Replace("$Local$", Current.Path);
 
@@ -303,9 +303,9 @@ namespace Partial
 
             string FilePath = Current.PhysicalPath + "Template\\Board\\PopemEdit.htm";
 
-            string Context = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1));
+            string Template = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1));
 
-            StringBuilder sbTemplate = new StringBuilder(Context);
+            StringBuilder sbTemplate = new StringBuilder(Template);
 
             sbTemplate.Replace("$Local$", Current.Path);
 
@@ -369,19 +369,19 @@ namespace Partial
 
             string FilePath = Current.PhysicalPath + "Template\\Board\\FolderQuery.htm";
 
-            TemplateRepeater Context = WebCache.GetTemplateRepeater(FilePath, DateTime.Now.AddHours(1));
+            TemplateRepeater Template = WebCache.GetTemplateRepeater(FilePath, DateTime.Now.AddHours(1));
 
-            Context.Header.Replace("$Local$", Current.Path);
+            Template.Header.Replace("$Local$", Current.Path);
 
-            Context.Header.Replace("$ClassId$", ClassId.ToString());
+            Template.Header.Replace("$ClassId$", ClassId.ToString());
 
-            HttpContext.Current.Response.Write(Context.Header.ToString());
+            HttpContext.Current.Response.Write(Template.Header.ToString());
 
             if (StorageId > 0)
             {
                 DbFolder fInfo = SqlDbFolder.Detail(FolderId);
 
-                StringBuilder sbTemplate = new StringBuilder(Context.Item.ToString());
+                StringBuilder sbTemplate = new StringBuilder(Template.Item.ToString());
 
                 sbTemplate.Replace("$Local$", Current.Path);
 
@@ -407,7 +407,7 @@ namespace Partial
 
                 for (int i = 0; i < ds.RowCount; i++)
                 {
-                    StringBuilder sbFolder = new StringBuilder(Context.Item.ToString());
+                    StringBuilder sbFolder = new StringBuilder(Template.Item.ToString());
 
                     sbFolder.Replace("$Local$", Current.Path);
 
@@ -436,7 +436,7 @@ namespace Partial
 
                 for (int i = 0; i < ds.RowCount; i++)
                 {
-                    StringBuilder sbStorage = new StringBuilder(Context.Item.ToString());
+                    StringBuilder sbStorage = new StringBuilder(Template.Item.ToString());
 
                     sbStorage.Replace("$Local$", Current.Path);
 
@@ -460,9 +460,9 @@ namespace Partial
                 }
             }
 
-            Context.Footer.Replace("$Local$", Current.Path);
+            Template.Footer.Replace("$Local$", Current.Path);
 
-            HttpContext.Current.Response.Write(Context.Footer.ToString());
+            HttpContext.Current.Response.Write(Template.Footer.ToString());
         }
 
         /// <summary>
@@ -477,9 +477,9 @@ namespace Partial
 
             string FilePath = Current.PhysicalPath + "Template\\Board\\Post.htm";
 
-            string Context = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1));
+            string Template = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1));
 
-            StringBuilder sbTemplate = new StringBuilder(Context);
+            StringBuilder sbTemplate = new StringBuilder(Template);
 
             sbTemplate.Replace("$Local$", Current.Path);
 

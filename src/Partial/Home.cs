@@ -26,9 +26,9 @@ namespace Partial
         {
             string FilePath = Current.PhysicalPath + "Template\\Home\\Meta.htm";
 
-            string Context = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1));
+            string Template = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1));
 
-            StringBuilder sbTemplate = new StringBuilder(Context);
+            StringBuilder sbTemplate = new StringBuilder(Template);
 
             sbTemplate.Replace("$Title$", (Base.IsNull(Title) ? "" : Title + " - ") + Setting.Name);
 
@@ -44,9 +44,9 @@ namespace Partial
         {
             string FilePath = Current.PhysicalPath + "Template\\Home\\Hi.htm";
 
-            string Context = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1));
+            string Template = WebCache.GetTemplate(FilePath, DateTime.Now.AddHours(1));
 
-            StringBuilder sbTemplate = new StringBuilder(Context);
+            StringBuilder sbTemplate = new StringBuilder(Template);
 
             DbUser uInfo = SqlDbUser.Detail(UserId, true);
 

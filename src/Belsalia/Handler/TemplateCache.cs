@@ -37,9 +37,9 @@ namespace Belsalia.Handler
 		/// the next such line closes it; the marker lines themselves are never copied. Lines before
 		/// the first marker go to Header, and lines after a section closes go to Footer.
 		/// </summary>
-		public static TemplateRepeater RepeaterResolve(string String)
+		public static TemplateRepeater RepeaterResolve(string Content)
 		{
-			byte[] Bytes=Encoding.Default.GetBytes(String);
+			byte[] Bytes=Encoding.Default.GetBytes(Content);
 			TemplateState State=TemplateState.HeaderStart;
 			TemplateRepeater Repeater=new TemplateRepeater();
 			MemoryStream Memory=new MemoryStream(Bytes);
@@ -114,9 +114,9 @@ namespace Belsalia.Handler
 		/// <summary>
 		/// Same rules as RepeaterResolve, with the Selected, Edit and Page sections added.
 		/// </summary>
-		public static TemplateDataList DataListResolve(string String)
+		public static TemplateDataList DataListResolve(string Content)
 		{
-			byte[] Bytes=Encoding.Default.GetBytes(String);
+			byte[] Bytes=Encoding.Default.GetBytes(Content);
 			TemplateState State=TemplateState.HeaderStart;
 			TemplateDataList DataList=new TemplateDataList();
 			MemoryStream Memory=new MemoryStream(Bytes);
@@ -251,21 +251,21 @@ namespace Belsalia.Handler
 
 		public static void SetTemplate(string Filename,string Content,DateTime Expiration)
 		{
-			string DateTime;
+			string Stamp;
 			// When the target folder does not exist, nothing is written or cached and no error is
 			// raised.
 			if(Directory.Exists(Path.GetDirectoryName(Path.GetFullPath(Filename))))
 			{
 				File.WriteAllText(Filename,Content,Encoding.Default);
-				DateTime=System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss").PadRight(20,Convert.ToChar(" "));
+				Stamp=DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss").PadRight(20,' ');
 				if(HasCacheKey(Filename))
 				{
-					HttpContext.Current.Cache.Insert(Filename,DateTime+Content,null,Expiration,TimeSpan.Zero);
+					HttpContext.Current.Cache.Insert(Filename,Stamp+Content,null,Expiration,TimeSpan.Zero);
 				}
 				else
 				{
 					// The expiration is absolute; the sliding expiration is TimeSpan.Zero.
-					HttpContext.Current.Cache.Add(Filename,DateTime+Content,null,Expiration,TimeSpan.Zero,System.Web.Caching.CacheItemPriority.Normal,null);
+					HttpContext.Current.Cache.Add(Filename,Stamp+Content,null,Expiration,TimeSpan.Zero,System.Web.Caching.CacheItemPriority.Normal,null);
 				}
 			}
 		}
@@ -329,16 +329,16 @@ namespace Belsalia.Handler
 				{
 					// Same 20-character prefix as SetTemplate; both writers must keep this width
 					// for the reader above.
-					string DateTime=System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss").PadRight(20,Convert.ToChar(" "));
+					string Stamp=DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss").PadRight(20,' ');
 					// Cache.Add leaves an existing entry unchanged, so an existing key is
 					// overwritten through Insert instead, with the same expiration.
 					if(HasCacheKey(Filename))
 					{
-						HttpContext.Current.Cache.Insert(Filename,DateTime+Content,null,Expiration,TimeSpan.Zero);
+						HttpContext.Current.Cache.Insert(Filename,Stamp+Content,null,Expiration,TimeSpan.Zero);
 					}
 					else
 					{
-						HttpContext.Current.Cache.Add(Filename,DateTime+Content,null,Expiration,TimeSpan.Zero,System.Web.Caching.CacheItemPriority.Normal,null);
+						HttpContext.Current.Cache.Add(Filename,Stamp+Content,null,Expiration,TimeSpan.Zero,System.Web.Caching.CacheItemPriority.Normal,null);
 					}
 				}
 				return Content;
